@@ -1,6 +1,7 @@
 // The host's commands, one a line: press/hold/release KEY, type TEXT, click PATH, wait SECONDS, show PATH, quit.
 using System;
 using System.Globalization;
+using System.Text;
 using UnityEngine;
 
 namespace Host
@@ -21,6 +22,11 @@ namespace Host
 				case "release": EngineHost.Release(Key(arg)); break;
 				case "type": EngineHost.Type(arg.Replace("\\n", "\n")); break;
 				case "show": Console.WriteLine(Show(arg)); return true;
+				case "click":
+					var target = EngineHost.Find(arg);
+					if (target == null) { Console.WriteLine(arg + ": not found"); return true; }
+					UICamera.Click(target);
+					break;
 				default: Console.WriteLine("unknown command: " + parts[0]); return true;
 			}
 			EngineHost.Step(Program.FrameTime);
@@ -31,14 +37,28 @@ namespace Host
 		{
 			KeyCode key;
 			if (Enum.TryParse(name, true, out key)) return key;
-			throw new ArgumentException("no key " + name);
+			// A cInput action name: its primary key.
+			string bound = CInput.GetText(name, 1);
+			if (!string.IsNullOrEmpty(bound) && Enum.TryParse(bound.Replace(" ", ""), true, out key)) return key;
+			Console.WriteLine("no key or action " + name);
+			return KeyCode.None;
 		}
 
 		public static string Show(string path)
 		{
 			var go = EngineHost.Find(path);
 			if (go == null) return path + ": not found";
-			return path + ": " + (go.activeInHierarchy ? "active" : "inactive");
+			var text = new StringBuilder(path + ": " + (go.activeInHierarchy ? "active" : "inactive"));
+			foreach (var c in go.GetComponents<Component>())
+			{
+				if (c is UILabel) text.Append(" label=\"" + ((UILabel)c).text + "\"");
+				else if (c is UIInput) text.Append(" input=\"" + ((UIInput)c).value + "\"");
+				else if (c is UIProgressBar) text.Append(" slider=" + ((UIProgressBar)c).value.ToString(CultureInfo.InvariantCulture));
+				else if (c is UIToggle) text.Append(" toggle=" + ((UIToggle)c).value);
+				else if (c is UIPopupList) text.Append(" popup=\"" + ((UIPopupList)c).value + "\"");
+				else if (c is UIButton) text.Append(" button=" + (((UIButton)c).isEnabled ? "enabled" : "disabled"));
+			}
+			return text.ToString();
 		}
 	}
 }

@@ -145,7 +145,7 @@ public class CameraMovement : Singleton<CameraMovement>
 	}
 	
 	//Play any of the Camera Animation clips
-	public void PlayAnimationClip(string clipName, bool crossFade, float crossFadeTime)
+	public void PlayAnimationClip(string clipName, bool crossFade = false, float crossFadeTime = 0.3f)
 	{
 		if(!_enableCameraAnimations)
 			return;

@@ -42,6 +42,23 @@ public struct Condition
 		return condition;
 	}
 	
+	public static Condition operator +( Condition condition, int value )
+	{
+		condition.Control += value;
+		return condition;
+	}
+	
+	public static Condition operator -( Condition condition, int value )
+	{
+		// Never drops below zero, as with --.
+		condition.Control -= value;
+		if ( condition.Control < 0 )
+		{
+			condition.Control = 0;
+		}
+		return condition;
+	}
+	
 	public static implicit operator bool ( Condition condition )
 	{
 		return condition.Control > 0;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Text;
-using Options;
 
 /// <summary>
 /// Console command handlers: each takes the raw parameter text and returns the line to print, or

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using NodeGeneration;
+using Node = NodeGeneration.Node;
 using Smooth.Slinq;
 
 public class FishSystem : Singleton<FishSystem>

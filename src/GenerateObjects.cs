@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NodeGeneration;
+using Node = NodeGeneration.Node;
 using TerrainManagement.Data;
 
 /// <summary>

@@ -9,5 +9,6 @@ public enum InteractiveObjectClassification {
 	Craftable,
 	Medical,
 	Food,
-	Awesome
+	Awesome,
+	NatureObject
 }

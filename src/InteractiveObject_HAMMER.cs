@@ -5,7 +5,7 @@ public class InteractiveObject_HAMMER : InteractiveObject
 	public override void Hold(bool holding)
 	{
 		base.Hold(holding);
-		// Holding the hammer opens crafting selection, and putting it away hides it.
-		playerCrafting.State = holding ? PlayerCrafting.CraftingState.SELECTING : PlayerCrafting.CraftingState.HIDDEN;
+		// Holding the hammer switches to building, and putting it away switches back to crafting.
+		playerCrafting.State = holding ? PlayerCrafting.CraftingState.Building : PlayerCrafting.CraftingState.Crafting;
 	}
 }

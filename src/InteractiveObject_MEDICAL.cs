@@ -38,7 +38,7 @@ public class InteractiveObject_MEDICAL : InteractiveObject
 
 		if (!status)
 		{
-			var animClip = AnimationManager.Instance.GetAnimation(Type);
+			var animClip = AnimationManager.Instance.GetAnimation(Type, InteractiveObjectType.BASE);
 			if (!animClip)
 			{
 				Debug.LogError("Medical Item: No animation clip.");

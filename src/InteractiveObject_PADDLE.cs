@@ -26,7 +26,7 @@ public class InteractiveObject_PADDLE : InteractiveObject
 		// and the base use step is skipped.
 		if (_mouseLook.rotationY < -1.5 || playerMovement.boatControl)
 		{
-			var animClip = AnimationManager.Instance.GetAnimation(Type);
+			var animClip = AnimationManager.Instance.GetAnimation(Type, InteractiveObjectType.BASE);
 			if (!animClip)
 			{
 				Debug.LogError("Paddle: No animation clip.");

@@ -994,7 +994,7 @@ public class PlayerCrafting : Singleton<PlayerCrafting>
 			jObject = new JObject(reader.ReadToEnd());
 		}
 		
-		if (null == jObject || jObject.Type == JSerializationTypes.Null || null == jObject.Children)
+		if (null == jObject || jObject.Type == JObject.FieldType.NULL || null == jObject.Children)
 		{
 			Debug.LogError("PlayerCrafting::LoadConstructionCombinationsFromFile(): Error loading construction combinations from file. Data was null or empty.", this);
 			

@@ -166,7 +166,7 @@ public class StatsManager : Singleton<StatsManager>, ISaveable
 	/// </summary>
 	public void Load(JObject data)
 	{
-		if (data == null || data.Type == JType.Null)
+		if (data == null || data.Type == JObject.FieldType.NULL)
 			return;
 		
 		// Every key is read unconditionally, so a save missing any of these fields depends on what

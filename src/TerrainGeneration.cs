@@ -1309,7 +1309,7 @@ public class TerrainGeneration : Singleton<TerrainGeneration>, ISaveable
 
 	public void Load (JObject data)
 	{
-		if (data != null && data.Type != JTokenType.Null && data.Children != null)
+		if (data != null && data.Type != JObject.FieldType.NULL && data.Children != null)
 		{
 			var loadedPlayerPosition = JSerializer.Deserialize <Vector3>(
 				data.GetField("playerPosition")

@@ -41,7 +41,7 @@ public class WorldRecenter : Singleton<WorldRecenter>
         Vector3 toCenter = _player.position;
         toCenter.y = 0f;
 
-        TerrainController playerTController = TerrainGeneration.Instance.PlayerTerrain;
+        PRINELIXTerrainEngine playerTController = TerrainGeneration.Instance.PlayerTerrain;
         NodeGeneration.Node playerNode = playerTController.Node;
         Vector3 toPlayer = _player.position - playerNode.Position;
         toPlayer.y = 0f;

@@ -64,6 +64,7 @@ namespace UnityEngine
 		internal Component AddComponentQuiet(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(c);
 			Attach(c);
 			Engine.Register(c);
 			return c;

@@ -128,6 +128,19 @@ namespace UnityEngine
 			return t.IsValueType ? (t.Namespace == "UnityEngine" || t.IsSerializable) : t.IsSerializable && !t.IsGenericType;
 		}
 
+		// Serialized fields of strings, lists, arrays and serializable classes are never null after Unity creates a component.
+		internal static void FillSerializedDefaults(object target)
+		{
+			foreach (var f in Fields(target.GetType()))
+			{
+				if (f.GetValue(target) != null || f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+				if (f.FieldType == typeof(string)) f.SetValue(target, "");
+				else if (f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				else if (f.FieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					f.SetValue(target, Activator.CreateInstance(f.FieldType, true));
+			}
+		}
+
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
 		{
 			foreach (var f in Fields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map));

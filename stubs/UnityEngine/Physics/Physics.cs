@@ -1,0 +1,219 @@
+// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights), and trigger enter/exit messages each fixed step.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	// The values sit in one private object so that, as with Unity's compiler, a RaycastHit local needs no assignment before it is read.
+	public struct RaycastHit
+	{
+		sealed class Data { public Vector3 point, normal; public float distance; public Collider collider; }
+		Data m_Data;
+
+		Data Write() { Data d = new Data(); if (m_Data != null) { d.point = m_Data.point; d.normal = m_Data.normal; d.distance = m_Data.distance; d.collider = m_Data.collider; } return m_Data = d; }
+
+		public Vector3 point { get { return m_Data != null ? m_Data.point : Vector3.zero; } set { Write().point = value; } }
+		public Vector3 normal { get { return m_Data != null ? m_Data.normal : Vector3.zero; } set { Write().normal = value; } }
+		public float distance { get { return m_Data != null ? m_Data.distance : 0f; } set { Write().distance = value; } }
+		public Collider collider { get { return m_Data != null ? m_Data.collider : null; } set { Write().collider = value; } }
+		public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+
+	public static class Physics
+	{
+		public const int IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+		public const int AllLayers = -1;
+
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+		struct Pair : IEquatable<Pair>
+		{
+			public Collider a, b;
+			public Pair(Collider a, Collider b) { this.a = a; this.b = b; }
+			public bool Equals(Pair o) { return (ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b)) || (ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a)); }
+			public override bool Equals(object o) { return o is Pair && Equals((Pair)o); }
+			public override int GetHashCode() { return RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b); }
+		}
+
+		static readonly HashSet<Pair> ignored = new HashSet<Pair>();
+		static HashSet<Pair> touching = new HashSet<Pair>();
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+		{
+			if (ignore) ignored.Add(new Pair(collider1, collider2)); else ignored.Remove(new Pair(collider1, collider2));
+		}
+
+		static List<Collider> Active(int layerMask)
+		{
+			List<Collider> list = new List<Collider>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+			{
+				Collider c = (Collider)o;
+				if (c != null && c.enabled && c.gameObject.activeInHierarchy && ((1 << c.gameObject.layer) & layerMask) != 0) list.Add(c);
+			}
+			return list;
+		}
+
+		internal static Bounds MinMax(Vector3 min, Vector3 max) { return new Bounds((min + max) * 0.5f, max - min); }
+		internal static Bounds Grow(Bounds b, float by) { Vector3 e = new Vector3(by, by, by); return MinMax(b.min - e, b.max + e); }
+		static float[] A(Vector3 v) { return new float[] { v.x, v.y, v.z }; }
+
+		// Slab test of a ray against a box; t0 is the entry distance (negative when the origin is inside), n the entry face's normal.
+		internal static bool RaySlab(Vector3 o, Vector3 d, Bounds b, out float t0, out float t1, out Vector3 n)
+		{
+			t0 = float.NegativeInfinity; t1 = float.PositiveInfinity; n = Vector3.zero;
+			float[] oa = A(o), da = A(d), min = A(b.min), max = A(b.max);
+			for (int i = 0; i < 3; i++)
+			{
+				float oi = oa[i], di = da[i];
+				if (Mathf.Abs(di) < 1e-8f)
+				{
+					if (oi < min[i] || oi > max[i]) return false;
+					continue;
+				}
+				float ta = (min[i] - oi) / di, tb = (max[i] - oi) / di, sign = -1f;
+				if (ta > tb) { float s = ta; ta = tb; tb = s; sign = 1f; }
+				if (ta > t0) { t0 = ta; n = new Vector3(i == 0 ? sign : 0f, i == 1 ? sign : 0f, i == 2 ? sign : 0f); }
+				if (tb < t1) t1 = tb;
+				if (t0 > t1) return false;
+			}
+			return t1 >= 0f;
+		}
+
+		static bool BoxesOverlap(Bounds a, Bounds b)
+		{
+			Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+			return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
+		}
+
+		static bool Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask, out RaycastHit hitInfo)
+		{
+			hitInfo = new RaycastHit();
+			if (direction.sqrMagnitude < 1e-12f) return false;
+			Vector3 dir = direction.normalized;
+			float best = maxDistance;
+			bool found = false;
+			foreach (Collider c in Active(layerMask))
+			{
+				float t;
+				Vector3 n;
+				TerrainCollider tc = c as TerrainCollider;
+				if (tc != null)
+				{
+					if (!tc.Cast(origin, dir, radius, best, out t, out n)) continue;
+				}
+				else
+				{
+					Bounds b = Grow(c.bounds, radius);
+					float t1;
+					if (!RaySlab(origin, dir, b, out t, out t1, out n) || t < 0f || t > best) continue;
+				}
+				best = t; found = true;
+				hitInfo = new RaycastHit { point = origin + dir * t - n * radius, normal = n, distance = t, collider = c };
+			}
+			return found;
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Cast(origin, direction, 0f, maxDistance, layerMask, out hitInfo);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			RaycastHit hit;
+			return Cast(origin, direction, 0f, maxDistance, layerMask, out hit);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, out hitInfo);
+		}
+
+		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			RaycastHit hit;
+			return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, out hit);
+		}
+
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Cast(origin, direction, radius, maxDistance, layerMask, out hitInfo);
+		}
+
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, out hitInfo);
+		}
+
+		static bool Overlaps(Collider c, Vector3 position, float radius)
+		{
+			Bounds b = c.bounds;
+			TerrainCollider tc = c as TerrainCollider;
+			if (tc != null && tc.terrainData != null)
+			{
+				Vector3 p0 = tc.transform.position, s = tc.terrainData.size;
+				if (position.x + radius < p0.x || position.x - radius > p0.x + s.x || position.z + radius < p0.z || position.z - radius > p0.z + s.z) return false;
+				float h = p0.y + tc.terrainData.GetInterpolatedHeight(s.x > 0f ? Mathf.Clamp01((position.x - p0.x) / s.x) : 0f, s.z > 0f ? Mathf.Clamp01((position.z - p0.z) / s.z) : 0f);
+				return position.y - radius <= h;
+			}
+			Vector3 min = b.min, max = b.max;
+			Vector3 q = new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
+			return (q - position).sqrMagnitude <= radius * radius;
+		}
+
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+		{
+			List<Collider> result = new List<Collider>();
+			foreach (Collider c in Active(layerMask))
+				if (Overlaps(c, position, radius)) result.Add(c);
+			return result.ToArray();
+		}
+
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			foreach (Collider c in Active(layerMask))
+				if (Overlaps(c, position, radius)) return true;
+			return false;
+		}
+
+		static void Send(Collider self, Collider other, string message)
+		{
+			if (self == null || other == null) return;
+			GameObject go = self.gameObject;
+			go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			Rigidbody rb = self.attachedRigidbody;
+			if (rb != null && rb.gameObject != go && self != null && other != null) rb.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// Called by the fixed step: trigger pairs (one side a trigger, at least one side with a rigidbody, not the same body) whose bounds start or stop overlapping.
+		internal static void Simulate()
+		{
+			List<Collider> all = Active(AllLayers);
+			Bounds[] bounds = new Bounds[all.Count];
+			Rigidbody[] body = new Rigidbody[all.Count];
+			for (int i = 0; i < all.Count; i++) { bounds[i] = all[i].bounds; body[i] = all[i].attachedRigidbody; }
+			HashSet<Pair> now = new HashSet<Pair>();
+			for (int i = 0; i < all.Count; i++)
+				for (int j = 0; all[i].isTrigger && j < all.Count; j++)
+				{
+					Collider a = all[i], b = all[j];
+					if (j == i || (b.isTrigger && j < i)) continue;
+					if ((body[i] == null && body[j] == null) || body[i] == body[j]) continue;
+					Pair p = new Pair(a, b);
+					if (ignored.Contains(p)) continue;
+					if (BoxesOverlap(bounds[i], bounds[j])) now.Add(p);
+				}
+			List<Pair> entered = new List<Pair>(), exited = new List<Pair>();
+			foreach (Pair p in now) if (!touching.Contains(p)) entered.Add(p);
+			foreach (Pair p in touching)
+				if (!now.Contains(p) && p.a != null && p.b != null && p.a.enabled && p.b.enabled && p.a.gameObject.activeInHierarchy && p.b.gameObject.activeInHierarchy) exited.Add(p);
+			touching = now;
+			foreach (Pair p in exited) { Send(p.a, p.b, "OnTriggerExit"); Send(p.b, p.a, "OnTriggerExit"); }
+			foreach (Pair p in entered) { Send(p.a, p.b, "OnTriggerEnter"); Send(p.b, p.a, "OnTriggerEnter"); }
+		}
+	}
+}

@@ -1,0 +1,34 @@
+// Starts the game as the host does, on a fresh temporary data folder, and steps it.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public static class TestGame
+	{
+		public static string DataFolder { get; private set; }
+
+		// The title scene (0), loaded on a fresh data folder.
+		public static void Start()
+		{
+			DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataFolder);
+			Host.Scenes.Start(DataFolder);
+			FilePath.SAVE_FILE = Application.dataPath + "/Data/Save.json";
+		}
+
+		public static void Run(float seconds) { EngineHost.Run(seconds, Host.Program.FrameTime); }
+		public static void Frame() { EngineHost.Step(Host.Program.FrameTime); }
+		public static void Click(string path) { UICamera.Click(Find(path)); Frame(); }
+		public static GameObject Find(string path)
+		{
+			var go = EngineHost.Find(path);
+			Assert.True(go != null, path + " not found");
+			return go;
+		}
+	}
+}
