@@ -29,7 +29,6 @@ namespace Host
 			foreach (var d in Directory.GetDirectories(from)) CopyFolder(d, Path.Combine(to, Path.GetFileName(d)));
 		}
 
-		public static void Title() { }
 		public static void Intro() { }
 		public static void Island() { }
 	}

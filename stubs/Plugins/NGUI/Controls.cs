@@ -212,6 +212,12 @@ public class UIProgressBar : MonoBehaviour
 
 public class UISlider : UIProgressBar
 {
+	void OnKey(KeyCode key)
+	{
+		const float step = 0.125f;
+		if (key == KeyCode.LeftArrow || key == KeyCode.DownArrow) value = mValue - step;
+		else if (key == KeyCode.RightArrow || key == KeyCode.UpArrow) value = mValue + step;
+	}
 }
 
 public class UIPopupList : MonoBehaviour
@@ -225,6 +231,32 @@ public class UIPopupList : MonoBehaviour
 	[SerializeField] string mSelectedItem;
 
 	bool mExecuting;
+	int mHighlight = -1;
+
+	public bool isOpen { get { return mHighlight >= 0; } }
+
+	/// <summary>
+	/// A click opens the list on the current item (or closes it); the arrow keys move the highlight,
+	/// Return chooses the highlighted item and Escape closes.
+	/// </summary>
+	void OnClick()
+	{
+		mHighlight = isOpen || items.Count == 0 ? -1 : Mathf.Max(0, items.IndexOf(mSelectedItem));
+	}
+
+	void OnKey(KeyCode key)
+	{
+		if (!isOpen) return;
+		if (key == KeyCode.UpArrow) mHighlight = Mathf.Max(0, mHighlight - 1);
+		else if (key == KeyCode.DownArrow) mHighlight = Mathf.Min(items.Count - 1, mHighlight + 1);
+		else if (key == KeyCode.Return || key == KeyCode.KeypadEnter) { int chosen = mHighlight; mHighlight = -1; value = items[chosen]; }
+		else if (key == KeyCode.Escape) mHighlight = -1;
+	}
+
+	void OnSelect(bool selected)
+	{
+		if (!selected) mHighlight = -1;
+	}
 
 	/// <summary>
 	/// Setting a value (even the same one) runs onChange with UIPopupList.current set, as

@@ -30,6 +30,18 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
+	static readonly KeyCode[] mNavigationKeys = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Escape };
+
+	/// <summary>
+	/// The arrow keys, Return and Escape go to the selected object as OnKey, so sliders step and open popup lists choose.
+	/// </summary>
+	void Update()
+	{
+		if (mSelected == null) return;
+		foreach (KeyCode key in mNavigationKeys)
+			if (Input.GetKeyDown(key) && mSelected != null) mSelected.SendMessage("OnKey", key, SendMessageOptions.DontRequireReceiver);
+	}
+
 	public static GameObject hoveredObject
 	{
 		get { return mHover; }

@@ -309,16 +309,21 @@ namespace UnityEngine
 				_delayedDestroy.Remove(d);
 				QueueDestroy(d.Value);
 			}
+			DestroyQueued();
+			var loads = pendingLoads.ToArray();
+			pendingLoads.Clear();
+			foreach (var load in loads) LoadScene(load.Key, load.Value);
+			DestroyQueued();
+		}
+
+		static void DestroyQueued()
+		{
 			while (_destroyQueue.Count > 0)
 			{
 				var batch = _destroyQueue.ToArray();
 				_destroyQueue.Clear();
 				foreach (var o in batch) DestroyNow(o);
 			}
-			foreach (var op in pendingLoads.Where(p => p.Value != null && p.Value.isDone).ToArray()) pendingLoads.Remove(op);
-			var loads = pendingLoads.ToArray();
-			pendingLoads.Clear();
-			foreach (var load in loads) LoadScene(load.Key, load.Value);
 		}
 
 		// A null operation is a LoadLevel: everything but DontDestroyOnLoad objects goes first.
