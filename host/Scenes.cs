@@ -29,7 +29,5 @@ namespace Host
 			foreach (var d in Directory.GetDirectories(from)) CopyFolder(d, Path.Combine(to, Path.GetFileName(d)));
 		}
 
-		public static void Intro() { }
-		public static void Island() { }
 	}
 }

@@ -26,6 +26,7 @@ public class ConstructionObject_ROOF : ConstructionObject
             {
                 PlacingPosition = transform.position;
                 PlacingRotationEuler = transform.rotation.eulerAngles;
+                _foundation = trigger.Foundation;
                 CanPlace = true;
             }
         }

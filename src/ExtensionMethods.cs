@@ -178,7 +178,7 @@ public static class ExtensionMethods
             Debug.LogError(errorMsg);
         else
         {
-            Debug.LogError((string)("ErrorHandler::LogError(): " + script) != null ? script.name + ", Error." : ("Error."));
+            Debug.LogError("ErrorHandler::LogError(): " + (script != null ? script.name + ", Error." : "Error."));
         }
 
         // Disabling happens after logging, so the message is written even when the behaviour is

@@ -314,9 +314,9 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable
                         biomeType = be.Node.Biome;
                 }
 
-                // if the biome type is still island, we havent found our biome type, so return, there is a chance its between 2 nodes
+                // if the biome type is still island, we havent found our biome type, so skip this entry, there is a chance its between 2 nodes
                 if (biomeType == NodeGeneration.Node.BiomeType.ISLAND)
-                    return;
+                    continue;
             }
    
             if (_biome._biome == biomeType || _biome.allBiomes)

@@ -153,6 +153,8 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 		// setup specific control events
 		_presetPopupList.onChange.Add(new EventDelegate(Preset_Changed));
 		_presetPopupList.onChange.Add(new EventDelegate(_presetPopupListUILabel.SetCurrentSelection));
+		_resolutionPopupList.onChange.Add(new EventDelegate(Resolution_Changed));
+		_resolutionPopupList.onChange.Add(new EventDelegate(_resolutionPopupListUILabel.SetCurrentSelection));
 		_fixedFrameRatePopupList.onChange.Add(new EventDelegate(FixedFrameRate_Changed));
 		_fixedFrameRatePopupList.onChange.Add(new EventDelegate(_fixedFrameRatePopupListUILabel.SetCurrentSelection));
 		_verticalSyncPopupList.onChange.Add(new EventDelegate(VerticalSync_Changed));
@@ -199,6 +201,7 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 		_reflectionsPopupList.value = TypeUtilities.GetDescriptionAttribute(Options.GraphicsSettings.Reflections);
 		_refractionsUIToggle.value = Options.GraphicsSettings.Refractions;
 		_causticsUIToggle.value = Options.GraphicsSettings.Caustics;
+		LoadResolution();
 	}
 
 	void PopulateControls()
@@ -364,6 +367,7 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 		Options.GraphicsSettings.Reflections = TypeUtilities.GetEnumValueFromDescriptionAttribute<Quality_OFF_ULTRA>(_reflectionsPopupList.value);
 		Options.GraphicsSettings.Refractions = _refractionsUIToggle.value;
 		Options.GraphicsSettings.Caustics = _causticsUIToggle.value;
+		SetResolution();
 		
 		// save new parameters
 

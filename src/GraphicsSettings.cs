@@ -83,6 +83,7 @@ public class GraphicsSettings : ISaveable
         MotionBlur = JSerializer.Deserialize<Quality_OFF_ULTRA>(data.GetField("motionBlur"));
         Bloom = data.GetField("bloom").GetValue<bool>();
         LensEffects = data.GetField("lensEffects").GetValue<bool>();
+        Reflections = JSerializer.Deserialize<Quality_OFF_ULTRA>(data.GetField("reflection"));
         Caustics = data.GetField("caustics").GetValue<bool>();
     }
 }

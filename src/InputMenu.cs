@@ -154,6 +154,8 @@ public class InputMenu : Singleton<InputMenu>, IMenuPanel
 		this._useUIButton.onClick.Clear();
 		//Drag button
 		this._dragUIButton.onClick.Clear();
+		//Rotate button
+		this._rotateUIButton.onClick.Clear();
 		//Pause button
 		this._pauseUIButton.onClick.Clear();
 		//Inventory button

@@ -694,7 +694,7 @@ public class InteractiveObject : StrandedObject
 	{
   		if(io.IsDamageable)
   		{
-  			audioManager.PlaySound(io.DamageSound, 1f, _unmuffled);
+  			audioManager.PlaySound(io.DamageSound, 1f, !_unmuffled);
   			
 			io.Damage(_damage);
 

@@ -50,8 +50,8 @@ public class InteractiveObject_COCKTAIL : InteractiveObject
         base.Hold(val);
 
         // The flame is hidden while held and shown again when released, but only once the drink
-        // has been lit.
-        if (flamingCocktail.activeSelf)
+        // has been lit (Light is what makes it usable).
+        if (CanUse)
             flamingCocktail.SetActive(!val);
     }
 

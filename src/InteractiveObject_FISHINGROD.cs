@@ -109,12 +109,22 @@ public class InteractiveObject_FISHINGROD : InteractiveObject
 					if (catchTimer > 20f)
 					{
                         RaycastHit rh;
-                        Physics.Raycast(_bobber.transform.position, Vector3.down, out rh, float.PositiveInfinity, Layers.TERRAIN);
+                        Physics.Raycast(_bobber.transform.position, Vector3.down, out rh, float.PositiveInfinity, 1 << Layers.TERRAIN);
                         float height = rh.point.y;
                         var fishList = Singleton<FishSystem>.Instance.ActualFish;
                         NodeGeneration.Node.BiomeType biome = Singleton<TerrainGeneration>.Instance.CurrentBiome;
 
-                        var possibleFish = fishList[biome].Slinq().Select(fishPop => fishPop.ActiveFish);
+                        // As the fish trap does: a random live fish of the biome whose depth band holds the
+                        // sea floor under the bobber bites, and the next try waits another 20 seconds.
+                        var possibleFish = fishList[biome].Slinq().Select(fishPop => fishPop.ActiveFish)
+                            .SelectMany(list => list.Slinq().Where(fish => fish.MinimumHeight > height && fish.MaximumHeight < height))
+                            .OrderBy(fish => UnityEngine.Random.value).FirstOrDefault();
+                        if (possibleFish)
+                        {
+                            _caughtFish = possibleFish;
+                            _fishBiting = true;
+                        }
+                        catchTimer = 0f;
 					}
 				}
 				else

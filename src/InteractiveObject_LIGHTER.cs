@@ -54,7 +54,7 @@ public class InteractiveObject_LIGHTER : InteractiveObject
     {
         _light.enabled = true;
         _particles.gameObject.SetActive(true);
-        audioManager.PlayComboAudio(Type, Unmuffled);
+        audioManager.PlayComboAudio(Type, !Unmuffled);
         while (CInput.GetKey("UseItem"))
         {
             if (burnable)

@@ -102,8 +102,8 @@ public class Module : SaveablePrefab
 
     public void SetUpSupport(bool platform = false, bool ladder = false)
     {
-        // Calls on modules with neither support object are ignored.
-        if (FortLadder == null && FortPlatform == null) return;
+        // Calls on modules missing either support object are ignored.
+        if (FortLadder == null || FortPlatform == null) return;
 
         _hasLadder = ladder;
         _hasPlatform = platform;

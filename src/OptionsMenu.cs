@@ -116,7 +116,7 @@ public class OptionsMenu : Singleton<OptionsMenu>
 		_applyUIButton.onClick.Clear();
 		_generalUIButton.onClick.Clear();
 		_graphicsUIButton.onClick.Clear();
-		_applyUIButton.onClick.Clear();
+		_audioUIButton.onClick.Clear();
 		_inputUIButton.onClick.Clear();
 	}
 

@@ -14,9 +14,8 @@ public class ParticlePoolDestroy : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Only pooled effects are handled here, so the Destroy branch below is never reached while
-        // this check stays.
-        if (_ps != null && _pool == true)
+        // Pooled effects go back to the pool and the others are destroyed once no particle is left.
+        if (_ps != null)
         {
             if (_ps.IsAlive() == false)
             {

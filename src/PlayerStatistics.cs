@@ -290,6 +290,8 @@ public class PlayerStatistics : Singleton<PlayerStatistics>, ISaveable
 					// If the effect has a timed limit, check for that.
 					if( effect.effectTime > 0 && effect.curEffectTime > effect.effectTime)
 					{
+						// The StatusEffect objects are shared, so the clock starts again for the next time.
+						effect.curEffectTime = 0f;
 						playerEffects.Remove(effect);
 						return;
 					}
@@ -302,7 +304,7 @@ public class PlayerStatistics : Singleton<PlayerStatistics>, ISaveable
 						_health += _health *( effect.healthEffectRate/100 )*Time.deltaTime;
 
 						if(effect.effectTime > 0)
-							effect.effectTime += Time.deltaTime;
+							effect.curEffectTime += Time.deltaTime;
 						
 						// Death is checked inside the loop so the killing effect's name reaches
 						// Die and picks the death animation. Die ignores repeat calls once

@@ -297,7 +297,7 @@ public class PrivateJet : MonoBehaviour
 		_playerMovement.IsBusy.Reset();
 		_mouseLook.clampView = false;
 
-		StartCoroutine(RandomTurbulence());
+		StartCoroutine("RandomTurbulence");
 	}
 	
 	
@@ -310,8 +310,7 @@ public class PrivateJet : MonoBehaviour
 		_player.transform.position = _playerControllerPos.position;
 		_player.GetComponent<Rigidbody>().isKinematic = true;
 		
-		// Stopping by name only affects coroutines started by name; RandomTurbulence was started
-		// from an IEnumerator.
+		// Stopping by name only affects coroutines started by name, as RandomTurbulence is.
 		StopCoroutine("RandomTurbulence");
 		_playerMovement.IsBusy++;
 		
@@ -359,7 +358,7 @@ public class PrivateJet : MonoBehaviour
 
 		yield return new WaitForSeconds(0.7f);
 
-		StartCoroutine(ToggleLighting());
+		StartCoroutine("ToggleLighting");
 
 		yield return new WaitForSeconds(9f);
 		CameraTiltEffect(45f, 9f);
@@ -500,8 +499,7 @@ public class PrivateJet : MonoBehaviour
 		_jetCrashed.SetActive(true);
 		_raft.SetActive(true);
 
-		// The flicker loop was started from an IEnumerator, so stopping it by name applies the
-		// same way as at 292.
+		// The flicker loop was started by name, so stopping it by name ends it.
 		StopCoroutine("ToggleLighting");
 		StartCoroutine(Singleton<ArmsAnimation>.Instance.PlayEventAnimation("Death_Drown", 0f, 0.35f));
 

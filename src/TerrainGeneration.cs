@@ -964,10 +964,13 @@ public class TerrainGeneration : Singleton<TerrainGeneration>, ISaveable
 							
 							// Before hiding a tile, saveables outside its bounds move to the dump
 							// container and those inside move back. This way, objects follow the
-							// tile they physically lie on.
+							// tile they physically lie on. A recycled tile whose new node has no objects yet
+							// has nothing to sort.
 							var nodePos = node.Position;
 							nodePos.y = 0f;
 							_tileBounds.center = nodePos;
+							if (_generatedSavingNodeTransforms.ContainsKey(node.Name))
+							{
 							_generatedSavingNodeTransforms[node.Name]
 								.GetComponentsInChildren<SaveablePrefab>(true)
 							.Slinq()
@@ -991,6 +994,7 @@ public class TerrainGeneration : Singleton<TerrainGeneration>, ISaveable
 										sp, _generatedSavingNodeTransforms[node.Name] );
 								}
 							} );
+							}
 							if (_generatedSavingNodeTransforms.ContainsKey(node.Name))
 							{
 								_generatedSavingNodeTransforms[node.Name].gameObject.SetActive(false);

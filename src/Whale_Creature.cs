@@ -431,6 +431,7 @@ public class Whale_Creature : StateMachine<Whale_Creature> {
 			// Integer Range gives a gap of 80 to 449 seconds; volume is 1 when the player is
 			// submerged and not floating, else 0.1.
 			_nextWhaleNoise = Random.Range(80, 30 * 15);
+			_lastWhaleNoise = 0;
 			_audioSrc.PlayOneShot(_triggerAudio, ((!Singleton<PlayerMovement>.Instance.isFloating && Singleton<PlayerMovement>.Instance.inWater)) ? 1 : 0.1f);
 		}
 	}

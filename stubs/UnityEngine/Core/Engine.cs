@@ -294,8 +294,14 @@ namespace UnityEngine
 			StepInvokes();
 			StepCoroutines(Phase.Update);
 			Broadcast("LateUpdate");
-			Event.current = Input.TakeEvent();
-			Broadcast("OnGUI");
+			// Every event since the last frame is sent this frame, one OnGUI each, then the frame's Repaint.
+			bool repaint;
+			do
+			{
+				Event.current = Input.TakeEvent();
+				repaint = Event.current.type == EventType.Repaint;
+				Broadcast("OnGUI");
+			} while (!repaint);
 			Event.current = null;
 			StepCoroutines(Phase.EndOfFrame);
 			EndOfFrame();

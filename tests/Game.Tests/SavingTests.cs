@@ -1,0 +1,48 @@
+// What the game's own savers write comes back through the JSON text (Options.json here; the world's savers
+// are tested through Save.json in the save and load jobs).
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SavingTests
+	{
+		[Fact]
+		public void OptionsRoundTripEachSettingsGroupThroughOptionsJson()
+		{
+			TestGame.Start();
+			Options.GeneralSettings = new GeneralSettings { Temperature = Temperature.CELSIUS, ShowCrosshair = false };
+			Options.GraphicsSettings = new GraphicsSettings { Preset = Quality_Preset.CUSTOM, FieldOfView = 0.25f, ShadowQuality = Quality_OFF_ULTRA.LOW, Bloom = true };
+			Options.AudioSettings = new AudioSettings { MasterVolume = 0.3f };
+			Options.InputSettings = new InputSettings { KEYS_JUMP = "J", InvertY = true };
+			Options.Save();
+
+			Options.GeneralSettings = new GeneralSettings();
+			Options.GraphicsSettings = new GraphicsSettings();
+			Options.AudioSettings = new AudioSettings();
+			Options.InputSettings = new InputSettings();
+			Options.Load();
+
+			Assert.Equal(Temperature.CELSIUS, Options.GeneralSettings.Temperature);
+			Assert.False(Options.GeneralSettings.ShowCrosshair);
+			Assert.Equal(Quality_Preset.CUSTOM, Options.GraphicsSettings.Preset);
+			Assert.Equal(0.25f, Options.GraphicsSettings.FieldOfView);
+			Assert.Equal(Quality_OFF_ULTRA.LOW, Options.GraphicsSettings.ShadowQuality);
+			Assert.True(Options.GraphicsSettings.Bloom);
+			Assert.Equal(0.3f, Options.AudioSettings.MasterVolume);
+			Assert.Equal("J", Options.InputSettings.KEYS_JUMP);
+			Assert.True(Options.InputSettings.InvertY);
+		}
+
+		[Fact]
+		public void BrokenOptionsJsonKeepsTheSettingsWithoutACrash()
+		{
+			TestGame.Start();
+			Options.AudioSettings = new AudioSettings { MasterVolume = 0.7f };
+			File.WriteAllText(Application.dataPath + "/Data/Options.json", "{\"audio\": {\"MasterVolume\": 0.1,");
+			Options.Load();
+			Assert.Equal(0.7f, Options.AudioSettings.MasterVolume);
+		}
+	}
+}
