@@ -26,7 +26,7 @@ public class InteractiveObject_TUTORIALLIGHTER : InteractiveObject
 
     private IEnumerator Light()
     {
-        audioManager.PlayComboAudio(Type, Unmuffled);
+        audioManager.PlayComboAudio(Type, !Unmuffled);
         _particles.SetActive(true);
 
         // The flame stays on for as long as the use key is held.

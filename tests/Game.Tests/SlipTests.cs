@@ -304,6 +304,7 @@ namespace Game.Tests
 			var rod = Item<InteractiveObject_FISHINGROD>("Rod");
 			var bobber = Item<InteractiveObject_BOBBER>("Bobber");
 			bobber.GetComponent<Buoyancy>().enabled = false;
+			bobber.GetComponent<Rigidbody>().isKinematic = true;
 			bobber.FishingRod = rod;
 			Build.Set(rod, "_bobber", bobber);
 			Call(rod, "UseEvent");

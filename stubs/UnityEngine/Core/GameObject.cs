@@ -110,8 +110,9 @@ namespace UnityEngine
 		{
 			if (!activeInHierarchy) return;
 			bool received = false;
+			// Messages are not sent to inactive objects, so a receiver that deactivates its object ends the delivery.
 			foreach (var c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) received |= Engine.Call(c, methodName, value);
+				if (c is MonoBehaviour && !c.destroyed && activeInHierarchy) received |= Engine.Call(c, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}

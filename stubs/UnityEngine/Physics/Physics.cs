@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights), and trigger enter/exit messages each fixed step.
+// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights); each fixed step moves bodies by their velocity and gravity, lifts them onto what they land on (collision enter/exit) and sends trigger enter/exit.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -180,19 +180,114 @@ namespace UnityEngine
 			return false;
 		}
 
-		static void Send(Collider self, Collider other, string message)
+		static void Send(Collider self, Collider other, string message, object argument = null)
 		{
 			if (self == null || other == null) return;
 			GameObject go = self.gameObject;
-			go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage(message, argument ?? other, SendMessageOptions.DontRequireReceiver);
 			Rigidbody rb = self.attachedRigidbody;
-			if (rb != null && rb.gameObject != go && self != null && other != null) rb.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			if (rb != null && rb.gameObject != go && self != null && other != null) rb.gameObject.SendMessage(message, argument ?? other, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Called by the fixed step: trigger pairs (one side a trigger, at least one side with a rigidbody, not the same body) whose bounds start or stop overlapping.
+		// The project's layer collision settings: objects being placed (TerrainCollision_Ignore) pass through the terrain.
+		static bool LayersIgnore(Collider a, Collider b)
+		{
+			int ignoreTerrain = LayerMask.NameToLayer("TerrainCollision_Ignore");
+			return (a.gameObject.layer == ignoreTerrain && b is TerrainCollider) || (b.gameObject.layer == ignoreTerrain && a is TerrainCollider);
+		}
+
+		static HashSet<Pair> contacts = new HashSet<Pair>();
+
+		// Moves each non-kinematic body by its velocity (and gravity) over the step, then lifts it out of the solid
+		// colliders and terrain it sank into from above; a body resting on something is in contact with it.
+		static HashSet<Pair> Move(List<Collider> all, float dt)
+		{
+			HashSet<Pair> now = new HashSet<Pair>();
+			Dictionary<Rigidbody, List<Collider>> own = new Dictionary<Rigidbody, List<Collider>>();
+			List<Collider> solid = new List<Collider>();
+			List<Rigidbody> solidBody = new List<Rigidbody>();
+			foreach (Collider c in all)
+			{
+				if (c.isTrigger) continue;
+				Rigidbody rb = c.attachedRigidbody;
+				solid.Add(c); solidBody.Add(rb);
+				if (rb == null) continue;
+				List<Collider> list;
+				if (!own.TryGetValue(rb, out list)) own[rb] = list = new List<Collider>();
+				list.Add(c);
+			}
+			Bounds[] solidBounds = new Bounds[solid.Count];
+			for (int i = 0; i < solid.Count; i++) if (!(solid[i] is TerrainCollider)) solidBounds[i] = solid[i].bounds;
+
+			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
+			{
+				Rigidbody rb = (Rigidbody)o;
+				if (rb.isKinematic) continue;
+				if (rb.useGravity) rb.velocity += gravity * dt;
+				if (rb.drag > 0f) rb.velocity *= Mathf.Clamp01(1f - rb.drag * dt);
+				RigidbodyConstraints c = rb.constraints;
+				if ((c & RigidbodyConstraints.FreezePositionX) != 0) rb.velocity = new Vector3(0f, rb.velocity.y, rb.velocity.z);
+				if ((c & RigidbodyConstraints.FreezePositionY) != 0) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+				if ((c & RigidbodyConstraints.FreezePositionZ) != 0) rb.velocity = new Vector3(rb.velocity.x, rb.velocity.y, 0f);
+				rb.transform.position += rb.velocity * dt;
+				if (rb.angularVelocity.sqrMagnitude > 0f && !rb.freezeRotation)
+					rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
+
+				List<Collider> mine;
+				if (!own.TryGetValue(rb, out mine)) continue;
+				float lift = 0f;
+				foreach (Collider self in mine)
+				{
+					Bounds b = self.bounds;
+					for (int i = 0; i < solid.Count; i++)
+					{
+						Collider other = solid[i];
+						if (solidBody[i] == rb || LayersIgnore(self, other) || ignored.Contains(new Pair(self, other))) continue;
+						float top;
+						TerrainCollider tc = other as TerrainCollider;
+						if (tc != null)
+						{
+							if (tc.terrainData == null) continue;
+							Vector3 p0 = tc.transform.position, size = tc.terrainData.size;
+							if (b.center.x < p0.x || b.center.x > p0.x + size.x || b.center.z < p0.z || b.center.z > p0.z + size.z) continue;
+							top = p0.y + tc.terrainData.GetInterpolatedHeight(size.x > 0f ? (b.center.x - p0.x) / size.x : 0f, size.z > 0f ? (b.center.z - p0.z) / size.z : 0f);
+						}
+						else
+						{
+							Bounds ob = solidBounds[i];
+							if (!BoxesOverlap(b, ob) || b.center.y < ob.center.y) continue;
+							top = ob.max.y;
+						}
+						if (b.min.y > top + 0.01f) continue;
+						lift = Mathf.Max(lift, top - b.min.y);
+						now.Add(new Pair(self, other));
+					}
+				}
+				if (lift > 0f)
+				{
+					rb.transform.position += Vector3.up * lift;
+					if (rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+				}
+			}
+			return now;
+		}
+
+		static void SendCollision(Collider self, Collider other, string message)
+		{
+			Rigidbody rb = other.attachedRigidbody;
+			Send(self, other, message, new Collision { collider = other, relativeVelocity = rb != null ? rb.velocity : Vector3.zero });
+		}
+
 		internal static void Simulate()
 		{
 			List<Collider> all = Active(AllLayers);
+			HashSet<Pair> touchingNow = Move(all, Time.fixedDeltaTime);
+			foreach (Pair p in contacts)
+				if (!touchingNow.Contains(p) && p.a != null && p.b != null) { SendCollision(p.a, p.b, "OnCollisionExit"); SendCollision(p.b, p.a, "OnCollisionExit"); }
+			foreach (Pair p in touchingNow)
+				if (!contacts.Contains(p)) { SendCollision(p.a, p.b, "OnCollisionEnter"); SendCollision(p.b, p.a, "OnCollisionEnter"); }
+			contacts = touchingNow;
 			Bounds[] bounds = new Bounds[all.Count];
 			Rigidbody[] body = new Rigidbody[all.Count];
 			for (int i = 0; i < all.Count; i++) { bounds[i] = all[i].bounds; body[i] = all[i].attachedRigidbody; }
@@ -204,7 +299,7 @@ namespace UnityEngine
 					if (j == i || (b.isTrigger && j < i)) continue;
 					if ((body[i] == null && body[j] == null) || body[i] == body[j]) continue;
 					Pair p = new Pair(a, b);
-					if (ignored.Contains(p)) continue;
+					if (ignored.Contains(p) || LayersIgnore(a, b)) continue;
 					if (BoxesOverlap(bounds[i], bounds[j])) now.Add(p);
 				}
 			List<Pair> entered = new List<Pair>(), exited = new List<Pair>();

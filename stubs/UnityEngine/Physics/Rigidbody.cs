@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): bodies keep their values, forces change the velocity by ForceMode, MovePosition/MoveRotation set the transform.
+// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): forces change the velocity by ForceMode (Physics moves the body each fixed step), MovePosition/MoveRotation set the transform.
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
