@@ -1,4 +1,4 @@
-// The host's commands, one a line: press/hold/release KEY, type TEXT, click PATH, wait SECONDS, show PATH, quit.
+// The host's commands, one a line: press/hold/release KEY, type TEXT, click PATH, hover PATH, mouse DX DY, wait SECONDS, show PATH, quit.
 using System;
 using System.Globalization;
 using System.Text;
@@ -22,6 +22,13 @@ namespace Host
 				case "release": EngineHost.Release(Key(arg)); break;
 				case "type": EngineHost.Type(arg.Replace("\\n", "\n")); break;
 				case "show": Console.WriteLine(Show(arg)); return true;
+				case "mouse":
+					string[] delta = arg.Split(' ');
+					EngineHost.MoveMouse(float.Parse(delta[0], CultureInfo.InvariantCulture), float.Parse(delta[1], CultureInfo.InvariantCulture));
+					break;
+				case "hover":
+					UICamera.Hover(arg.Length == 0 ? null : EngineHost.Find(arg));
+					break;
 				case "click":
 					var target = EngineHost.Find(arg);
 					if (target == null) { Console.WriteLine(arg + ": not found"); return true; }

@@ -207,6 +207,7 @@ namespace Host
 			var plankton = PlayerKit.Node("Plankton", go.transform);
 			plankton.SetActive(false);
 			var ocean = go.AddComponent<Ocean>();
+			go.AddComponent<WaterDetector>();
 			Build.Set(ocean, "_material", new Material(Shader.Find("BravaNia/Ocean/Ocean")));
 			Build.Set(ocean, "_material_LOD", new Material(Shader.Find("BravaNia/Ocean/Ocean LOD")));
 			Build.Set(ocean, "_underwaterMaterial", new Material(Shader.Find("BravaNia/Ocean/Ocean Underwater Surface")));

@@ -18,12 +18,14 @@
 //                      StatsManager, TreeManager; FishSystem (Pool child), FollowSpawn
 //   (player rig and items: Player() and Items())
 //   PostEffects        PostEffectsManager; the image effects it drives sit on the player's main camera
-// Prefabs: the tile generators (GenerateObjects) and what they spawn — crab colony and crabs, shipwreck
+// Prefabs: the tile generators (GenerateObjects) and what they spawn — palms (with green coconuts; they fall into
+// Items' logs under their leaves), potato plants, boulders (and their rocks), crab colony and crabs, shipwreck
 // (LootContainerSpawner) with its loot containers, wreck module (Module), sea urchins, shark (Piscus_Creature),
 // whale, turtle, stingray — the fish of FishSystem, the follow-spawn details, the island billboard and particles.
+// Saveable world prefabs carry the id "World/<name>" and are listed in Items' PrefabManager (JoinItems), which also
+// fills the loot tables and the module's spawns with Items' prefabs. IslandParts.Prefab(name) gives them to tests.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Prinelix.PostEffects;
 using Biome = NodeGeneration.Node.BiomeType;
@@ -47,14 +49,13 @@ namespace Host
 				terrain.transform.Find("TerrainTiles"), terrain.GeneratedSavingNodesContainer, terrain.GeneratedSeedNodesContainer,
 				terrain.DumpedContainerTransform, terrain.BillboardGroup.transform });
 
-			var environmentAudio = IslandParts.EnvironmentAudio();
+			IslandParts.EnvironmentAudio();
 			var managers = IslandParts.Managers();
 
-			Player();
-			RunPart("Items");
+			var player = Player();
+			Items();
 
 			// What the scene file joins to the player rig: the main camera and its image effects, the player transform.
-			var player = GameObject.FindGameObjectWithTag("Player");
 			var mainCamera = IslandParts.MainCamera(player);
 			Build.Set(cameras, "_mainCamera", mainCamera);
 			terrain.PlayerObject = player.transform;
@@ -63,7 +64,7 @@ namespace Host
 			IslandParts.ImageEffects(mainCamera, atmosphere, sunshine);
 			var plankton = (GameObject)Build.Get(ocean, "_planktonSystem");
 			Build.Set(plankton.GetComponent<PlanktonSystem>(), "_transformToFollow", mainCamera.transform);
-			Build.Set(mainCamera.gameObject.AddComponent<CullingSettings>(), "_cameras", new Camera[] { mainCamera, Cameras.Depth });
+			Build.Set(mainCamera.gameObject.AddComponent<CullingSettings>(), "_cameras", new[] { mainCamera, (Camera)Build.Get(cameras, "_depthCamera") });
 
 			// PostEffectsManager wakes last: it reads the image effects (the volumetric fog's material is made in its Awake).
 			IslandParts.Node("PostEffects", null).AddComponent<PostEffectsManager>();
@@ -71,16 +72,9 @@ namespace Host
 			// Loot and module spawns name item prefabs, which Items() builds; saveable world prefabs get their ids.
 			IslandParts.JoinItems(managers);
 		}
-
-		// Items() is built in Scenes.Items.cs; until it lands there are no items to join.
-		static void RunPart(string name)
-		{
-			var part = typeof(Scenes).GetMethod(name, BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
-			if (part != null) part.Invoke(null, null);
-		}
 	}
 
-	static class IslandParts
+	public static class IslandParts
 	{
 		public const float TerrainY = -130f;
 
@@ -254,6 +248,7 @@ namespace Host
 			plankton.SetActive(false);
 
 			var ocean = go.AddComponent<Ocean>();
+			go.AddComponent<WaterDetector>();
 			Build.Set(ocean, "_material", Material("BravaNia/Ocean/Ocean"));
 			Build.Set(ocean, "_material_LOD", Material("BravaNia/Ocean/Ocean LOD"));
 			Build.Set(ocean, "_underwaterMaterial", Material("BravaNia/Ocean/Ocean Underwater Surface"));
@@ -878,6 +873,8 @@ namespace Host
 			Build.Set(piscus, "_collisionLayermask", Mask(Layers.TERRAIN, Layers.TERRAIN_OBJECTS));
 			Build.Set(piscus, "_attackingCollisionLayermask", Mask(Layers.TERRAIN));
 			Build.Set(piscus, "_maxExploreDepth", -3f);
+			// The bait trigger reaches past the circling radius, so a circled target stays in it.
+			Build.Set(piscus, "_triggerSize", 25f);
 			Build.Set(piscus, "_anim", anim);
 			Build.Set(piscus, "_mouthPosition", mouth.transform);
 			Build.Set(piscus, "_mouthPlayerPosition", mouthPlayer.transform);

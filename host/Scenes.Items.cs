@@ -7,15 +7,18 @@
 //   Construction UI    Popup (ConstructionPopupMenu: Menu/Scroll View/Options gets one Option(Clone) per recipe),
 //                      Materials (ConstructionMaterialMenu), Tooltip (InventoryTooltips), Labelmaker (Labelmaker)
 //   the item prefabs   (kept out of the scene; ItemPrefab(name) gives them to the tests)
-//   the placed items   (not when a game is loaded: the save brings them back). Around the player's eye (4.8 high with the player at its start, 0 4 0):
-//                      at eye height, 2 away, one every 15 degrees (0 = straight ahead, turning right): 15 Rope, 30 Log,
-//                      45 Coconut, 60 Drinkable Coconut, 75 Potato, 90 Water Bottle, 105 Bucket, 135 Bandage,
-//                      150 Antibiotics, 165 Antivenom, 180 Morphine, 195 Hammer, 210 Axe, 225 Knife, 255 Lighter,
-//                      270 Crude Spear, 285 Fishing Rod, 300 Fuel Can, 315 Labelmaker, 330 Torch, 345 Flippers;
-//                      crafting groups 2.5 away: 0 three sticks (Campfire), 120 two sticks and a rope (Crude Spear;
-//                      Foundation with the hammer), 240 a stick and two ropes (Fish Trap; Door with the hammer);
-//                      1.4 below the eye, 2.6 away: 22 Campfire (a raw potato in its fire), 67 Locker, 112 Locked
-//                      Hardcase, 157 Bed, 202 Door, 247 Fish Trap, 292 Raft with its Boat Engine.
+//   the placed items   (not when a game is loaded: the save brings them back). Around the player's eye (4.8 high with
+//                      the player at its start, 0 4 0), 2.5 away, by angle (0 = straight ahead, turning right):
+//                      at eye height: 0 three sticks (Campfire), 30 Coconut, 60 Drinkable Coconut, 90 Potato,
+//                      120 two sticks and a rope (Crude Spear; Foundation with the hammer), 150 Water Bottle,
+//                      180 Bucket, 210 Hammer, 240 a stick and two ropes (Fish Trap; Door with the hammer), 270 Lighter,
+//                      300 Axe, 330 Knife;
+//                      0.9 above the eye (look up 20 degrees): 15 Rope, 45 Log, 75 Bandage, 105 Antibiotics,
+//                      135 Antivenom, 165 Morphine, 195 Crude Spear, 225 Fishing Rod, 255 Fuel Can, 285 Labelmaker,
+//                      315 Torch, 345 Flippers;
+//                      1.4 below the eye, 2.6 away (look down 30 degrees): 22 Campfire (a raw potato in its fire),
+//                      67 Locker, 112 Locked Hardcase, 157 Bed, 202 Door, 247 Fish Trap, 292 Raft with its Boat Engine.
+//                      They start at the top of the scene and go into TerrainGeneration's DumpedContainer as they start.
 // Recipe results that PlayerCrafting loads with Resources.Load are registered under their asset paths (ResultPaths).
 using System;
 using System.Collections.Generic;
@@ -250,18 +253,22 @@ namespace Host
 
 			Func<float, float, float, Vector3> around = (angle, distance, height) =>
 				eye + new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad) * distance, height, Mathf.Cos(angle * Mathf.Deg2Rad) * distance);
-			Func<string, Vector3, float, GameObject> place = (name, position, angle) =>
+			// Long things stand on end, so they take no room from their neighbours.
+			Func<string, Vector3, GameObject> place = (name, position) =>
 			{
-				var go = (GameObject)UnityEngine.Object.Instantiate(prefabs[name], position, Quaternion.Euler(0f, angle + 180f, 0f));
+				var size = prefabs[name].GetComponent<BoxCollider>() ? prefabs[name].GetComponent<BoxCollider>().size : Vector3.one;
+				var rotation = size.z > 0.6f && size.z > size.x * 2f ? Quaternion.Euler(-90f, 0f, 0f) : Quaternion.identity;
+				var go = (GameObject)UnityEngine.Object.Instantiate(prefabs[name], position, rotation);
 				go.name = name;
 				return go;
 			};
 
-			var ring = new[] {
-				"", "Rope", "Log", "Coconut", "Drinkable Coconut", "Potato", "Water Bottle", "Bucket", "", "Bandage", "Antibiotics", "Antivenom",
-				"Morphine", "Hammer", "Axe", "Knife", "", "Lighter", "Crude Spear", "Fishing Rod", "Fuel Can", "Labelmaker", "Torch", "Flippers" };
-			for (int i = 0; i < ring.Length; i++)
-				if (ring[i] != "") place(ring[i], around(i * 15f, 2f, 0f), i * 15f);
+			var level = new[] { "", "Coconut", "Drinkable Coconut", "Potato", "", "Water Bottle", "Bucket", "Hammer", "", "Lighter", "Axe", "Knife" };
+			for (int i = 0; i < level.Length; i++)
+				if (level[i] != "") place(level[i], around(i * 30f, 2.5f, 0f));
+			var upper = new[] { "Rope", "Log", "Bandage", "Antibiotics", "Antivenom", "Morphine", "Crude Spear", "Fishing Rod", "Fuel Can", "Labelmaker", "Torch", "Flippers" };
+			for (int i = 0; i < upper.Length; i++)
+				place(upper[i], around(15f + i * 30f, 2.5f, 0.9f));
 
 			// Crafting groups: their triggers touch within a group, not between groups.
 			var groups = new[] { new[] { "Stick", "Stick", "Stick" }, new[] { "Stick", "Rope", "Stick" }, new[] { "Rope", "Stick", "Rope" } };
@@ -270,20 +277,19 @@ namespace Host
 				{
 					float angle = g * 120f;
 					var right = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), 0f, -Mathf.Sin(angle * Mathf.Deg2Rad));
-					place(groups[g][i], around(angle, 2.5f, 0f) + right * ((i - 1) * 0.3f), angle).name = groups[g][i] + " " + (g + 1) + "." + (i + 1);
+					place(groups[g][i], around(angle, 2.5f, 0f) + right * ((i - 1) * 0.3f)).name = groups[g][i] + " " + (g + 1) + "." + (i + 1);
 				}
 
 			// Structures, lower down.
-			var campfire = place("Campfire", around(22.5f, 2.6f, -1.4f), 22.5f);
-			place("Potato", campfire.transform.position + new Vector3(0f, 0.1f, 0f), 0f).name = "Raw Potato";
-			place("Locker", around(67.5f, 2.6f, -1.4f), 67.5f);
-			place("Locked Hardcase", around(112.5f, 2.6f, -1.4f), 112.5f);
-			place("Bed", around(157.5f, 2.6f, -1.4f), 157.5f);
-			place("Door", around(202.5f, 2.6f, -1.4f), 202.5f);
-			place("Fish Trap", around(247.5f, 2.6f, -1.4f), 247.5f);
-			var raft = place("Raft", around(292.5f, 2.6f, -1.4f), 292.5f);
-			var engine = place("Boat Engine", raft.transform.TransformPoint(new Vector3(0f, 0.3f, -1.1f)), 292.5f);
-			engine.transform.rotation = raft.transform.rotation;
+			var campfire = place("Campfire", around(22.5f, 2.6f, -1.4f));
+			place("Potato", campfire.transform.position + new Vector3(0f, 0.1f, 0f)).name = "Raw Potato";
+			place("Locker", around(67.5f, 2.6f, -1.4f));
+			place("Locked Hardcase", around(112.5f, 2.6f, -1.4f));
+			place("Bed", around(157.5f, 2.6f, -1.4f));
+			place("Door", around(202.5f, 2.6f, -1.4f));
+			place("Fish Trap", around(247.5f, 2.6f, -1.4f));
+			var raft = place("Raft", around(292.5f, 2.8f, -1.4f));
+			var engine = place("Boat Engine", raft.transform.position + new Vector3(0f, 0.3f, 1.1f));
 			Build.Set(engine.GetComponent<ConstructionObject_BOATENGINE>(), "_raft", raft.GetComponent<ConstructionObject_RAFT>());
 			engine.GetComponent<FixedJoint>().connectedBody = raft.GetComponent<Rigidbody>();
 		}
@@ -294,7 +300,7 @@ namespace Host
 			readonly Transform _parent;
 			public readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 			// Prefabs of the intro only, which saves never name.
-			public readonly HashSet<string> SceneOnly = new HashSet<string> { "Cocktail Items", "Cocktail", "Tutorial Lighter", "Bobber" };
+			public readonly HashSet<string> SceneOnly = new HashSet<string> { "Cocktail Items", "Cocktail", "Tutorial Lighter" };
 
 			public ItemBuilder(Transform parent) { _parent = parent; }
 
@@ -580,6 +586,7 @@ namespace Host
 				var frame = Node("Door Frame", door.transform, Vector3.zero);
 				frame.layer = Layers.CONSTRUCTION_OBJECTS;
 				frame.AddComponent<BoxCollider>().size = new Vector3(1.2f, 0.1f, 0.1f);
+				Trigger(door, 0.6f);
 				var buildingTrigger = Node("BuildingTrigger", door.transform, Vector3.zero);
 				var triggerBox = buildingTrigger.AddComponent<BoxCollider>();
 				triggerBox.isTrigger = true;

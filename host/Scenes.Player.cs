@@ -3,7 +3,7 @@
 //
 // Player(parent) puts three objects under parent (the roots when null) and returns the first:
 //   Player         tag Player: Rigidbody (kinematic until the island's terrain has loaded), CapsuleCollider, AudioSource,
-//                  PlayerAudioManager, PlayerMovement, PlayerStatistics, PlayerInventory, PlayerCrafting, PiscusBait
+//                  PlayerAudioManager, PlayerMovement, PlayerStatistics, PlayerCrafting, PlayerInventory, PiscusBait
 //     Camera Position    CameraMovement's anchor at the top of the capsule
 //     Camera Group       CameraMovement.cameraGroup (CameraMovement moves it under Player Camera as it wakes):
 //       Main Camera      Camera tagged MainCamera, AudioListener (the scene adds its image effects)
@@ -44,8 +44,10 @@ namespace Host
 			var audio = body.AddComponent<PlayerAudioManager>();
 			var movement = body.AddComponent<PlayerMovement>();
 			var stats = body.AddComponent<PlayerStatistics>();
-			var inventory = body.AddComponent<PlayerInventory>();
+			// PlayerCrafting updates before PlayerInventory: holding UseItem on a crafting group opens the recipes (its
+			// ContextTimer marks the inventory busy that frame), and a short press is handed on to the inventory's use.
 			var crafting = body.AddComponent<PlayerCrafting>();
+			var inventory = body.AddComponent<PlayerInventory>();
 			var bait = body.AddComponent<PiscusBait>();
 			bait.Predetors = new[] { PiscusInspectionManager.PiscusType.ALL };
 

@@ -16,6 +16,7 @@ namespace Host
 			if (Path.GetFullPath(shipped) != Path.GetFullPath(data) && Directory.Exists(shipped)) CopyFolder(shipped, data);
 			Directory.CreateDirectory(data);
 			EngineHost.Reset(dataPath);
+			FilePath.SAVE_FILE = Application.dataPath + "/Data/Save.json";
 			EngineHost.RegisterScene(0, Title);
 			EngineHost.RegisterScene(1, Intro);
 			EngineHost.RegisterScene(2, Island);

@@ -2,6 +2,9 @@
 // then the rules they rest on.
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
+using Prinelix.Serialization.Json;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +42,23 @@ namespace Game.Tests
 			if (saveJson != null) File.WriteAllText(DataFile("Save.json"), saveJson);
 			Application.LoadLevel(0);
 			TestGame.Frame();
+		}
+
+		// A new game on the island, on a fresh data folder, as a returning player starts one: Start, the seed typed
+		// into the seed dialog, OK, then Z in the intro (Completed_Tutorial is set) and the island's load.
+		public static void NewGame(int seed)
+		{
+			Start();
+			PlayerPrefs.SetInt("Completed_Tutorial", 1);
+			TestGame.Run(1f);
+			TestGame.Click(Controls + "Start");
+			EngineHost.Type(seed.ToString());
+			TestGame.Frame();
+			TestGame.Click(SeedDialog + "/OK");
+			TestGame.Run(4f);
+			Key(KeyCode.Z);
+			TestGame.Run(4f);
+			Assert.Equal(GameState.NEW_GAME, State);
 		}
 
 		public static void Key(KeyCode key) { EngineHost.Press(key); TestGame.Frame(); }
@@ -173,6 +193,240 @@ namespace Game.Tests
 				Assert.InRange(TerrainGeneration.WORLD_SEED, before, Environment.TickCount);
 				Assert.Equal(GameState.INTRO, Menu.State);
 			}
+		}
+
+		// Job 3 (skip): Z in the intro loads the island as NEW_GAME once the tutorial was completed, and does
+		// nothing before.
+		[Fact]
+		public void IntroSkipsOnZOnlyAfterTheTutorialWasCompleted()
+		{
+			foreach (bool completed in new[] { false, true })
+			{
+				Menu.Start();
+				if (completed) PlayerPrefs.SetInt("Completed_Tutorial", 1);
+				TestGame.Run(1f);
+				TestGame.Click(Menu.Controls + "Start");
+				TestGame.Click(Menu.SeedDialog + "/OK");
+				TestGame.Run(4f);
+				Assert.True(EngineHost.Find("Intro") != null);
+				Assert.Equal(completed, TestGame.Find("UI Root/SkipIntro").GetComponent<UILabel>().enabled);
+
+				Menu.Key(KeyCode.Z);
+				TestGame.Run(4f);
+				Assert.Equal(completed ? GameState.NEW_GAME : GameState.INTRO, Menu.State);
+				Assert.Equal(!completed, EngineHost.Find("Intro") != null);
+				Assert.Equal(completed, EngineHost.Find("Terrain") != null);
+			}
+		}
+
+		// What a world is made of, in a form two runs can be compared by: each node's biome, place and height
+		// value, the heights of the generated tiles, and the objects the tiles spawn under each node (the moving
+		// sea life of the seed nodes by name and count). Left out: the fruit on the trees and the crabs of the
+		// colonies, whose numbers InteractiveObject_TREE and CrabSpawner roll with UnityEngine.Random, not the seed.
+		static string World()
+		{
+			var terrain = TerrainGeneration.Instance;
+			var text = new StringBuilder();
+			foreach (var node in terrain.VisitedTileNodes) text.AppendLine(node.Biome + " " + node.Position + " " + node.HeightValue);
+			foreach (var tile in UnityEngine.Object.FindObjectsOfType<PRINELIXTerrainEngine>().OrderBy(t => t.name))
+			{
+				var data = tile.TerrainCollider != null ? tile.TerrainCollider.terrainData : null;
+				if (data == null) continue;
+				double sum = 0;
+				for (int y = 0; y < data.heightmapResolution; y++)
+					for (int x = 0; x < data.heightmapResolution; x++) sum += data.GetHeight(x, y);
+				text.AppendLine(tile.name + " " + tile.transform.position + " heights " + sum.ToString("R"));
+			}
+			var fruit = UnityEngine.Object.FindObjectsOfType<InteractiveObject_TREE>().SelectMany(t => t.Fruits).Where(f => f != null).Select(f => f.transform).ToList();
+			foreach (Transform node in terrain.GeneratedSavingNodesContainer)
+				foreach (Transform o in node)
+					if (o.GetComponent<MonoBehaviour>() != null && !fruit.Contains(o))
+						text.AppendLine(o.name + " " + o.position.ToString("F3") + " " + o.rotation.ToString("F3"));
+			foreach (Transform node in terrain.GeneratedSeedNodesContainer)
+				foreach (var group in node.Cast<Transform>().Where(o => !o.name.StartsWith("Crab_")).GroupBy(o => o.name).OrderBy(g => g.Key))
+					text.AppendLine(group.Key + " x" + group.Count());
+			return text.ToString();
+		}
+
+		// Job 4: the seed builds the nodes around an island, its tile's heights and the objects on it.
+		[Fact]
+		public void Job04_TheSeedBuildsNodesTerrainAndObjectsAroundTheIsland()
+		{
+			Menu.NewGame(777);
+			var terrain = TerrainGeneration.Instance;
+			Assert.Equal(777, TerrainGeneration.WORLD_SEED);
+			Assert.Equal(25, terrain.VisitedTileNodes.Count);
+			var centre = terrain.VisitedTileNodes.Single(n => n.Position.x == 0f && n.Position.z == 0f);
+			Assert.Equal(NodeGeneration.Node.BiomeType.ISLAND, centre.Biome);
+			Assert.True(terrain.VisitedTileNodes.Select(n => n.Biome).Distinct().Count() > 3);
+
+			var tile = UnityEngine.Object.FindObjectsOfType<PRINELIXTerrainEngine>().Single(t => t.nodeName == centre.Name);
+			var data = tile.TerrainCollider.terrainData;
+			Assert.True(data.GetHeight(data.heightmapResolution / 2, data.heightmapResolution / 2) > data.GetHeight(0, 0));
+
+			var saved = terrain.GetSavingNodeTransform(centre.Name).Cast<Transform>().Select(t => t.name).ToList();
+			foreach (var name in new[] { "Palm_Tree(Clone)", "Shipwreck(Clone)", "WreckModule(Clone)", "CrabColony(Clone)" })
+				Assert.Contains(name, saved);
+			Assert.Contains(terrain.GetSeedNodeTransform(centre.Name).Cast<Transform>(), t => t.name.StartsWith("Crab_"));
+		}
+
+		[Fact]
+		public void TheSameSeedGivesTheSameWorldAndAnotherSeedAnother()
+		{
+			Menu.NewGame(777);
+			string first = World();
+			Menu.NewGame(777);
+			Assert.Equal(first, World());
+			Menu.NewGame(778);
+			Assert.NotEqual(first, World());
+		}
+
+		// Job 5: the pause key freezes time and input and shows the seed; Resume gives them back.
+		[Fact]
+		public void Job05_PauseFreezesTimeAndInputAndShowsTheSeed()
+		{
+			Menu.NewGame(4242);
+			Menu.Key(KeyCode.Escape);
+			Assert.True(Menu.Shown(Menu.Pause + "Resume"));
+			Assert.False(Menu.Shown(Menu.Controls + "Start"));
+			Assert.Equal("4242", Menu.Text(Menu.Pause + "WorldSeed"));
+			float time = Atmosphere.Instance.TimeOfDay;
+			TestGame.Run(1f);
+			Menu.Key(KeyCode.Tab);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(time, Atmosphere.Instance.TimeOfDay);
+			Assert.False(PlayerInventory.Instance.IsOpen);
+			Assert.True(PlayerMovement.Instance.IsBusy);
+
+			TestGame.Click(Menu.Pause + "Resume");
+			Assert.False(Menu.Shown(Menu.Pause + "Resume"));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(PlayerMovement.Instance.IsBusy);
+			TestGame.Run(1f);
+			Assert.True(Atmosphere.Instance.TimeOfDay > time);
+			Menu.Key(KeyCode.Tab);
+			Assert.True(PlayerInventory.Instance.IsOpen);
+		}
+
+		// Job 6: pause, Save: Save.json holds a Persistent node per saveable type, the terrain's nodes hold their
+		// objects, the menu closes and "Game saved." shows.
+		[Fact]
+		public void Job06_SaveWritesEverySaveableTypeAndTheNodesObjects()
+		{
+			Menu.NewGame(4242);
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Save");
+			TestGame.Frame();
+
+			Assert.False(Menu.Shown(Menu.Pause + "Resume"));
+			Assert.Equal("Game saved.", Menu.Text("UI Root/Notification/Background/Label"));
+			var persistent = new JObject(File.ReadAllText(FilePath.SAVE_FILE)).GetField("Persistent");
+			foreach (var type in new[] { "TerrainGeneration", "PlayerMovement", "PlayerStatistics", "PlayerInventory", "Atmosphere", "StatsManager", "FollowSpawn" })
+				Assert.True((bool)persistent.GetField(type), type);
+			Assert.Equal(4242, persistent.GetField("TerrainGeneration").GetField("worldSeed").GetValue<int>());
+			var node = persistent.GetField("TerrainGeneration").GetField("Nodes").GetField("[0]Node");
+			Assert.Contains("Palm_Tree(Clone)", node.GetField("Objects").ToString());
+		}
+
+		[Fact]
+		public void SavingOverASaveAsksFirstAndIsRefusedWhileALoadRuns()
+		{
+			Menu.NewGame(4242);
+			File.WriteAllText(FilePath.SAVE_FILE, ValidSave);
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Save");
+			Assert.Equal("SAVE", Menu.DialogTitle());
+			TestGame.Click(Menu.Dialog + "/No");
+			Assert.Equal(ValidSave, File.ReadAllText(FilePath.SAVE_FILE));
+			Assert.True(Menu.Shown(Menu.Pause + "Resume"));
+
+			SaveManager.IsLoading += 1;
+			TestGame.Click(Menu.Pause + "Save");
+			Assert.False(Menu.Shown(Menu.Dialog));
+			SaveManager.IsLoading.Reset();
+
+			TestGame.Click(Menu.Pause + "Save");
+			TestGame.Click(Menu.Dialog + "/Yes");
+			Assert.Contains("TerrainGeneration", File.ReadAllText(FilePath.SAVE_FILE));
+			Assert.False(Menu.Shown(Menu.Pause + "Resume"));
+		}
+
+		// Job 7: a saved game loaded from the title puts back the player, the stats, the inventory, the time of
+		// day, the seed and the nodes' objects.
+		[Fact]
+		public void Job07_LoadFromTheTitleBringsTheSavedGameBack()
+		{
+			Menu.NewGame(4242);
+			var player = PlayerMovement.Instance.transform;
+			player.position = new Vector3(36f, 6f, -50f);
+			TestGame.Run(2f);
+			Vector3 standing = player.position;
+			Atmosphere.Instance.TimeOfDay = 17.5f;
+			PlayerStatistics.Instance.ApplyDamage(2000f);
+			var knife = UnityEngine.Object.FindObjectsOfType<InteractiveObject>().First(o => o.name == "Knife");
+			PlayerInventory.Instance.PickupObject(knife);
+			var terrain = TerrainGeneration.Instance;
+			var tree = terrain.GetCurrentSavingNodeTransform().Cast<Transform>().First(t => t.name == "Palm_Tree(Clone)");
+			Vector3 treePosition = tree.position;
+			UnityEngine.Object.Destroy(tree.gameObject);
+			TestGame.Frame();
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Save");
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Quit");
+			TestGame.Click(Menu.Dialog + "/Yes");
+			TestGame.Run(4f);
+			TerrainGeneration.WORLD_SEED = 0;
+
+			Assert.True(Menu.Enabled(Menu.Controls + "Load"));
+			TestGame.Click(Menu.Controls + "Load");
+			TestGame.Run(8f);
+			Assert.Equal(GameState.LOAD_GAME, Menu.State);
+			Assert.Equal(4242, TerrainGeneration.WORLD_SEED);
+			Assert.True(Vector3.Distance(standing, PlayerMovement.Instance.transform.position) < 0.05f, standing + " " + PlayerMovement.Instance.transform.position);
+			Assert.InRange(Atmosphere.Instance.TimeOfDay, 17.5f, 17.7f);
+			Assert.InRange(PlayerStatistics.Instance.healthPercent, 0.59f, 0.62f);
+			Assert.Contains(PlayerInventory.Instance.InventorySlots.SelectMany(slot => slot.InteractiveObjects), o => o.DisplayName == "Knife");
+			var trees = TerrainGeneration.Instance.GetCurrentSavingNodeTransform().Cast<Transform>().Where(t => t.name == "Palm_Tree(Clone)");
+			Assert.DoesNotContain(trees, t => Vector3.Distance(t.position, treePosition) < 0.01f);
+			Assert.NotEmpty(trees);
+		}
+
+		// Job 8: Quit in the pause menu asks, No stays, Yes fades out to the title.
+		[Fact]
+		public void Job08_QuitToTheTitleAsksThenGoesBackToTheTitle()
+		{
+			Menu.NewGame(4242);
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Quit");
+			Assert.Equal("QUIT", Menu.DialogTitle());
+			TestGame.Click(Menu.Dialog + "/No");
+			Assert.True(Menu.Shown(Menu.Pause + "Resume"));
+			Assert.Equal(0f, Time.timeScale);
+
+			TestGame.Click(Menu.Pause + "Quit");
+			TestGame.Click(Menu.Dialog + "/Yes");
+			TestGame.Run(4f);
+			Assert.Equal(GameState.MAIN_MENU, Menu.State);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(EngineHost.Find("Terrain") == null);
+			Assert.True(Menu.Shown(Menu.Controls + "Start"));
+			Assert.False(Menu.Shown(Menu.Pause + "Resume"));
+		}
+
+		[Fact]
+		public void QuitToDesktopAsksThenEndsTheProgram()
+		{
+			Menu.NewGame(4242);
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "QuitToDesktop");
+			Assert.Equal("QUIT TO DESKTOP", Menu.DialogTitle());
+			TestGame.Click(Menu.Dialog + "/No");
+			Assert.False(EngineHost.QuitRequested);
+			Assert.True(Menu.Shown(Menu.Pause + "Resume"));
+			TestGame.Click(Menu.Pause + "QuitToDesktop");
+			TestGame.Click(Menu.Dialog + "/Yes");
+			Assert.True(EngineHost.QuitRequested);
 		}
 
 		// Job 8 (title part): Quit ends the program.

@@ -18,7 +18,22 @@ namespace Game.Tests
 			DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
 			Host.Scenes.Start(DataFolder);
-			FilePath.SAVE_FILE = Application.dataPath + "/Data/Save.json";
+		}
+
+		// A new game on the island as a returning player starts one: Start, the seed typed into the seed dialog,
+		// OK, then Z in the intro (Completed_Tutorial is set) and the island's load.
+		public static void Island(int seed)
+		{
+			Start();
+			PlayerPrefs.SetInt("Completed_Tutorial", 1);
+			Run(1f);
+			Click("UI Root/Menu/Main/Controls/Start");
+			EngineHost.Type(seed.ToString());
+			Frame();
+			Click("UI Root/Dialogues/WorldSeedDialogue(Clone)/OK");
+			Run(4f);
+			EngineHost.Press(KeyCode.Z);
+			Run(4f);
 		}
 
 		public static void Run(float seconds) { EngineHost.Run(seconds, Host.Program.FrameTime); }

@@ -12,6 +12,9 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<Component> _components = new List<Component>();
+		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+		internal static readonly List<Component> colliders = new List<Component>();
+		static bool _compact;
 		static readonly List<Object> _destroyQueue = new List<Object>();
 		static readonly List<KeyValuePair<float, Object>> _delayedDestroy = new List<KeyValuePair<float, Object>>();
 		static readonly HashSet<MonoBehaviour> _invoking = new HashSet<MonoBehaviour>();
@@ -25,14 +28,31 @@ namespace UnityEngine
 		internal static void ResetAll()
 		{
 			foreach (var go in _objects.ToArray()) if (!go.destroyed) DestroyNow(go);
-			_objects.Clear(); _components.Clear(); _destroyQueue.Clear(); _delayedDestroy.Clear();
+			_objects.Clear(); _components.Clear(); _behaviours.Clear(); colliders.Clear(); _destroyQueue.Clear(); _delayedDestroy.Clear();
 			_invoking.Clear(); _pendingRefresh.Clear(); pendingLoads.Clear(); scenes.Clear();
 			_deferDepth = 0; quitRequested = false; fixedAccumulator = 0f;
 		}
 
 		// ---------- registry ----------
 		internal static void Register(GameObject go) { _objects.Add(go); }
-		internal static void Register(Component c) { _components.Add(c); if (_deferDepth > 0) _pendingRefresh.Add(c); }
+		internal static void Register(Component c)
+		{
+			_components.Add(c);
+			if (c is MonoBehaviour) _behaviours.Add((MonoBehaviour)c);
+			if (c is Collider) colliders.Add(c);
+			if (_deferDepth > 0) _pendingRefresh.Add(c);
+		}
+
+		// Destroyed objects leave the registry once a frame rather than one by one.
+		static void Compact()
+		{
+			if (!_compact) return;
+			_compact = false;
+			_objects.RemoveAll(o => o.destroyed);
+			_components.RemoveAll(c => c.destroyed);
+			_behaviours.RemoveAll(c => c.destroyed);
+			colliders.RemoveAll(c => c.destroyed);
+		}
 		internal static IEnumerable<GameObject> LiveObjects() { return _objects.Where(g => !g.destroyed && !g.isPrefab); }
 		internal static IEnumerable<GameObject> Roots() { return LiveObjects().Where(g => g.transform.parent == null); }
 
@@ -122,7 +142,7 @@ namespace UnityEngine
 				foreach (var c in go.components.ToArray()) DestroyComponent(c);
 				go.destroyed = true;
 				go.transform.SetParentLocal(null);
-				_objects.Remove(go);
+				_compact = true;
 				return;
 			}
 			var comp = o as Component;
@@ -143,7 +163,7 @@ namespace UnityEngine
 				mb.CancelInvoke();
 			}
 			c.destroyed = true;
-			_components.Remove(c);
+			_compact = true;
 		}
 
 		// ---------- messages ----------
@@ -217,7 +237,7 @@ namespace UnityEngine
 
 		static void StepCoroutines(Phase phase)
 		{
-			foreach (var mb in _components.OfType<MonoBehaviour>().Where(m => m.coroutines.Count > 0).ToArray())
+			foreach (var mb in _behaviours.Where(m => m.coroutines.Count > 0).ToArray())
 				foreach (var co in mb.coroutines.ToArray())
 				{
 					if (co.done || mb.destroyed) continue;
@@ -254,7 +274,7 @@ namespace UnityEngine
 		// ---------- the frame ----------
 		static IEnumerable<MonoBehaviour> Running()
 		{
-			return _components.OfType<MonoBehaviour>().Where(m => !m.destroyed && m.onEnabled).ToArray();
+			return _behaviours.Where(m => !m.destroyed && m.onEnabled).ToArray();
 		}
 
 		static void Broadcast(string message)
@@ -320,6 +340,7 @@ namespace UnityEngine
 			pendingLoads.Clear();
 			foreach (var load in loads) LoadScene(load.Key, load.Value);
 			DestroyQueued();
+			Compact();
 		}
 
 		static void DestroyQueued()

@@ -49,10 +49,9 @@ namespace UnityEngine
 		static List<Collider> Active(int layerMask)
 		{
 			List<Collider> list = new List<Collider>();
-			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+			foreach (Collider c in Engine.colliders)
 			{
-				Collider c = (Collider)o;
-				if (c != null && c.enabled && c.gameObject.activeInHierarchy && ((1 << c.gameObject.layer) & layerMask) != 0) list.Add(c);
+				if (!c.destroyed && c.enabled && c.gameObject.activeInHierarchy && ((1 << c.gameObject.layer) & layerMask) != 0) list.Add(c);
 			}
 			return list;
 		}
@@ -292,8 +291,12 @@ namespace UnityEngine
 			Rigidbody[] body = new Rigidbody[all.Count];
 			for (int i = 0; i < all.Count; i++) { bounds[i] = all[i].bounds; body[i] = all[i].attachedRigidbody; }
 			HashSet<Pair> now = new HashSet<Pair>();
+			List<int> withBody = new List<int>();
+			for (int i = 0; i < all.Count; i++) if (body[i] != null) withBody.Add(i);
+			List<int> everyone = new List<int>();
+			for (int i = 0; i < all.Count; i++) everyone.Add(i);
 			for (int i = 0; i < all.Count; i++)
-				for (int j = 0; all[i].isTrigger && j < all.Count; j++)
+				foreach (int j in !all[i].isTrigger ? new List<int>() : body[i] == null ? withBody : everyone)
 				{
 					Collider a = all[i], b = all[j];
 					if (j == i || (b.isTrigger && j < i)) continue;
