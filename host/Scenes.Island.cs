@@ -14,9 +14,11 @@
 //   GeneratedSavingNodes, GeneratedSeedNodes, DumpedContainer, IslandBillboards   the node containers
 //   WorldRecenter      WorldRecenter
 //   Environment Audio  EnvironmentAudio with the calm-ocean AudioSource and its low-pass filter
+//   Soundtrack         SoundtrackManager with the in-game ambience and danger tracks (the title's menu music is
+//                      destroyed when a level loads)
 //   Managers           ParticleManager, MaterialManager, LootContainerManager, PiscusInspectionManager,
 //                      StatsManager, TreeManager; FishSystem (Pool child), FollowSpawn
-//   (player rig and items: Player() and Items())
+//   (player rig and items: Player(), with PlayerDevmode for the console's devtools.god, and Items())
 //   PostEffects        PostEffectsManager; the image effects it drives sit on the player's main camera
 // Prefabs: the tile generators (GenerateObjects) and what they spawn — palms (with green coconuts; they fall into
 // Items' logs under their leaves), potato plants, boulders (and their rocks), crab colony and crabs, shipwreck
@@ -36,6 +38,8 @@ namespace Host
 	{
 		public static void Island()
 		{
+			// The templates of an earlier island in this process were destroyed with it.
+			IslandParts.ForgetPrefabs();
 			// Cameras wake first: Ocean, Atmosphere and the post effects read Cameras.Main and MainTransform as they wake.
 			var cameras = IslandParts.Cameras();
 			var sunshine = IslandParts.Node("Sunshine", null).AddComponent<Sunshine>();
@@ -50,9 +54,12 @@ namespace Host
 				terrain.DumpedContainerTransform, terrain.BillboardGroup.transform });
 
 			IslandParts.EnvironmentAudio();
+			IslandParts.Soundtrack();
 			var managers = IslandParts.Managers();
 
 			var player = Player();
+			// The developer console's devtools.god switches the island's player into fly mode.
+			player.AddComponent<PlayerDevmode>();
 			Items();
 
 			// What the scene file joins to the player rig: the main camera and its image effects, the player transform.
@@ -162,6 +169,7 @@ namespace Host
 		}
 
 		static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
+		public static void ForgetPrefabs() { _prefabs.Clear(); }
 		// The world's prefab templates by name, for the builders and tests.
 		public static GameObject Prefab(string name) { GameObject go; return _prefabs.TryGetValue(name, out go) ? go : null; }
 		// Keeps a world prefab; a saveable one carries its prefab id, which saves name and NodeLoader recreates it by.
@@ -305,7 +313,7 @@ namespace Host
 				Gradient(0f, new Color(0.1f, 0.1f, 0.2f), 0.25f, new Color(1f, 0.55f, 0.3f), 0.5f, new Color(1f, 0.97f, 0.9f), 0.75f, new Color(1f, 0.5f, 0.25f), 1f, new Color(0.1f, 0.1f, 0.2f))));
 			Build.Set(atmosphere, "_moonIlluminary", Illuminary(moon, moonLight, moonRenderer, 0.3f,
 				Gradient(0f, new Color(0.55f, 0.65f, 0.9f), 0.5f, new Color(0.4f, 0.45f, 0.6f), 1f, new Color(0.55f, 0.65f, 0.9f))));
-			// The clock runs: a game minute per 1/20 s at the default time scale.
+			// The clock runs: at the default time scale of 20 a game hour takes 3 real minutes (twice as fast at night).
 			Build.Set(atmosphere, "_enableCycle", true);
 			Build.Set(atmosphere, "_temperatureMinYear", new AnimationCurve());
 			Build.Set(atmosphere, "_temperatureMaxYear", new AnimationCurve());
@@ -347,7 +355,8 @@ namespace Host
 			return i;
 		}
 
-		// A weather event: its rain particles and audio (low-passed under water), fog, colours and timings in game minutes.
+		// A weather event: its rain particles and audio (low-passed under water), fog, colours, and its build, hold and
+		// dissipate times in game seconds (the event divides them by Atmosphere's time scale into real seconds).
 		static WeatherEvent WeatherEvent(string name, Transform parent, BravaNiaAtmosphericSphericalFogVolume fog, int percentage,
 			float emission, float skyPercent, float build, float duration, float dissipate, float temperature, float humidity,
 			float fogVisibility, float fogHeight)
@@ -1001,7 +1010,7 @@ namespace Host
 			return Keep(go);
 		}
 
-		// A fish of FishSystem: Fish, the fish food item, its rigidbody and animator.
+		// A fish of FishSystem: Fish, the fish food item, its rigidbody and animator, and the bait a dead fish makes.
 		static Fish Fish(FishSystem.FishSpecies species, string displayName, InteractiveObjectType type, float minSpeed, float maxSpeed)
 		{
 			var go = Node("Fish_" + species, null);
@@ -1022,6 +1031,8 @@ namespace Host
 			Build.Set(io, "_healthPoints", 5f);
 			Build.Set(io, "_calories", 200);
 			Build.Set(io, "_servings", 1);
+			// A fish killed in the water draws the sharks near it to inspect the spot (InteractiveObject_FISH.Kill).
+			go.AddComponent<PiscusBait>().Predetors = new[] { PiscusInspectionManager.PiscusType.ALL };
 			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS);
 			Keep(go);
 			return fish;
@@ -1047,6 +1058,18 @@ namespace Host
 		}
 
 		// ---------- environment and managers ----------
+		// The island's music: SoundtrackManager starts silent and picks the in-game ambience or danger track.
+		public static SoundtrackManager Soundtrack()
+		{
+			var go = Node("Soundtrack", null);
+			go.AddComponent<AudioSource>();
+			var soundtrack = go.AddComponent<SoundtrackManager>();
+			Build.Set(soundtrack, "_tracks_EDITOR", new List<SoundtrackManager.Track> {
+				new SoundtrackManager.Track { Type = SoundtrackManager.TrackType.INGAME_AMBIENCE, Clip = Clip("INGAME_AMBIENCE") },
+				new SoundtrackManager.Track { Type = SoundtrackManager.TrackType.INGAME_DANGER, Clip = Clip("INGAME_DANGER") } });
+			return soundtrack;
+		}
+
 		public static EnvironmentAudio EnvironmentAudio()
 		{
 			var go = Node("Environment Audio", null);

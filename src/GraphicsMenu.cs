@@ -62,7 +62,7 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 	// normal variables
 	OptionsMenu _optionsMenu;
 	Resolution _tempResolution;
-	bool _1080pSupported;
+	bool _1080pSupported = true;
 	bool _canChangePreset;
 	#endregion // Member Fields
 

@@ -23,41 +23,41 @@ namespace Game.Tests
 		public static GameState State
 		{
 			get { return (GameState)typeof(GameState).Assembly.GetType("Game").GetField("State").GetValue(null); }
-			set { typeof(GameState).Assembly.GetType("Game").GetField("State").SetValue(null, value); }
 		}
 
-		public static string DataFile(string name) { return Path.Combine(TestGame.DataFolder, "Data", name); }
-
-		// The title on a fresh data folder, as a fresh process starts it (settings at their defaults), with the
-		// given Options.json and Save.json texts in place before it wakes (null: no file). The title is loaded
-		// again once the files are in: TestGame.Start sets FilePath.SAVE_FILE only after its title has woken.
-		public static void Start(string optionsJson = null, string saveJson = null)
+		// The settings a fresh process starts with (Options keeps them across loads when there is no Options.json),
+		// on the stand-in's default screen. Also run after each of these tests, so tests that follow start clean.
+		public static void DefaultSettings()
 		{
 			global::Options.GeneralSettings = new GeneralSettings();
 			global::Options.GraphicsSettings = GraphicsPreset.HIGH;
 			global::Options.AudioSettings = new AudioSettings();
 			global::Options.InputSettings = new InputSettings();
+			Screen.SetResolution(1920, 1080, true);
+		}
+
+		public static string DataFile(string name) { return Path.Combine(TestGame.DataFolder, "Data", name); }
+
+		// The title on a fresh data folder, as a fresh process starts it (settings at their defaults), with the
+		// given Options.json and Save.json texts in place before it wakes (null: no file; with files the title is
+		// loaded again once they are in).
+		public static void Start(string optionsJson = null, string saveJson = null)
+		{
+			DefaultSettings();
 			TestGame.Start();
+			if (optionsJson == null && saveJson == null) return;
 			if (optionsJson != null) File.WriteAllText(DataFile("Options.json"), optionsJson);
 			if (saveJson != null) File.WriteAllText(DataFile("Save.json"), saveJson);
 			Application.LoadLevel(0);
 			TestGame.Frame();
 		}
 
-		// A new game on the island, on a fresh data folder, as a returning player starts one: Start, the seed typed
-		// into the seed dialog, OK, then Z in the intro (Completed_Tutorial is set) and the island's load.
+		// A new game on the island with the settings a fresh process has (TestGame.Island: Start, the typed seed,
+		// OK, Z in the intro).
 		public static void NewGame(int seed)
 		{
-			Start();
-			PlayerPrefs.SetInt("Completed_Tutorial", 1);
-			TestGame.Run(1f);
-			TestGame.Click(Controls + "Start");
-			EngineHost.Type(seed.ToString());
-			TestGame.Frame();
-			TestGame.Click(SeedDialog + "/OK");
-			TestGame.Run(4f);
-			Key(KeyCode.Z);
-			TestGame.Run(4f);
+			DefaultSettings();
+			TestGame.Island(seed);
 			Assert.Equal(GameState.NEW_GAME, State);
 		}
 
@@ -88,8 +88,10 @@ namespace Game.Tests
 		public static string DialogTitle() { return Text(Dialog + "/Title"); }
 	}
 
-	public class MenuTests
+	public class MenuTests : IDisposable
 	{
+		public void Dispose() { Menu.DefaultSettings(); }
+
 		const string ValidSave = "{\"Persistent\":{}}";
 
 		// Job 1: the title shows its controls, greys Load without a save and fades in.
@@ -193,6 +195,81 @@ namespace Game.Tests
 				Assert.InRange(TerrainGeneration.WORLD_SEED, before, Environment.TickCount);
 				Assert.Equal(GameState.INTRO, Menu.State);
 			}
+		}
+
+		static string Note() { return Menu.Text("UI Root/Notification/Background/Label"); }
+
+		// Holds a key until a condition holds (at most the given seconds).
+		static void HoldUntil(KeyCode key, Func<bool> done, float seconds = 20f)
+		{
+			EngineHost.Hold(key);
+			for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) TestGame.Frame();
+			EngineHost.Release(key);
+		}
+
+		// Moves the mouse up or down a step at a time until a condition holds.
+		static void LookUntil(float dy, Func<bool> done)
+		{
+			for (int i = 0; i < 20 && !done(); i++) { EngineHost.MoveMouse(0f, dy); TestGame.Run(0.5f); }
+		}
+
+		// Job 3: the intro played through as its notifications ask: walk to the trolley, craft the cocktail,
+		// take the lighter from the inventory, light and drink the cocktail, go back to the seat, live through
+		// the crash and swim up to the life raft. The end stores Completed_Tutorial and loads the island.
+		[Fact]
+		public void Job03_IntroTutorialAndCrashEndOnTheRaftAndLoadTheIsland()
+		{
+			Menu.Start();
+			TestGame.Run(1f);
+			TestGame.Click(Menu.Controls + "Start");
+			TestGame.Click(Menu.SeedDialog + "/OK");
+			TestGame.Run(16f);
+			Assert.Contains("Find a serving trolly", Note());
+			var player = PlayerMovement.Instance;
+			HoldUntil(KeyCode.W, () => player.transform.position.z >= 2f);
+			TestGame.Run(3f);
+			Assert.Contains("to craft a", Note());
+
+			EngineHost.Hold(KeyCode.Mouse0);
+			TestGame.Run(0.5f);
+			EngineHost.Release(KeyCode.Mouse0);
+			TestGame.Frame();
+			TestGame.Click("Intro/Construction UI/Popup/Menu/Scroll View/Options/Option(Clone)");
+			TestGame.Run(2f);
+			Assert.Contains("open your inventory", Note());
+			Menu.Key(KeyCode.Tab);
+			TestGame.Click("Intro/Player UI/Inventory/Items/Slot1");
+			TestGame.Run(1f);
+			Assert.Contains("to use the", Note());
+			LookUntil(-1f, () => PlayerCrafting.Instance.HitObject is InteractiveObject_COCKTAIL);
+			EngineHost.Hold(KeyCode.Mouse0);
+			TestGame.Run(0.5f);
+			EngineHost.Release(KeyCode.Mouse0);
+			TestGame.Run(2.5f);
+			Assert.Contains("drink", Note());
+			Menu.Key(KeyCode.E);
+			Menu.Key(KeyCode.Mouse0);
+			TestGame.Run(6f);
+			Assert.Contains("Head back to your seat", Note());
+
+			HoldUntil(KeyCode.S, () => player.transform.position.z < -2.9f);
+			for (int i = 0; i < 45 && !Note().Contains("Life Raft"); i++) TestGame.Run(1f);
+			Assert.True(player.inWater);
+			LookUntil(1f, () => Camera.main.transform.forward.y > 0.6f);
+			HoldUntil(KeyCode.W, () => player.isFloating);
+			LookUntil(-1f, () => Camera.main.transform.forward.y < 0f);
+			HoldUntil(KeyCode.W, () => player.transform.position.z >= 20.3f);
+
+			// The physics stand-in lets a swimmer pass through the raft's collider instead of climbing onto it, so
+			// the player is put where climbing on would leave him, standing on the raft.
+			var raft = TestGame.Find("Intro/Life Raft").transform;
+			player.transform.position = raft.position + new Vector3(0f, 0.6f, 0f);
+			for (int i = 0; i < 20 && EngineHost.Find("Intro") != null; i++) TestGame.Run(1f);
+			TestGame.Run(2f);
+			Assert.Equal(1, PlayerPrefs.GetInt("Completed_Tutorial"));
+			Assert.Equal(GameState.NEW_GAME, Menu.State);
+			Assert.True(EngineHost.Find("Intro") == null);
+			Assert.True(EngineHost.Find("Terrain") != null);
 		}
 
 		// Job 3 (skip): Z in the intro loads the island as NEW_GAME once the tutorial was completed, and does
@@ -358,8 +435,9 @@ namespace Game.Tests
 		{
 			Menu.NewGame(4242);
 			var player = PlayerMovement.Instance.transform;
-			player.position = new Vector3(36f, 6f, -50f);
-			TestGame.Run(2f);
+			HoldUntil(KeyCode.W, () => player.position.z >= 7f);
+			TestGame.Run(1f);
+			Assert.False(PlayerMovement.Instance.inWater);
 			Vector3 standing = player.position;
 			Atmosphere.Instance.TimeOfDay = 17.5f;
 			PlayerStatistics.Instance.ApplyDamage(2000f);

@@ -1,13 +1,16 @@
 // Jobs 9-12: the four options panels, worked as a user works them (clicks, popup choices, slider steps, keys),
 // then the rules they rest on: saved values shown, Apply, Reset, the unsaved-changes dialogs, missing or broken files.
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	public class OptionsTests
+	public class OptionsTests : IDisposable
 	{
+		public void Dispose() { Menu.DefaultSettings(); }
+
 		const string General = Menu.Options + "General/";
 		const string Graphics = Menu.Options + "Graphics/";
 		const string Audio = Menu.Options + "Audio/";
@@ -36,10 +39,7 @@ namespace Game.Tests
 		// What Options.json holds, read back as the game reads it into settings at their defaults.
 		static void ReloadSavedOptions()
 		{
-			Options.GeneralSettings = new GeneralSettings();
-			Options.GraphicsSettings = GraphicsPreset.HIGH;
-			Options.AudioSettings = new AudioSettings();
-			Options.InputSettings = new InputSettings();
+			Menu.DefaultSettings();
 			Options.Load();
 		}
 
@@ -97,10 +97,11 @@ namespace Game.Tests
 		[Fact]
 		public void PickedResolutionIsSetOnApply()
 		{
-			Screen.SetResolution(1920, 1080, true);
 			Menu.Start();
+			Screen.fullScreen = true;
 			OpenOptions("GraphicsTab");
 			Assert.Equal("1920 x 1080", Popup(Graphics + "Resolution"));
+			Assert.True(Screen.fullScreen, "a screen that lists 1920 x 1080 keeps full screen");
 			Assert.False(Menu.Enabled(Menu.Options + "Apply"));
 
 			Menu.Pick(Graphics + "Resolution", "1280 x 720");
@@ -180,6 +181,38 @@ namespace Game.Tests
 			Assert.Equal("W", Menu.Text(Input + "Keys/Forward/Label"));
 			ReloadSavedOptions();
 			Assert.Equal("W", Options.InputSettings.KEYS_FORWARD);
+		}
+
+		// In game (pause menu, Options), each panel's Apply reaches the running game through ResetDirtySettings:
+		// the crosshair, the anti-aliasing and bloom effects on the main camera, the listener's volume and CInput.
+		[Fact]
+		public void ApplyInGameReachesTheRunningGame()
+		{
+			Menu.NewGame(4242);
+			Menu.Key(KeyCode.Escape);
+			TestGame.Click(Menu.Pause + "Options");
+			TestGame.Click(General + "Crosshair");
+			TestGame.Click(Menu.Options + "Apply");
+			Assert.False(((UIWidget)Host.Build.Get(PlayerUI.Instance, "_defaultCrosshair")).enabled);
+
+			TestGame.Click(Menu.Options + "GraphicsTab");
+			Menu.Pick(Graphics + "Antialiasing", "SMAA");
+			TestGame.Click(Graphics + "Bloom");
+			TestGame.Click(Menu.Options + "Apply");
+			Assert.True(Camera.main.GetComponent<SMAA>().enabled);
+			Assert.False(Camera.main.GetComponent<FXAA>().enabled);
+			Assert.False(Camera.main.GetComponent<SENaturalBloomAndDirtyLens>().enabled);
+
+			TestGame.Click(Menu.Options + "AudioTab");
+			Menu.Slide(Audio + "MasterVolume", -2);
+			TestGame.Click(Menu.Options + "Apply");
+			Assert.Equal(0.75f, AudioListener.volume);
+
+			TestGame.Click(Menu.Options + "InputTab");
+			TestGame.Click(Input + "Keys/Jump");
+			Menu.Key(KeyCode.K);
+			TestGame.Click(Menu.Options + "Apply");
+			Assert.Equal("K", CInput.GetText("Jump"));
 		}
 
 		// Each panel opens on what Options.json holds.

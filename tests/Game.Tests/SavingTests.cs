@@ -1,6 +1,8 @@
 // What the game's own savers write comes back through the JSON text (Options.json here; the world's savers
 // are tested through Save.json in the save and load jobs).
 using System.IO;
+using System.Linq;
+using Prinelix.Serialization.Json;
 using UnityEngine;
 using Xunit;
 
@@ -43,6 +45,40 @@ namespace Game.Tests
 			File.WriteAllText(Application.dataPath + "/Data/Options.json", "{\"audio\": {\"MasterVolume\": 0.1,");
 			Options.Load();
 			Assert.Equal(0.7f, Options.AudioSettings.MasterVolume);
+		}
+
+		[Fact]
+		public void AtmosphereAndAnItemComeBackFromTheirSavedText()
+		{
+			TestGame.Island(1234);
+			var atmosphere = Atmosphere.Instance;
+			atmosphere.TimeOfDay = 17.25f;
+			int day = atmosphere.Day, daysElapsed = atmosphere.DaysElapsed;
+			var atmosphereText = atmosphere.Save().ToString();
+
+			var item = Object.FindObjectsOfType<InteractiveObject>().First(o => o.name == "Knife");
+			item.transform.position = new Vector3(3f, 2f, 1f);
+			item.rigidbody.isKinematic = true;
+			item.rigidbody.velocity = new Vector3(0f, 0f, 0f);
+			item.DurabilityPoints = 7f;
+			item.CanUse = false;
+			var itemText = item.Save().ToString();
+
+			atmosphere.TimeOfDay = 3f;
+			item.transform.position = Vector3.zero;
+			item.rigidbody.isKinematic = false;
+			item.DurabilityPoints = 1f;
+			item.CanUse = true;
+			atmosphere.Load(new JObject(atmosphereText));
+			item.Load(new JObject(itemText));
+
+			Assert.Equal(17.25f, atmosphere.TimeOfDay);
+			Assert.Equal(day, atmosphere.Day);
+			Assert.Equal(daysElapsed, atmosphere.DaysElapsed);
+			Assert.True(Vector3.Distance(new Vector3(3f, 2f, 1f), item.transform.position) < 0.001f);
+			Assert.True(item.rigidbody.isKinematic);
+			Assert.Equal(7f, item.DurabilityPoints);
+			Assert.False(item.CanUse);
 		}
 	}
 }
