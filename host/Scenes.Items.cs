@@ -7,17 +7,18 @@
 //   Construction UI    Popup (ConstructionPopupMenu: Menu/Scroll View/Options gets one Option(Clone) per recipe),
 //                      Materials (ConstructionMaterialMenu), Tooltip (InventoryTooltips), Labelmaker (Labelmaker)
 //   the item prefabs   (kept out of the scene; ItemPrefab(name) gives them to the tests)
-//   the placed items   (not when a game is loaded: the save brings them back). Around the player's eye (4.8 high with
-//                      the player at its start, 0 4 0), 2.5 away, by angle (0 = straight ahead, turning right):
-//                      at eye height: 0 three sticks (Campfire), 30 Coconut, 60 Drinkable Coconut, 90 Potato,
-//                      120 two sticks and a rope (Crude Spear; Foundation with the hammer), 150 Water Bottle,
-//                      180 Bucket, 210 Hammer, 240 a stick and two ropes (Fish Trap; Door with the hammer), 270 Lighter,
-//                      300 Axe, 330 Knife;
-//                      0.9 above the eye (look up 20 degrees): 15 Rope, 45 Log, 75 Bandage, 105 Antibiotics,
-//                      135 Antivenom, 165 Morphine, 195 Crude Spear, 225 Fishing Rod, 255 Fuel Can, 285 Labelmaker,
-//                      315 Torch, 345 Flippers;
-//                      1.4 below the eye, 2.6 away (look down 30 degrees): 22 Campfire (a raw potato in its fire),
-//                      67 Locker, 112 Locked Hardcase, 157 Bed, 202 Door, 247 Fish Trap, 292 Raft with its Boat Engine.
+//   the placed items   (not when a game is loaded: the save brings them back). They drop from above the player's start
+//                      onto the ground around where he lands, by angle (0 = straight ahead, turning right):
+//                      inner ring, 1.5 away, every 22.5 degrees (InnerRing): Water Bottle, Drinkable Coconut, Potato,
+//                      Bucket, Bandage, Antibiotics, Antivenom, Morphine, Air Tank, Binoculars, Flashlight, Lighter,
+//                      Lantern, Flare, Compass, Labelmaker;
+//                      outer ring, 2.1 away, every 15 degrees from 11.25 (OuterRing): Coconut, -, three sticks (Campfire),
+//                      -, Hammer, Axe, Knife, Log, -, stick rope stick (Crude Spear; Foundation with the hammer), -,
+//                      Crude Spear, Fishing Rod, Fuel Can, Paddle, Unripe Banana, rope stick rope (Fish Trap; Door with
+//                      the hammer), -, Speargun, Flare Gun, Torch, Goggles, Flippers, Rope;
+//                      structures, about 3 away: 22.5 Campfire (a raw potato in its fire), 67.5 Locker, 97.5 Fish Trap
+//                      (with seed 4242 under two metres of water), 157.5 Bed, 202.5 Door, 262.5 Locked Hardcase, 300 Raft
+//                      (floats) with its Boat Engine.
 //                      They start at the top of the scene and go into TerrainGeneration's DumpedContainer as they start.
 // Recipe results that PlayerCrafting loads with Resources.Load are registered under their asset paths (ResultPaths).
 using System;
@@ -249,10 +250,11 @@ namespace Host
 		{
 			if (Game.State == GameState.LOAD_GAME) return;
 			var player = GameObject.FindGameObjectWithTag("Player");
-			Vector3 eye = (player != null ? player.transform.position : new Vector3(0f, 4f, 0f)) + new Vector3(0f, 0.8f, 0f);
+			Vector3 centre = player != null ? player.transform.position : new Vector3(0f, 4f, 0f);
 
-			Func<float, float, float, Vector3> around = (angle, distance, height) =>
-				eye + new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad) * distance, height, Mathf.Cos(angle * Mathf.Deg2Rad) * distance);
+			// Each drops from 0.8 above the player's start onto the ground below it, at its angle and distance.
+			Func<float, float, Vector3> around = (angle, distance) =>
+				centre + new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad) * distance, 0.8f, Mathf.Cos(angle * Mathf.Deg2Rad) * distance);
 			// Long things stand on end, so they take no room from their neighbours.
 			Func<string, Vector3, GameObject> place = (name, position) =>
 			{
@@ -263,36 +265,71 @@ namespace Host
 				return go;
 			};
 
-			var level = new[] { "", "Coconut", "Drinkable Coconut", "Potato", "", "Water Bottle", "Bucket", "Hammer", "", "Lighter", "Axe", "Knife" };
-			for (int i = 0; i < level.Length; i++)
-				if (level[i] != "") place(level[i], around(i * 30f, 2.5f, 0f));
-			var upper = new[] { "Rope", "Log", "Bandage", "Antibiotics", "Antivenom", "Morphine", "Crude Spear", "Fishing Rod", "Fuel Can", "Labelmaker", "Torch", "Flippers" };
-			for (int i = 0; i < upper.Length; i++)
-				place(upper[i], around(15f + i * 30f, 2.5f, 0.9f));
-
-			// Crafting groups: their triggers touch within a group, not between groups.
-			var groups = new[] { new[] { "Stick", "Stick", "Stick" }, new[] { "Stick", "Rope", "Stick" }, new[] { "Rope", "Stick", "Rope" } };
-			for (int g = 0; g < groups.Length; g++)
-				for (int i = 0; i < groups[g].Length; i++)
+			GameObject compass = null;
+			for (int i = 0; i < InnerRing.Length; i++)
+			{
+				var go = place(InnerRing[i], around(i * 22.5f, 1.5f));
+				if (InnerRing[i] == "Compass") compass = go;
+			}
+			// The placed compass's waypoint stands in the world, not in the compass's hand (the prefab's own child would be
+			// carried about with it).
+			var waypoint = PlayerKit.Node("Compass Waypoint", null);
+			PlayerKit.Renderer(waypoint, "Waypoint");
+			waypoint.SetActive(false);
+			Build.Set(compass.GetComponent<InteractiveObject_COMPASS>(), "_waypoint", waypoint.transform);
+			for (int i = 0; i < OuterRing.Length; i++)
+			{
+				float angle = 11.25f + i * 15f;
+				string[] group;
+				if (!CraftingGroups.TryGetValue(OuterRing[i], out group))
 				{
-					float angle = g * 120f;
-					var right = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), 0f, -Mathf.Sin(angle * Mathf.Deg2Rad));
-					place(groups[g][i], around(angle, 2.5f, 0f) + right * ((i - 1) * 0.3f)).name = groups[g][i] + " " + (g + 1) + "." + (i + 1);
+					if (OuterRing[i] != "") place(OuterRing[i], around(angle, 2.1f));
+					continue;
 				}
+				// A crafting group: side by side across the ring, their triggers touching each other and no one else's.
+				var across = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), 0f, -Mathf.Sin(angle * Mathf.Deg2Rad));
+				for (int j = 0; j < group.Length; j++)
+					place(group[j], around(angle, 2.1f) + across * ((j - 1) * 0.3f)).name = group[j] + " " + OuterRing[i].Substring(6) + "." + (j + 1);
+			}
 
-			// Structures, lower down.
-			var campfire = place("Campfire", around(22.5f, 2.6f, -1.4f));
-			place("Potato", campfire.transform.position + new Vector3(0f, 0.1f, 0f)).name = "Raw Potato";
-			place("Locker", around(67.5f, 2.6f, -1.4f));
-			place("Locked Hardcase", around(112.5f, 2.6f, -1.4f));
-			place("Bed", around(157.5f, 2.6f, -1.4f));
-			place("Door", around(202.5f, 2.6f, -1.4f));
-			place("Fish Trap", around(247.5f, 2.6f, -1.4f));
-			var raft = place("Raft", around(292.5f, 2.8f, -1.4f));
-			var engine = place("Boat Engine", raft.transform.position + new Vector3(0f, 0.3f, 1.1f));
+			// Structures: they drop onto the ground too (those the prefabs hold still are let go here).
+			Func<string, float, float, GameObject> structure = (name, angle, distance) =>
+			{
+				var go = place(name, around(angle, distance));
+				go.GetComponent<Rigidbody>().isKinematic = false;
+				return go;
+			};
+			var campfire = structure("Campfire", 22.5f, 2.9f);
+			place("Potato", campfire.transform.position + new Vector3(0f, 0.4f, 0f)).name = "Raw Potato";
+			structure("Locker", 67.5f, 3f);
+			structure("Locked Hardcase", 262.5f, 2.9f);
+			structure("Bed", 157.5f, 3.4f);
+			structure("Door", 202.5f, 2.8f);
+			structure("Fish Trap", 97.5f, 3f);
+			// The raft with its engine on the far side, facing the raft's middle as placing it there would leave it.
+			var raft = structure("Raft", 300f, 3.7f);
+			var outward = new Vector3(Mathf.Sin(300f * Mathf.Deg2Rad), 0f, Mathf.Cos(300f * Mathf.Deg2Rad));
+			var engine = place("Boat Engine", raft.transform.position + outward * 1.1f + new Vector3(0f, 0.3f, 0f));
+			engine.transform.forward = (raft.transform.position - engine.transform.position).normalized;
 			Build.Set(engine.GetComponent<ConstructionObject_BOATENGINE>(), "_raft", raft.GetComponent<ConstructionObject_RAFT>());
 			engine.GetComponent<FixedJoint>().connectedBody = raft.GetComponent<Rigidbody>();
 		}
+
+		// The placed items by angle: the inner ring (1.5 from the player, every 22.5 degrees from straight ahead, turning
+		// right) and the outer ring (2.1 away, every 15 degrees from 11.25, so never in line with the inner ring); "Group n" is
+		// crafting group n, "" an empty place.
+		public static readonly string[] InnerRing = {
+			"Water Bottle", "Drinkable Coconut", "Potato", "Bucket", "Bandage", "Antibiotics", "Antivenom", "Morphine",
+			"Air Tank", "Binoculars", "Flashlight", "Lighter", "Lantern", "Flare", "Compass", "Labelmaker" };
+		public static readonly string[] OuterRing = {
+			"Coconut", "", "Group 1", "", "Hammer", "Axe", "Knife", "Log", "", "Group 2", "", "Crude Spear",
+			"Fishing Rod", "Fuel Can", "Paddle", "Unripe Banana", "Group 3", "", "Speargun", "Flare Gun", "Torch", "Goggles", "Flippers", "Rope" };
+		// The crafting groups: three sticks (Campfire), stick, rope, stick (Crude Spear; Foundation with the hammer), rope, stick,
+		// rope (Fish Trap; Door with the hammer).
+		public static readonly Dictionary<string, string[]> CraftingGroups = new Dictionary<string, string[]> {
+			{ "Group 1", new[] { "Stick", "Stick", "Stick" } },
+			{ "Group 2", new[] { "Stick", "Rope", "Stick" } },
+			{ "Group 3", new[] { "Rope", "Stick", "Rope" } } };
 
 		// Builds the item prefabs: the real components with blank art, the values the prefabs would carry.
 		sealed class ItemBuilder
@@ -393,15 +430,22 @@ namespace Host
 				var potato = Food<InteractiveObject_FOOD>("Potato", InteractiveObjectType.FOOD_POTATO, 300, 20, 2, 0f, "Better cooked.");
 				var potatoCooking = potato.gameObject.AddComponent<Cooking>();
 				Build.Set(potatoCooking, "_hasToBeCooked", true);
-				Build.Set(potatoCooking, "_cookingPoints", 20f);
+				Build.Set(potatoCooking, "_cookingPoints", 8f);
 				Build.Set(potato, "_canAttach", true);
 				Build.Set(potato, "_canStab", true);
 				Food<InteractiveObject_FOOD>("Water Bottle", InteractiveObjectType.FOOD_WATER_BOTTLE, 0, 500, 2, 0f, "Fresh water.");
+				// What a shark carcass is cut into (the island's carcass names it).
+				var meatCooking = Food<InteractiveObject_FOOD>("Shark Meat", InteractiveObjectType.FOOD_SHARK_MEAT, 400, 40, 2, 0f, "Raw shark. Cook it.").gameObject.AddComponent<Cooking>();
+				Build.Set(meatCooking, "_hasToBeCooked", true);
+				Build.Set(meatCooking, "_cookingPoints", 30f);
+				Build.Set(Food<InteractiveObject_FOOD>("Unripe Banana", InteractiveObjectType.FOOD_BANANA_UNRIPE, 100, 10, 1, 0f, "Green and bitter."), "_isPoisonous", true);
 
 				var bucket = Food<InteractiveObject_BUCKET>("Bucket", InteractiveObjectType.TOOLS_BUCKET, 0, 400, 4, 0f, "Fills in the sea or the rain.");
 				bucket.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 				Build.Set(bucket, "_classification", InteractiveObjectClassification.Tool);
 				Build.Set(bucket, "_destroyOnEmptyServings", false);
+				// Interactive, so a water bottle held to it is filled (InteractWithObject).
+				Build.Set(bucket, "_isInteractive", true);
 				Build.Set(bucket, "_fillPoint", Node("Fill Point", bucket.transform, new Vector3(0f, 0.1f, 0f)).transform);
 				Build.Set(bucket, "_waterPlane", Node("Water", bucket.transform, Vector3.zero).transform);
 				Build.Set(bucket, "_waterParticles", Node("Pouring", bucket.transform, Vector3.zero).AddComponent<ParticleSystem>());
@@ -424,7 +468,7 @@ namespace Host
 				var tutorialLighter = Lighter("Tutorial Lighter");
 
 				var spear = Item<InteractiveObject_SPEAR>("Crude Spear", InteractiveObjectType.TOOLS_CRUDE_SPEAR, InteractiveObjectClassification.Tool, new Vector3(0.05f, 0.05f, 1.8f),
-					"Stabs fish and food.", "_canPickup", "_canDrag", "_canUseOnObjects", "_canDamage");
+					"Stabs fish and food.", "_canPickup", "_canDrag", "_canUse", "_canUseOnObjects", "_canDamage");
 				Build.Set(spear, "_damage", 20f);
 				Build.Set(spear, "_durabilityPoints", 30f);
 				Build.Set(spear, "_attachingAnchor", Node("Tip", spear.transform, new Vector3(0f, 0f, 0.9f)).transform);
@@ -449,6 +493,66 @@ namespace Host
 				Item<InteractiveObject_MODIFIER>("Goggles", InteractiveObjectType.TOOLS_GOGGLES, InteractiveObjectClassification.Awesome, new Vector3(0.2f, 0.08f, 0.1f), "See under water.", "_canPickup", "_canDrag");
 				Item<InteractiveObject_MODIFIER>("Flippers", InteractiveObjectType.TOOLS_FLIPPERS, InteractiveObjectClassification.Awesome, new Vector3(0.25f, 0.05f, 0.5f), "Swim faster.", "_canPickup", "_canDrag");
 
+				// ---------- lights, optics, diving ----------
+				var airTank = Item<InteractiveObject_AIRTANK>("Air Tank", InteractiveObjectType.TOOLS_AIRTANK, InteractiveObjectClassification.Tool, new Vector3(0.15f, 0.5f, 0.15f),
+					"A full breath under water, three times.", "_canPickup", "_canDrag", "_canUse", "_canUseUnderwater");
+				Build.Set(airTank, "_durabilityPoints", 3f);
+				Build.Set(airTank, "_destroyOnEmpty", false);
+				Build.Set(airTank, "_emptyAudioClip", PlayerKit.Clip("AirTankEmpty"));
+
+				Item<InteractiveObject_BINOCULARS>("Binoculars", InteractiveObjectType.TOOLS_BINOCULARS, InteractiveObjectClassification.Tool, new Vector3(0.15f, 0.06f, 0.12f),
+					"Hold Use to look far.", "_canPickup", "_canDrag", "_canUse");
+
+				var flashlight = Item<InteractiveObject_FLASHLIGHT>("Flashlight", InteractiveObjectType.TOOLS_FLASHLIGHT, InteractiveObjectClassification.Tool, new Vector3(0.05f, 0.05f, 0.2f),
+					"Lit while Use is held; the battery runs down.", "_canPickup", "_canDrag", "_canUse", "_canUseUnderwater");
+				Node("Beam", flashlight.transform, new Vector3(0f, 0f, 0.1f)).AddComponent<Light>();
+				Build.Set(flashlight, "_durabilityPoints", 60f);
+
+				var lantern = Item<InteractiveObject_LANTERN>("Lantern", InteractiveObjectType.TOOLS_LANTERN, InteractiveObjectClassification.Tool, new Vector3(0.2f, 0.35f, 0.2f),
+					"Lights up at night; Use switches it.", "_canPickup", "_canDrag", "_canUse", "_isInteractive");
+				var lanternLight = Node("Light", lantern.transform, new Vector3(0f, 0.1f, 0f)).AddComponent<Light>();
+				var lanternFlame = Node("Flame", lantern.transform, new Vector3(0f, 0.1f, 0f));
+				lanternFlame.AddComponent<ParticleSystem>();
+				Build.Set(lantern, "_light", lanternLight);
+				Build.Set(lantern, "_particles", lanternFlame);
+
+				var flare = Item<InteractiveObject_FLARE>("Flare", InteractiveObjectType.TOOLS_FLARE, InteractiveObjectClassification.Tool, new Vector3(0.05f, 0.05f, 0.3f),
+					"Burns for a minute once struck.", "_canPickup", "_canDrag", "_canUse", "_canUseUnderwater");
+				var flareLid = Node("Lid", flare.transform, new Vector3(0f, 0f, 0.15f));
+				var flareFire = Node("Fire", flare.transform, new Vector3(0f, 0f, 0.15f));
+				flareFire.AddComponent<ParticleSystem>();
+				flareFire.SetActive(false);
+				Build.Set(flare, "_flareLid", flareLid);
+				Build.Set(flare, "_particles", flareFire);
+
+				var compass = Item<InteractiveObject_COMPASS>("Compass", InteractiveObjectType.TOOLS_COMPASS, InteractiveObjectClassification.Tool, new Vector3(0.08f, 0.03f, 0.08f),
+					"Use marks where you stand; holding it shows the mark.", "_canPickup", "_canDrag", "_canUse");
+				Build.Set(compass, "_lid", Node("Lid", compass.transform, new Vector3(0f, 0.015f, -0.04f)).transform);
+				Build.Set(compass, "compassPointer", Node("Needle", compass.transform, new Vector3(0f, 0.01f, 0f)).transform);
+				var waypoint = Node("Waypoint", compass.transform, Vector3.zero);
+				PlayerKit.Renderer(waypoint, "Waypoint");
+				waypoint.SetActive(false);
+				Build.Set(compass, "_waypoint", waypoint.transform);
+
+				// ---------- shooting ----------
+				var arrow = Arrow();
+				var speargun = Item<InteractiveObject_SPEARGUN>("Speargun", InteractiveObjectType.TOOLS_SPEAR_GUN, InteractiveObjectClassification.Tool, new Vector3(0.08f, 0.12f, 0.9f),
+					"Shoots its spear; pick the spear up to shoot again.", "_canPickup", "_canDrag", "_canUse", "_canUseOnObjects", "_canUseUnderwater", "_invincible");
+				Build.Set(speargun, "_spearArrowPrefab", arrow.gameObject);
+				Build.Set(speargun, "visualArrowRenderer", PlayerKit.Renderer(Node("Loaded Spear", speargun.transform, new Vector3(0f, 0.04f, 0.1f)), "Speargun Arrow"));
+
+				var flareGun = Item<InteractiveObject_FLAREGUN>("Flare Gun", InteractiveObjectType.TOOLS_GUN, InteractiveObjectClassification.Tool, new Vector3(0.05f, 0.15f, 0.25f),
+					"Two flares to fire into the sky.", "_canPickup", "_canDrag", "_canUse");
+				Build.Set(flareGun, "_durabilityPoints", 2f);
+				Build.Set(flareGun, "_barrel", Node("Barrel", flareGun.transform, new Vector3(0f, 0.05f, 0.05f)).transform);
+				Build.Set(flareGun, "_flareProjectile", FlareProjectile());
+				Build.Set(flareGun, "_emptyClip", PlayerKit.Clip("FlareGunEmpty"));
+
+				// ---------- the raft's paddle ----------
+				var paddle = Item<InteractiveObject_PADDLE>("Paddle", InteractiveObjectType.TOOLS_PADDLE, InteractiveObjectClassification.Tool, new Vector3(0.15f, 0.04f, 1.5f),
+					"Stand on a raft, look down and paddle.", "_canPickup", "_canDrag", "_canUse");
+				Build.Set(paddle, "_paddleForce", 20f);
+
 				// ---------- recipe results and structures ----------
 				Campfire();
 				FishTrap();
@@ -471,6 +575,49 @@ namespace Host
 				flame.SetActive(false);
 				Build.Set(cocktail, "flamingCocktail", flame);
 				Build.Set(cocktail, "_craftedAudioClip", PlayerKit.Clip("CocktailCrafted"));
+			}
+
+			// The speargun's spear in flight: it checks a physics step ahead for what it hits, and its line runs back to the gun.
+			InteractiveObject_SPEARGUNARROW Arrow()
+			{
+				var go = PlayerKit.Node("Speargun Arrow", _parent);
+				go.AddComponent<Rigidbody>().mass = 0.3f;
+				// Its collider is the tip: the spear checks what it hits a physics step ahead of its middle.
+				go.AddComponent<BoxCollider>().size = new Vector3(0.03f, 0.03f, 0.1f);
+				go.AddComponent<LineRenderer>().sharedMaterial = PlayerKit.Material("Speargun Line");
+				var arrow = go.AddComponent<InteractiveObject_SPEARGUNARROW>();
+				Build.Set(arrow, "_displayName", "Speargun Arrow");
+				Build.Set(arrow, "_typeId", InteractiveObjectType.TOOLS_ARROW.ToString());
+				Build.Set(arrow, "_type", InteractiveObjectType.TOOLS_ARROW);
+				Build.Set(arrow, "_classification", InteractiveObjectClassification.Tool);
+				Build.Set(arrow, "_description", "Pick it up to load the speargun again.");
+				Build.Set(arrow, "_isInteractive", true);
+				Build.Set(arrow, "_canDamage", true);
+				Build.Set(arrow, "_damage", 25f);
+				Build.Set(arrow, "_attachingAnchor", Node("Tip", go.transform, new Vector3(0f, 0f, 0.4f)).transform);
+				Build.Set(arrow, "_layerMask", PlayerKit.Mask(Layers.TERRAIN, Layers.TERRAIN_OBJECTS, Layers.INTERACTIVE_OBJECTS, Layers.INTERACTIVE_ANIMALS,
+					Layers.INTERACTIVE_ANIMALS_COLLISION, Layers.INTERACTIVE_TREES, Layers.CONSTRUCTION_OBJECTS));
+				go.layer = Layers.INTERACTIVE_OBJECTS;
+				Prefabs["Speargun Arrow"] = go;
+				return arrow;
+			}
+
+			// The flare gun's shot: a body with a smoke trail and the burst it shows high up.
+			GameObject FlareProjectile()
+			{
+				var go = PlayerKit.Node("Flare Projectile", _parent);
+				go.AddComponent<Rigidbody>().mass = 0.1f;
+				var projectile = go.AddComponent<FlareGunProjectile>();
+				var burst = Node("Burst", go.transform, Vector3.zero);
+				burst.AddComponent<ParticleSystem>();
+				burst.AddComponent<Light>();
+				burst.SetActive(false);
+				var trail = Node("Smoke Trail", go.transform, Vector3.zero);
+				trail.AddComponent<ParticleSystem>();
+				Build.Set(projectile, "_explosion", burst);
+				Build.Set(projectile, "_smokeTrail", trail);
+				Prefabs["Flare Projectile"] = go;
+				return go;
 			}
 
 			InteractiveObject_LIGHTER Lighter(string name)
@@ -539,7 +686,10 @@ namespace Host
 				var raft = Item<ConstructionObject_RAFT>("Raft", InteractiveObjectType.BUILDING_FOUNDATION_RAFT, InteractiveObjectClassification.Craftable, new Vector3(2.4f, 0.3f, 2.4f),
 					"Floats.", "_isBuildable");
 				raft.gameObject.AddComponent<MovingPlatform>();
-				raft.rigidbody.isKinematic = true;
+				// It floats a little proud of the water (Buoyancy settles it about a tenth under) and its drag calms the bobbing.
+				raft.rigidbody.drag = 2f;
+				raft.rigidbody.angularDrag = 2f;
+				Build.Set(raft.gameObject.AddComponent<Buoyancy>(), "_upwardAcceleration", 100f);
 				Trigger(raft, 1.2f);
 				// One snapping trigger per side: rafts join there, and a boat engine snaps to one (tag FoundationSnapping).
 				var sides = new[] { new Vector3(0f, 0f, 1.2f), new Vector3(1.2f, 0f, 0f), new Vector3(0f, 0f, -1.2f), new Vector3(-1.2f, 0f, 0f) };

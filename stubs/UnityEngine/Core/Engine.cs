@@ -305,9 +305,14 @@ namespace UnityEngine
 				while (fixedAccumulator >= fixedStep)
 				{
 					fixedAccumulator -= fixedStep;
-					Broadcast("FixedUpdate");
-					StepCoroutines(Phase.Fixed);
-					Physics.Simulate();
+					Time.inFixedStep = true;
+					try
+					{
+						Broadcast("FixedUpdate");
+						StepCoroutines(Phase.Fixed);
+						Physics.Simulate();
+					}
+					finally { Time.inFixedStep = false; }
 				}
 			}
 			Broadcast("Update");

@@ -5,10 +5,13 @@ namespace UnityEngine
 	{
 		static float _timeScale = 1f;
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
+		static float _deltaTime;
+		// Inside FixedUpdate (and the fixed step's coroutines and physics) deltaTime is the fixed step, as in Unity.
+		internal static bool inFixedStep;
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : _deltaTime; } private set { _deltaTime = value; } }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float smoothDeltaTime { get { return _deltaTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime { get { return time; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
@@ -29,7 +32,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
-			frameCount = 0; _timeScale = 1f; fixedDeltaTime = 0.02f;
+			frameCount = 0; _timeScale = 1f; fixedDeltaTime = 0.02f; inFixedStep = false;
 		}
 	}
 }

@@ -5,7 +5,10 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled = true;
+		bool _enabled = true;
+		// Turning a collider off drops its trigger contacts, so turning it on again (even within the frame) raises
+		// OnTriggerEnter anew for what it overlaps, as the engine does.
+		public bool enabled { get { return _enabled; } set { if (!value) Physics.ForgetTriggers(this); _enabled = value; } }
 		public bool isTrigger;
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights); each fixed step moves bodies by their velocity and gravity, lifts them onto what they land on (collision enter/exit) and sends trigger enter/exit.
+// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights); each fixed step moves bodies by their velocity and gravity, lifts them onto what they land on (collision enter/exit; friction stops them sliding there) and sends trigger enter/exit.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -28,6 +28,7 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		const float ContactOffset = 0.01f;
 
 		struct Pair : IEquatable<Pair>
 		{
@@ -45,6 +46,8 @@ namespace UnityEngine
 		{
 			if (ignore) ignored.Add(new Pair(collider1, collider2)); else ignored.Remove(new Pair(collider1, collider2));
 		}
+
+		internal static void ForgetTriggers(Collider c) { touching.RemoveWhere(p => ReferenceEquals(p.a, c) || ReferenceEquals(p.b, c)); }
 
 		static List<Collider> Active(int layerMask)
 		{
@@ -93,7 +96,9 @@ namespace UnityEngine
 			hitInfo = new RaycastHit();
 			if (direction.sqrMagnitude < 1e-12f) return false;
 			Vector3 dir = direction.normalized;
-			float best = maxDistance;
+			// A cast that reaches just to a surface finds it (a body resting on something sits exactly on it), as
+			// within Unity's contact offset.
+			float best = maxDistance + ContactOffset;
 			bool found = false;
 			foreach (Collider c in Active(layerMask))
 			{
@@ -189,11 +194,13 @@ namespace UnityEngine
 		}
 
 		// Called by the fixed step: trigger pairs (one side a trigger, at least one side with a rigidbody, not the same body) whose bounds start or stop overlapping.
-		// The project's layer collision settings: objects being placed (TerrainCollision_Ignore) pass through the terrain.
+		// The project's layer collision settings: objects being placed (TerrainCollision_Ignore) pass through the terrain and
+		// through the foundations' snapping triggers (ConstructionTrigger), which a foundation being placed onto them must not occupy.
 		static bool LayersIgnore(Collider a, Collider b)
 		{
-			int ignoreTerrain = LayerMask.NameToLayer("TerrainCollision_Ignore");
-			return (a.gameObject.layer == ignoreTerrain && b is TerrainCollider) || (b.gameObject.layer == ignoreTerrain && a is TerrainCollider);
+			int ignoreTerrain = LayerMask.NameToLayer("TerrainCollision_Ignore"), snapping = LayerMask.NameToLayer("ConstructionTrigger");
+			return (a.gameObject.layer == ignoreTerrain && (b is TerrainCollider || b.gameObject.layer == snapping))
+				|| (b.gameObject.layer == ignoreTerrain && (a is TerrainCollider || a.gameObject.layer == snapping));
 		}
 
 		static HashSet<Pair> contacts = new HashSet<Pair>();
@@ -223,6 +230,24 @@ namespace UnityEngine
 			{
 				Rigidbody rb = (Rigidbody)o;
 				if (rb.isKinematic) continue;
+				float startY = rb.transform.position.y;
+				// A fixed joint holds the body where it was against its connected body (the pair does not collide).
+				FixedJoint joint = rb.GetComponent<FixedJoint>();
+				Rigidbody held = joint != null ? joint.connectedBody : null;
+				if (held != null && joint.heldBy != held)
+				{
+					joint.heldBy = held;
+					joint.heldPosition = Quaternion.Inverse(held.transform.rotation) * (rb.transform.position - held.transform.position);
+					joint.heldRotation = Quaternion.Inverse(held.transform.rotation) * rb.transform.rotation;
+				}
+				if (held != null)
+				{
+					rb.transform.position = held.transform.position + held.transform.rotation * joint.heldPosition;
+					rb.transform.rotation = held.transform.rotation * joint.heldRotation;
+					rb.velocity = held.velocity;
+				}
+				else
+				{
 				if (rb.useGravity) rb.velocity += gravity * dt;
 				if (rb.drag > 0f) rb.velocity *= Mathf.Clamp01(1f - rb.drag * dt);
 				RigidbodyConstraints c = rb.constraints;
@@ -232,6 +257,7 @@ namespace UnityEngine
 				rb.transform.position += rb.velocity * dt;
 				if (rb.angularVelocity.sqrMagnitude > 0f && !rb.freezeRotation)
 					rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
+				}
 
 				List<Collider> mine;
 				if (!own.TryGetValue(rb, out mine)) continue;
@@ -242,7 +268,7 @@ namespace UnityEngine
 					for (int i = 0; i < solid.Count; i++)
 					{
 						Collider other = solid[i];
-						if (solidBody[i] == rb || LayersIgnore(self, other) || ignored.Contains(new Pair(self, other))) continue;
+						if (solidBody[i] == rb || (held != null && solidBody[i] == held) || LayersIgnore(self, other) || ignored.Contains(new Pair(self, other))) continue;
 						float top;
 						TerrainCollider tc = other as TerrainCollider;
 						if (tc != null)
@@ -254,8 +280,9 @@ namespace UnityEngine
 						}
 						else
 						{
+							// A collider is landed on only from above: a body that was already inside it (one started there) passes on.
 							Bounds ob = solidBounds[i];
-							if (!BoxesOverlap(b, ob) || b.center.y < ob.center.y) continue;
+							if (!BoxesOverlap(b, ob) || b.center.y < ob.center.y || b.min.y - (rb.transform.position.y - startY) < ob.max.y - 0.01f) continue;
 							top = ob.max.y;
 						}
 						if (b.min.y > top + 0.01f) continue;
@@ -267,6 +294,10 @@ namespace UnityEngine
 				{
 					rb.transform.position += Vector3.up * lift;
 					if (rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+					// Resting on something, it slides to a stop (Unity's default friction, 0.6).
+					Vector3 slide = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+					float speed = slide.magnitude, slowed = Mathf.Max(0f, speed - 0.6f * gravity.magnitude * dt);
+					if (speed > 0f) rb.velocity = new Vector3(slide.x * slowed / speed, rb.velocity.y, slide.z * slowed / speed);
 				}
 			}
 			return now;

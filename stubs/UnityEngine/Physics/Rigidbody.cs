@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): forces change the velocity by ForceMode (Physics moves the body each fixed step), MovePosition/MoveRotation set the transform.
+// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): forces change the velocity by ForceMode (Physics moves the body each fixed step, a fixed joint's body with its connected body), MovePosition/MoveRotation set the transform.
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -80,7 +80,13 @@ namespace UnityEngine
 		public float breakTorque = Mathf.Infinity;
 	}
 
-	public class FixedJoint : Joint { }
+	public class FixedJoint : Joint
+	{
+		// The pose against the connected body that the physics step keeps.
+		internal Rigidbody heldBy;
+		internal Vector3 heldPosition;
+		internal Quaternion heldRotation;
+	}
 	public class SpringJoint : Joint { }
 
 	public class Collision
