@@ -45,18 +45,8 @@ namespace Host
 			var ocean = IntroOcean(t, cameras);
 			var atmosphere = IntroAtmosphere(t);
 			Build.Set(ocean, "_sunTransform", atmosphere.SunIlluminary.GameObject.transform);
-			sunshine.SunLight = atmosphere.SunIlluminary.Light;
-			var effects = mainCamera.gameObject;
-			effects.AddComponent<SunshineCamera>();
-			effects.AddComponent<BravaNiaVolumetricFog>();
-			effects.AddComponent<SMAA>();
-			effects.AddComponent<FXAA>();
-			effects.AddComponent<SENaturalBloomAndDirtyLens>();
-			effects.AddComponent<Sunshafts>().SunTransform = atmosphere.SunIlluminary.GameObject.transform;
-			effects.AddComponent<Moonshafts>().SunTransform = atmosphere.MoonIlluminary.GameObject.transform;
-			effects.AddComponent<BravaNiaGodRays>().raySource = atmosphere.SunIlluminary.GameObject.transform;
-			effects.AddComponent<BravaNiaCausticsOverlay>();
-			Build.Set(effects.AddComponent<CullingSettings>(), "_cameras", new[] { mainCamera });
+			IslandParts.ImageEffects(mainCamera, atmosphere, sunshine);
+			Build.Set(mainCamera.gameObject.AddComponent<CullingSettings>(), "_cameras", new[] { mainCamera });
 
 			var managers = PlayerKit.Node("Intro Managers", t);
 			managers.AddComponent<StatsManager>();

@@ -42,13 +42,13 @@ namespace Host
 			IslandParts.ForgetPrefabs();
 			// Cameras wake first: Ocean, Atmosphere and the post effects read Cameras.Main and MainTransform as they wake.
 			var cameras = IslandParts.Cameras();
-			var sunshine = IslandParts.Node("Sunshine", null).AddComponent<Sunshine>();
+			var sunshine = Build.Node("Sunshine", null).AddComponent<Sunshine>();
 			var ocean = IslandParts.Ocean(cameras);
 			var atmosphere = IslandParts.Atmosphere();
 			Build.Set(ocean, "_sunTransform", atmosphere.SunIlluminary.GameObject.transform);
 
 			var terrain = IslandParts.Terrain();
-			var recenter = IslandParts.Node("WorldRecenter", null).AddComponent<WorldRecenter>();
+			var recenter = Build.Node("WorldRecenter", null).AddComponent<WorldRecenter>();
 			Build.Set(recenter, "_objectsToRecenter", new Transform[] {
 				terrain.transform.Find("TerrainTiles"), terrain.GeneratedSavingNodesContainer, terrain.GeneratedSeedNodesContainer,
 				terrain.DumpedContainerTransform, terrain.BillboardGroup.transform });
@@ -74,7 +74,7 @@ namespace Host
 			Build.Set(mainCamera.gameObject.AddComponent<CullingSettings>(), "_cameras", new[] { mainCamera, (Camera)Build.Get(cameras, "_depthCamera") });
 
 			// PostEffectsManager wakes last: it reads the image effects (the volumetric fog's material is made in its Awake).
-			IslandParts.Node("PostEffects", null).AddComponent<PostEffectsManager>();
+			Build.Node("PostEffects", null).AddComponent<PostEffectsManager>();
 
 			// Loot and module spawns name item prefabs, which Items() builds; saveable world prefabs get their ids.
 			IslandParts.JoinItems(managers);
@@ -86,33 +86,6 @@ namespace Host
 		public const float TerrainY = -130f;
 
 		// ---------- small builders ----------
-		// A child sits at its parent's origin, unrotated and unscaled, until its local values are set.
-		public static GameObject Node(string name, Transform parent)
-		{
-			var go = new GameObject(name);
-			if (parent != null)
-			{
-				go.transform.parent = parent;
-				go.transform.localPosition = Vector3.zero;
-				go.transform.localRotation = Quaternion.identity;
-				go.transform.localScale = Vector3.one;
-			}
-			return go;
-		}
-
-		public static GameObject Node(string name, Transform parent, Vector3 localPosition)
-		{
-			var go = Node(name, parent);
-			go.transform.localPosition = localPosition;
-			return go;
-		}
-
-		public static void SetLayer(Transform t, int layer)
-		{
-			t.gameObject.layer = layer;
-			foreach (Transform child in t) SetLayer(child, layer);
-		}
-
 		public static Material Material(string shader) { return new Material(Shader.Find(shader)); }
 
 		public static Texture2D Texture(string name, int width = 4, int height = 4)
@@ -195,15 +168,15 @@ namespace Host
 		// ---------- cameras ----------
 		public static Cameras Cameras()
 		{
-			var root = Node("Cameras", null);
+			var root = Build.Node("Cameras", null);
 			var cameras = root.AddComponent<Cameras>();
-			var depth = Node("Depth Camera", root.transform).AddComponent<Camera>();
+			var depth = Build.Node("Depth Camera", root.transform).AddComponent<Camera>();
 			depth.depthTextureMode = DepthTextureMode.Depth;
-			var edge = Node("Edge Camera", root.transform).AddComponent<Camera>();
-			var reflection = Node("Reflection Camera", root.transform).AddComponent<Camera>();
+			var edge = Build.Node("Edge Camera", root.transform).AddComponent<Camera>();
+			var reflection = Build.Node("Reflection Camera", root.transform).AddComponent<Camera>();
 			Build.Set(reflection.gameObject.AddComponent<PlanarReflections>(), "_reflectionCullingMask",
 				Mask(0, Layers.TERRAIN, Layers.TERRAIN_OBJECTS, Layers.INTERACTIVE_TREES));
-			var refraction = Node("Refraction Camera", root.transform).AddComponent<Camera>();
+			var refraction = Build.Node("Refraction Camera", root.transform).AddComponent<Camera>();
 			refraction.enabled = false;
 			Build.Set(refraction.gameObject.AddComponent<RefractionCullingSettings>(), "_refractionCullingMask",
 				Mask(0, Layers.TERRAIN, Layers.TERRAIN_OBJECTS, Layers.INTERACTIVE_ANIMALS, Layers.INTERACTIVE_OBJECTS));
@@ -246,9 +219,9 @@ namespace Host
 		// ---------- ocean ----------
 		public static Ocean Ocean(Cameras cameras)
 		{
-			var go = Node("Ocean", null);
+			var go = Build.Node("Ocean", null);
 			go.layer = Layers.WATER;
-			var plankton = Node("Plankton", go.transform);
+			var plankton = Build.Node("Plankton", go.transform);
 			var planktonSystem = plankton.AddComponent<PlanktonSystem>();
 			planktonSystem.particleCount = 8;
 			Build.Set(planktonSystem, "_planktonShader", Shader.Find("BravaNia/Particles/Plankton"));
@@ -288,19 +261,19 @@ namespace Host
 		// ---------- sky ----------
 		public static Atmosphere Atmosphere()
 		{
-			var go = Node("Atmosphere", null);
+			var go = Build.Node("Atmosphere", null);
 			go.transform.localScale = new Vector3(900f, 900f, 900f);
 			Renderer(go, "BravaNia/Atmosphere/Skydome");
 
-			var sun = Node("Sun", go.transform);
+			var sun = Build.Node("Sun", go.transform);
 			var sunLight = sun.AddComponent<Light>();
 			var sunRenderer = Renderer(sun, "BravaNia/Atmosphere/Sun");
-			var moon = Node("Moon", go.transform);
+			var moon = Build.Node("Moon", go.transform);
 			var moonLight = moon.AddComponent<Light>();
 			var moonRenderer = Renderer(moon, "BravaNia/Atmosphere/Moon");
-			var clouds = Node("Clouds", go.transform);
+			var clouds = Build.Node("Clouds", go.transform);
 			var cloudsRenderer = Renderer(clouds, "BravaNia/Atmosphere/Clouds");
-			var fog = Node("Fog Volume", go.transform);
+			var fog = Build.Node("Fog Volume", go.transform);
 			Renderer(fog, "BravaNia/Atmosphere/Spherical Fog Volume");
 			var fogVolume = fog.AddComponent<BravaNiaAtmosphericSphericalFogVolume>();
 			Build.Set(fogVolume, "_lookupTexture", Texture("FogLUT"));
@@ -336,7 +309,7 @@ namespace Host
 			Build.Set(cloudsComponent, "_cloudColor",
 				Gradient(0f, new Color(0.1f, 0.1f, 0.15f), 0.25f, new Color(1f, 0.7f, 0.5f), 0.5f, Color.white, 0.75f, new Color(1f, 0.6f, 0.45f), 1f, new Color(0.1f, 0.1f, 0.15f)));
 
-			var weather = Node("Weather", go.transform);
+			var weather = Build.Node("Weather", go.transform);
 			Build.Set(storm, "_weatherEvents", new List<WeatherEvent> {
 				WeatherEvent("Rain", weather.transform, fogVolume, 60, 8f, 1f, 600f, 1800f, 600f, 78f, 85f, 120f, 120f),
 				WeatherEvent("Storm", weather.transform, fogVolume, 40, 6f, 0.6f, 900f, 2400f, 900f, 72f, 95f, 60f, 160f) });
@@ -361,10 +334,10 @@ namespace Host
 			float emission, float skyPercent, float build, float duration, float dissipate, float temperature, float humidity,
 			float fogVisibility, float fogHeight)
 		{
-			var go = Node(name, parent);
+			var go = Build.Node(name, parent);
 			var we = go.AddComponent<WeatherEvent>();
 
-			var particles = Node(name + " Particles", go.transform);
+			var particles = Build.Node(name + " Particles", go.transform);
 			var ps = particles.AddComponent<ParticleSystem>();
 			ps.emissionRate = emission * 100f;
 			particles.AddComponent<MeshRenderer>();
@@ -372,7 +345,7 @@ namespace Host
 			var p = new WeatherEvent.Particles();
 			Build.Set(p, "_particleSystem", ps);
 
-			var audio = Node(name + " Audio", go.transform);
+			var audio = Build.Node(name + " Audio", go.transform);
 			var source = audio.AddComponent<AudioSource>();
 			source.clip = Clip(name + "Loop");
 			source.loop = true;
@@ -411,8 +384,8 @@ namespace Host
 		// ---------- terrain ----------
 		public static TerrainGeneration Terrain()
 		{
-			var go = Node("Terrain", null);
-			var tiles = Node("TerrainTiles", go.transform);
+			var go = Build.Node("Terrain", null);
+			var tiles = Build.Node("TerrainTiles", go.transform);
 			var terrain = go.AddComponent<TerrainGeneration>();
 			terrain.terrainParallaxMaterial = Material("BravaNia/Terrain/Terrain Parallax");
 			terrain.terrainMaterial = Material("BravaNia/Terrain/Terrain");
@@ -435,11 +408,11 @@ namespace Host
 			// TerrainGeneration.Start sets the tile size (256), heightmap resolution (65) and stitching (10) itself.
 			terrain.IslandHeightmapBase = IslandMound(65);
 
-			terrain.GeneratedSavingNodesContainer = Node("GeneratedSavingNodes", null).transform;
-			terrain.GeneratedSeedNodesContainer = Node("GeneratedSeedNodes", null).transform;
-			Build.Set(terrain, "_dumpedContainerTransform", Node("DumpedContainer", null).transform);
-			terrain.BillboardGroup = Node("IslandBillboards", null);
-			var billboard = Node("IslandBillboard", null);
+			terrain.GeneratedSavingNodesContainer = Build.Node("GeneratedSavingNodes", null).transform;
+			terrain.GeneratedSeedNodesContainer = Build.Node("GeneratedSeedNodes", null).transform;
+			Build.Set(terrain, "_dumpedContainerTransform", Build.Node("DumpedContainer", null).transform);
+			terrain.BillboardGroup = Build.Node("IslandBillboards", null);
+			var billboard = Build.Node("IslandBillboard", null);
 			Renderer(billboard, "BravaNia/Terrain/Island Billboard");
 			terrain.IslandBillboard = Keep(billboard);
 			terrain.proceduralObjects = Generators();
@@ -467,7 +440,7 @@ namespace Host
 
 		static GenerateObjects Generator(string name, GenerateObjects.GenerationTypes type, GameObject[] objects, params Biome[] biomes)
 		{
-			var go = Node("Generate_" + name, null);
+			var go = Build.Node("Generate_" + name, null);
 			var g = go.AddComponent<GenerateObjects>();
 			g.generationType = type;
 			g.objects = objects;
@@ -597,16 +570,16 @@ namespace Host
 		// Items' Log, joined in JoinItems; the leaves are the top segment).
 		static GameObject PalmTree(string name, int segments)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			var box = go.AddComponent<BoxCollider>();
 			box.center = new Vector3(0f, 2.5f, 0f);
 			box.size = new Vector3(0.5f, 5f, 0.5f);
 			go.AddComponent<Rigidbody>().isKinematic = true;
-			var trunk = Node("Trunk", go.transform);
+			var trunk = Build.Node("Trunk", go.transform);
 			Renderer(trunk, "BravaNia/Trees/Palm Trunk");
-			var lod = Node("LOD", go.transform);
+			var lod = Build.Node("LOD", go.transform);
 			Renderer(lod, "BravaNia/Trees/Palm Billboard");
-			var stump = Node("Stump", go.transform);
+			var stump = Build.Node("Stump", go.transform);
 			Renderer(stump, "BravaNia/Trees/Palm Stump");
 			var tree = Interactive<InteractiveObject_TREE>(go, "Palm Tree", InteractiveObjectType.BASE);
 			Build.Set(tree, "_classification", InteractiveObjectClassification.NatureObject);
@@ -621,14 +594,14 @@ namespace Host
 			Build.Set(tree, "_fallAudio", Clip("TreeFall"));
 			Build.Set(tree, "_fruitSpawnerPrefab", FruitSpawner());
 			Build.Set(tree, "_fruit", new[] { Prefab("Green_Coconut") ?? GreenCoconut() });
-			SetLayer(go.transform, Layers.INTERACTIVE_TREES);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_TREES);
 			return Keep(go);
 		}
 
 		// The fruit that hangs on a palm: food, picked by interacting while it hangs.
 		static GameObject GreenCoconut()
 		{
-			var go = Node("Green_Coconut", null);
+			var go = Build.Node("Green_Coconut", null);
 			go.AddComponent<SphereCollider>().radius = 0.12f;
 			var food = Interactive<InteractiveObject_FOOD>(go, "Coconut", InteractiveObjectType.FOOD_COCONUT_GREEN);
 			Build.Set(food, "_classification", InteractiveObjectClassification.Food);
@@ -641,16 +614,16 @@ namespace Host
 			Build.Set(food, "_hydration", 300);
 			Build.Set(food, "_servings", 2);
 			Build.Set(food, "_pickSound", Clip("CoconutPick"));
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		static GameObject FruitSpawner()
 		{
-			var go = Node("Palm_FruitSpawner", null);
+			var go = Build.Node("Palm_FruitSpawner", null);
 			for (int i = 0; i < 4; i++)
 			{
-				var point = Node("Fruit" + (i + 1), go.transform, Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, -0.3f, 0.35f));
+				var point = Build.Node("Fruit" + (i + 1), go.transform, Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, -0.3f, 0.35f));
 				point.transform.localRotation = Quaternion.Euler(0f, 90f * i, 0f);
 			}
 			return Keep(go);
@@ -659,7 +632,7 @@ namespace Host
 		// The top of a felled palm: its leaves, a segment that comes loose like a log.
 		static GameObject PalmLeaves()
 		{
-			var go = Node("Palm_Leaves", null);
+			var go = Build.Node("Palm_Leaves", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(3f, 0.5f, 3f);
 			var leaves = Interactive<InteractiveObject_LOG>(go, "Palm Leaves", InteractiveObjectType.CRAFTING_PALM_LEAF);
 			Build.Set(leaves, "_classification", InteractiveObjectClassification.Craftable);
@@ -667,20 +640,20 @@ namespace Host
 			Build.Set(leaves, "_canDrag", true);
 			Build.Set(leaves, "_isDamageable", true);
 			Build.Set(leaves, "_healthPoints", 10f);
-			SetLayer(go.transform, Layers.INTERACTIVE_TREES);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_TREES);
 			return Keep(go);
 		}
 
 		// A boulder that chips into rocks in three stages.
 		static GameObject Boulder()
 		{
-			var go = Node("Boulder", null);
+			var go = Build.Node("Boulder", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 1.5f);
 			go.AddComponent<Rigidbody>().isKinematic = true;
 			var stages = new GameObject[3];
 			for (int i = 0; i < 3; i++)
 			{
-				stages[i] = Node("Stage" + i, go.transform);
+				stages[i] = Build.Node("Stage" + i, go.transform);
 				Renderer(stages[i], "BravaNia/Terrain Objects/Boulder");
 				stages[i].SetActive(i == 0);
 			}
@@ -694,14 +667,14 @@ namespace Host
 			Build.Set(rock, "_modifiedRock0", stages[0]);
 			Build.Set(rock, "_modifiedRock1", stages[1]);
 			Build.Set(rock, "_modifiedRock2", stages[2]);
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		// The rock a boulder gives: a crafting material to pick up.
 		static GameObject Rock()
 		{
-			var go = Node("Rock", null);
+			var go = Build.Node("Rock", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.15f, 0.2f);
 			var rock = Interactive<InteractiveObject>(go, "Rock", InteractiveObjectType.CRAFTING_ROCK);
 			Build.Set(rock, "_classification", InteractiveObjectClassification.Craftable);
@@ -709,18 +682,18 @@ namespace Host
 			Build.Set(rock, "_isInteractive", true);
 			Build.Set(rock, "_canPickup", true);
 			Build.Set(rock, "_canDrag", true);
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		// A wild potato plant: grown, it gives a potato (Items' Potato, joined in JoinItems) when it is pulled.
 		static GameObject PotatoPlant()
 		{
-			var go = Node("Potato_Plant", null);
+			var go = Build.Node("Potato_Plant", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.6f);
 			go.AddComponent<Rigidbody>().isKinematic = true;
-			var model = Node("Model", go.transform);
-			var plant = Node("Plant", model.transform);
+			var model = Build.Node("Model", go.transform);
+			var plant = Build.Node("Plant", model.transform);
 			Renderer(plant, "BravaNia/Plants/Potato Plant");
 			var io = Interactive<InteractiveObject_HARVESTPLANT>(go, "Potato Plant", InteractiveObjectType.BASE);
 			Build.Set(io, "_classification", InteractiveObjectClassification.NatureObject);
@@ -729,27 +702,27 @@ namespace Host
 			Build.Set(io, "_healthPoints", 1f);
 			Build.Set(io, "_plant", plant.transform);
 			Build.Set(io, "_model", model.transform);
-			Build.Set(io, "_harvestPrefabsPosition", Node("Harvest", go.transform, new Vector3(0f, 0.3f, 0f)).transform);
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.Set(io, "_harvestPrefabsPosition", Build.Node("Harvest", go.transform, new Vector3(0f, 0.3f, 0f)).transform);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		// A crab colony: a hole with a male and a female crab prefab.
 		static GameObject CrabSpawner()
 		{
-			var go = Node("CrabColony", null);
+			var go = Build.Node("CrabColony", null);
 			Renderer(go, "BravaNia/Terrain Objects/Crab Hole");
 			var spawner = go.AddComponent<CrabSpawner>();
 			spawner.maleCrab = Crab("Crab_Male");
 			spawner.femaleCrab = Crab("Crab_Female");
-			Build.Set(spawner, "holeEnterance", Node("HoleEntrance", go.transform, new Vector3(0f, 0.2f, 0f)).transform);
-			SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			Build.Set(spawner, "holeEnterance", Build.Node("HoleEntrance", go.transform, new Vector3(0f, 0.2f, 0f)).transform);
+			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
 			return Keep(go);
 		}
 
 		static GameObject Crab(string name)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.15f, 0.3f);
 			var crab = go.AddComponent<Crab>();
 			crab.anim = Animation(go, "Idle", "Walk", "Death");
@@ -761,20 +734,20 @@ namespace Host
 			Build.Set(io, "_healthPoints", 10f);
 			Build.Set(io, "_calories", 150);
 			Build.Set(io, "_servings", 1);
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS);
 			return Keep(go);
 		}
 
 		// A loot container: a door, loot slots and the trigger that holds what lies inside.
 		public static GameObject Container(string name, LootContainerManager.Containers kind, int slots)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.6f, 0.5f);
 			var io = Interactive<InteractiveObject_CONTAINER>(go, name.Replace('_', ' '), InteractiveObjectType.CONTAINER);
 			go.GetComponent<Rigidbody>().isKinematic = true;
-			var door = Node("ContainerDoor", go.transform, new Vector3(0f, 0.3f, 0.25f));
+			var door = Build.Node("ContainerDoor", go.transform, new Vector3(0f, 0.3f, 0.25f));
 			Renderer(door, "BravaNia/Interactive Object");
-			var trigger = Node("ContainerTrigger", go.transform);
+			var trigger = Build.Node("ContainerTrigger", go.transform);
 			var box = trigger.AddComponent<BoxCollider>();
 			box.isTrigger = true;
 			box.size = new Vector3(0.7f, 0.5f, 0.4f);
@@ -782,7 +755,7 @@ namespace Host
 			var loot = go.AddComponent<LootContainer>();
 			var lootSlots = new LootContainer.Slot[slots];
 			for (int i = 0; i < slots; i++)
-				lootSlots[i] = new LootContainer.Slot { slotType = kind, slotPosition = Node("Slot" + (i + 1), go.transform, new Vector3(-0.2f + 0.2f * i, 0.1f, 0f)).transform };
+				lootSlots[i] = new LootContainer.Slot { slotType = kind, slotPosition = Build.Node("Slot" + (i + 1), go.transform, new Vector3(-0.2f + 0.2f * i, 0.1f, 0f)).transform };
 			Build.Set(loot, "_slots", lootSlots);
 			Build.Set(io, "_door", door.transform);
 			Build.Set(io, "_isContainer", true);
@@ -793,14 +766,14 @@ namespace Host
 			Build.Set(io, "_closeSound", Clip("ContainerClose"));
 			Build.Set(io, "_lockedSound", Clip("ContainerLocked"));
 			Build.Set(io, "_unlockSound", Clip("ContainerUnlock"));
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		// A shipwreck: two container spots (a locker or a hardcase each) and its marker buoy.
 		static GameObject Shipwreck()
 		{
-			var go = Node("Shipwreck", null);
+			var go = Build.Node("Shipwreck", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(6f, 3f, 14f);
 			Renderer(go, "BravaNia/Terrain Objects/Shipwreck");
 			var spawner = go.AddComponent<LootContainerSpawner>();
@@ -810,54 +783,54 @@ namespace Host
 			for (int i = 0; i < 2; i++)
 				spawns.Add(new LootContainerSpawner.Spawn {
 					Name = "Spawn" + (i + 1),
-					position = Node("ContainerSpawn" + (i + 1), go.transform, new Vector3(0f, 1.6f, -3f + 6f * i)).transform,
+					position = Build.Node("ContainerSpawn" + (i + 1), go.transform, new Vector3(0f, 1.6f, -3f + 6f * i)).transform,
 					containers = new[] {
 						new LootContainerSpawner.Container { Name = "Locker_Small", prefab = locker, rarity = 5f },
 						new LootContainerSpawner.Container { Name = "Hardcase", prefab = hardcase, rarity = 5f } } });
 			Build.Set(spawner, "_containerSpawn", spawns);
-			var marker = Node("Marker", go.transform, new Vector3(0f, 4f, 0f));
+			var marker = Build.Node("Marker", go.transform, new Vector3(0f, 4f, 0f));
 			Renderer(marker, "BravaNia/Terrain Objects/Buoy");
 			marker.AddComponent<Shipwreck_Marker>();
 			Build.Set(spawner, "_shipwreckMarker", marker.transform);
-			SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
 			return Keep(go);
 		}
 
 		// A wreck module: a deck piece with its platform and ladder, and spawn points Items' prefabs fill (JoinItems).
 		static GameObject WreckModule()
 		{
-			var go = Node("WreckModule", null);
+			var go = Build.Node("WreckModule", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
 			Renderer(go, "BravaNia/Terrain Objects/Wreck Module");
 			var module = go.AddComponent<Module>();
 			module.Tags = new[] { "Wreck" };
-			module.FortPlatform = Node("Platform", go.transform, new Vector3(0f, 1f, 0f));
-			module.FortLadder = Node("Ladder", go.transform, new Vector3(2f, 0.5f, 0f));
-			var exit = Node("Exit", go.transform, new Vector3(0f, 0f, 2f)).AddComponent<ModuleConnector>();
+			module.FortPlatform = Build.Node("Platform", go.transform, new Vector3(0f, 1f, 0f));
+			module.FortLadder = Build.Node("Ladder", go.transform, new Vector3(2f, 0.5f, 0f));
+			var exit = Build.Node("Exit", go.transform, new Vector3(0f, 0f, 2f)).AddComponent<ModuleConnector>();
 			exit.Tags = new[] { "Wreck" };
 			exit.IsDefault = true;
 			Build.Set(module, "_objectSpawn", new List<Module.Spawn>());
-			for (int i = 0; i < 3; i++) Node("ObjectSpawn" + (i + 1), go.transform, new Vector3(-1f + i, 1.2f, 0.5f));
-			SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			for (int i = 0; i < 3; i++) Build.Node("ObjectSpawn" + (i + 1), go.transform, new Vector3(-1f + i, 1.2f, 0.5f));
+			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
 			return Keep(go);
 		}
 
 		static GameObject SeaUrchins()
 		{
-			var go = Node("SeaUrchins", null);
+			var go = Build.Node("SeaUrchins", null);
 			Renderer(go, "BravaNia/Terrain Objects/Sea Urchins");
 			var trigger = go.AddComponent<SphereCollider>();
 			trigger.isTrigger = true;
 			trigger.radius = 0.6f;
 			go.AddComponent<SeaUrchins>();
-			SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
 			return Keep(go);
 		}
 
 		// The shark: capsule body, a bait trigger child, mouth points, a tracker tag, and its carcass.
 		static GameObject Shark()
 		{
-			var go = Node("Shark_Tiger", null);
+			var go = Build.Node("Shark_Tiger", null);
 			var body = go.AddComponent<CapsuleCollider>();
 			body.radius = 0.8f;
 			body.height = 4f;
@@ -865,13 +838,13 @@ namespace Host
 			var rb = go.AddComponent<Rigidbody>();
 			rb.useGravity = false;
 			var anim = Animation(go, "Swimming", "Swimming_Left", "Swimming_Right", "Attack", "Attacking", "Damage_Left", "Damage_Right");
-			var trigger = Node("BaitTrigger", go.transform);
+			var trigger = Build.Node("BaitTrigger", go.transform);
 			var sphere = trigger.AddComponent<SphereCollider>();
 			sphere.isTrigger = true;
 			trigger.AddComponent<PiscusTrigger>();
-			var mouth = Node("Mouth", go.transform, new Vector3(0f, 0f, 2f));
-			var mouthPlayer = Node("MouthPlayer", go.transform, new Vector3(0f, 0.3f, 2.2f));
-			var tracker = Node("Tracker", go.transform, new Vector3(0f, 0.9f, -0.5f));
+			var mouth = Build.Node("Mouth", go.transform, new Vector3(0f, 0f, 2f));
+			var mouthPlayer = Build.Node("MouthPlayer", go.transform, new Vector3(0f, 0.3f, 2.2f));
+			var tracker = Build.Node("Tracker", go.transform, new Vector3(0f, 0.9f, -0.5f));
 			Renderer(tracker, "BravaNia/Interactive Object");
 
 			var piscus = go.AddComponent<Piscus_Creature>();
@@ -895,14 +868,14 @@ namespace Host
 			Build.Set(io, "_isDamageable", true);
 			Build.Set(io, "_healthPoints", 100f);
 			Build.Set(io, "_piscusCarcass", SharkCarcass());
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
 			trigger.layer = Layers.IGNORE_RAYCAST;
 			return Keep(go);
 		}
 
 		static GameObject SharkCarcass()
 		{
-			var go = Node("Shark_Carcass", null);
+			var go = Build.Node("Shark_Carcass", null);
 			var body = go.AddComponent<CapsuleCollider>();
 			body.radius = 0.8f;
 			body.height = 4f;
@@ -912,13 +885,13 @@ namespace Host
 			Build.Set(io, "_canDamage", true);
 			Build.Set(io, "_isDamageable", true);
 			Build.Set(io, "_healthPoints", 50f);
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		static GameObject Whale()
 		{
-			var go = Node("Whale", null);
+			var go = Build.Node("Whale", null);
 			var body = go.AddComponent<CapsuleCollider>();
 			body.radius = 2.5f;
 			body.height = 14f;
@@ -927,10 +900,10 @@ namespace Host
 			var source = go.AddComponent<AudioSource>();
 			source.clip = Clip("WhaleCall");
 			var anim = Animation(go, "Swim", "Dive", "RollOver");
-			var airhole = Node("Airhole", go.transform, new Vector3(0f, 2.4f, 3f));
-			var spit = Node("Spit", airhole.transform).AddComponent<ParticleSystem>();
-			var tail = Node("Tail", go.transform, new Vector3(0f, 0f, -7f));
-			var spray = Node("TailSpray", tail.transform).AddComponent<ParticleSystem>();
+			var airhole = Build.Node("Airhole", go.transform, new Vector3(0f, 2.4f, 3f));
+			var spit = Build.Node("Spit", airhole.transform).AddComponent<ParticleSystem>();
+			var tail = Build.Node("Tail", go.transform, new Vector3(0f, 0f, -7f));
+			var spray = Build.Node("TailSpray", tail.transform).AddComponent<ParticleSystem>();
 			var tailForce = tail.AddComponent<Whale_TailForce>();
 
 			var whale = go.AddComponent<Whale_Creature>();
@@ -945,7 +918,7 @@ namespace Host
 			var io = Interactive<InteractiveObject_WHALE>(go, "Whale", InteractiveObjectType.BASE);
 			Build.Set(io, "_isInteractive", true);
 			Build.Set(io, "_invincible", true);
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
 			return Keep(go);
 		}
 
@@ -962,7 +935,7 @@ namespace Host
 
 		static GameObject Turtle()
 		{
-			var go = Node("Green_Sea_Turtle", null);
+			var go = Build.Node("Green_Sea_Turtle", null);
 			go.AddComponent<SphereCollider>().radius = 0.5f;
 			go.AddComponent<Rigidbody>().useGravity = false;
 			SeaCreature(go.AddComponent<Turtle>(), -1f, -15f, 0.8f, 1.5f);
@@ -973,13 +946,13 @@ namespace Host
 			Build.Set(io, "_healthPoints", 30f);
 			Build.Set(io, "_ragdollPrefab", Carcass("Green_Sea_Turtle_Dead", "Green Sea Turtle", InteractiveObjectType.ANIMALS_FISH, 800));
 			Build.Set(io, "_animation", go.GetComponent<Animation>());
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
 			return Keep(go);
 		}
 
 		static GameObject Stingray()
 		{
-			var go = Node("Stingray", null);
+			var go = Build.Node("Stingray", null);
 			go.AddComponent<BoxCollider>().size = new Vector3(1.2f, 0.2f, 1.2f);
 			go.AddComponent<Rigidbody>().useGravity = false;
 			SeaCreature(go.AddComponent<Stingray>(), -2f, -30f, 0.6f, 1.2f);
@@ -990,14 +963,14 @@ namespace Host
 			Build.Set(io, "_healthPoints", 20f);
 			Build.Set(io, "_ragdollPrefab", Carcass("Stingray_Dead", "Stingray", InteractiveObjectType.ANIMALS_STINGRAY, 600));
 			Build.Set(io, "_animation", go.GetComponent<Animation>());
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS_COLLISION);
 			return Keep(go);
 		}
 
 		// A dead creature as food that can be picked up.
 		static GameObject Carcass(string name, string displayName, InteractiveObjectType type, int calories)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			go.AddComponent<BoxCollider>();
 			var io = Interactive<InteractiveObject_FOOD>(go, displayName, type);
 			Build.Set(io, "_classification", InteractiveObjectClassification.Food);
@@ -1006,14 +979,14 @@ namespace Host
 			Build.Set(io, "_canDrag", true);
 			Build.Set(io, "_calories", calories);
 			Build.Set(io, "_servings", 2);
-			SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
 
 		// A fish of FishSystem: Fish, the fish food item, its rigidbody and animator, and the bait a dead fish makes.
 		static Fish Fish(FishSystem.FishSpecies species, string displayName, InteractiveObjectType type, float minSpeed, float maxSpeed)
 		{
-			var go = Node("Fish_" + species, null);
+			var go = Build.Node("Fish_" + species, null);
 			go.AddComponent<SphereCollider>().radius = 0.15f;
 			go.AddComponent<Rigidbody>().useGravity = false;
 			go.AddComponent<Animator>();
@@ -1033,7 +1006,7 @@ namespace Host
 			Build.Set(io, "_servings", 1);
 			// A fish killed in the water draws the sharks near it to inspect the spot (InteractiveObject_FISH.Kill).
 			go.AddComponent<PiscusBait>().Predetors = new[] { PiscusInspectionManager.PiscusType.ALL };
-			SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS);
+			Build.SetLayer(go.transform, Layers.INTERACTIVE_ANIMALS);
 			Keep(go);
 			return fish;
 		}
@@ -1041,19 +1014,19 @@ namespace Host
 		// A follow-spawn detail (grass, shells, seaweed, coral): pooled, drawn only.
 		static GameObject Detail(string name)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			Renderer(go, "BravaNia/Terrain Details/" + name);
-			SetLayer(go.transform, Layers.TERRAIN_DETAILS);
+			Build.SetLayer(go.transform, Layers.TERRAIN_DETAILS);
 			return Keep(go);
 		}
 
 		static GameObject Particle(string name)
 		{
-			var go = Node(name, null);
+			var go = Build.Node(name, null);
 			go.AddComponent<ParticleSystem>();
 			go.AddComponent<MeshRenderer>().sharedMaterial = Material("BravaNia/Particles/" + name);
 			Build.Set(go.AddComponent<ParticlePoolDestroy>(), "_pool", true);
-			SetLayer(go.transform, Layers.PARTICLES);
+			Build.SetLayer(go.transform, Layers.PARTICLES);
 			return Keep(go);
 		}
 
@@ -1061,7 +1034,7 @@ namespace Host
 		// The island's music: SoundtrackManager starts silent and picks the in-game ambience or danger track.
 		public static SoundtrackManager Soundtrack()
 		{
-			var go = Node("Soundtrack", null);
+			var go = Build.Node("Soundtrack", null);
 			go.AddComponent<AudioSource>();
 			var soundtrack = go.AddComponent<SoundtrackManager>();
 			Build.Set(soundtrack, "_tracks_EDITOR", new List<SoundtrackManager.Track> {
@@ -1072,7 +1045,7 @@ namespace Host
 
 		public static EnvironmentAudio EnvironmentAudio()
 		{
-			var go = Node("Environment Audio", null);
+			var go = Build.Node("Environment Audio", null);
 			var source = go.AddComponent<AudioSource>();
 			source.clip = Clip("OceanCalm");
 			source.loop = true;
@@ -1085,7 +1058,7 @@ namespace Host
 
 		public static GameObject Managers()
 		{
-			var go = Node("Managers", null);
+			var go = Build.Node("Managers", null);
 
 			var particles = go.AddComponent<ParticleManager>();
 			particles.waterSplash_Small = Particle("WaterSplash_Small");
@@ -1112,8 +1085,8 @@ namespace Host
 			go.AddComponent<TreeManager>();
 
 			// Fish: one pool per species, a population per biome (every biome the terrain can roll).
-			var fishGo = Node("FishSystem", go.transform);
-			var pool = Node("Pool", fishGo.transform);
+			var fishGo = Build.Node("FishSystem", go.transform);
+			var pool = Build.Node("Pool", fishGo.transform);
 			var fishSystem = fishGo.AddComponent<FishSystem>();
 			var sardine = Fish(FishSystem.FishSpecies.SARDINE, "Sardine", InteractiveObjectType.ANIMALS_FISH, 0.8f, 1.6f);
 			var tang = Fish(FishSystem.FishSpecies.TANG, "Tang", InteractiveObjectType.ANIMALS_FISH, 0.6f, 1.2f);
@@ -1135,7 +1108,7 @@ namespace Host
 				Population(Biome.REEF, tang, 5, lionfish, 3, sardine, 5) });
 
 			// Follow-spawn details around the player: shells everywhere, then per biome.
-			var followGo = Node("FollowSpawn", go.transform);
+			var followGo = Build.Node("FollowSpawn", go.transform);
 			followGo.layer = Layers.TERRAIN_DETAILS;
 			var follow = followGo.AddComponent<FollowSpawn>();
 			Build.Set(follow, "GridObjects2", new[] {

@@ -291,32 +291,9 @@ namespace Host
 		// Clips the items play on the arms besides AnimationManager's (the spear's collect clip).
 		public static readonly List<AnimationClip> ExtraArmClips = new List<AnimationClip>();
 
-		public static GameObject Node(string name, Transform parent)
-		{
-			var go = new GameObject(name);
-			if (parent != null)
-			{
-				// As a scene holds it: placed in its parent's space, not left where it was made.
-				go.transform.parent = parent;
-				go.transform.localPosition = Vector3.zero;
-				go.transform.localRotation = Quaternion.identity;
-				go.transform.localScale = Vector3.one;
-			}
-			return go;
-		}
-
-		public static GameObject Node(string name, Transform parent, Vector3 localPosition)
-		{
-			var go = Node(name, parent);
-			go.transform.localPosition = localPosition;
-			return go;
-		}
-
-		public static void SetLayer(Transform t, int layer)
-		{
-			t.gameObject.layer = layer;
-			foreach (Transform child in t) SetLayer(child, layer);
-		}
+		public static GameObject Node(string name, Transform parent) { return Build.Node(name, parent); }
+		public static GameObject Node(string name, Transform parent, Vector3 localPosition) { return Build.Node(name, parent, localPosition); }
+		public static void SetLayer(Transform t, int layer) { Build.SetLayer(t, layer); }
 
 		public static LayerMask Mask(params int[] layers)
 		{

@@ -269,11 +269,7 @@ namespace Host
 
 		public static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false, false); }
 
-		public static void SetLayer(Transform t, int layer)
-		{
-			t.gameObject.layer = layer;
-			foreach (Transform child in t) SetLayer(child, layer);
-		}
+		public static void SetLayer(Transform t, int layer) { Build.SetLayer(t, layer); }
 
 		public static GeneralMenu General(Transform options, UIButton tab)
 		{
