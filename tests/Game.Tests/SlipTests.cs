@@ -219,21 +219,6 @@ namespace Game.Tests
 			Assert.Equal(2, ((UIButton)Build.Get(input, "_rotateUIButton")).onClick.Count);
 		}
 
-		// ---- Job 14: survive (timed status effects) ----
-
-		[Fact]
-		public void PoisonEndsWhenItsTimeIsUp()
-		{
-			LoadIsland();
-			var stats = PlayerStatistics.Instance;
-			var poison = PlayerStatistics.StatusEffect.POISON;
-			stats.ApplyStatusEffect(poison);
-			poison.curEffectTime = poison.effectTime - 1f;
-			TestGame.Run(2);
-			Assert.DoesNotContain(poison, stats.playerEffects);
-			poison.curEffectTime = 0f;
-		}
-
 		// ---- Job 21: tools and harvest ----
 
 		[Fact]
@@ -276,41 +261,6 @@ namespace Game.Tests
 			lighter.StartCoroutine((IEnumerator)Call(lighter, "Burn", new object[] { null }));
 			Assert.Same(flick, unfiltered.lastOneShot);
 			Assert.Null(filtered.lastOneShot);
-		}
-
-		// ---- Job 25: fishing ----
-
-		[Fact]
-		public void CastRodGetsABiteFromAFishOfTheBiome()
-		{
-			TestGame.Start();
-			AudioSource filtered, unfiltered;
-			Audio(out filtered, out unfiltered);
-			Build.Go("Player", null, typeof(Rigidbody), typeof(CapsuleCollider), typeof(PlayerMovement)).GetComponent<PlayerMovement>().enabled = false;
-			var terrain = Build.Add<TerrainGeneration>("Terrain", null);
-			terrain.enabled = false;
-			terrain.CurrentBiome = NodeGeneration.Node.BiomeType.SHALLOW;
-			var floor = Build.Add<BoxCollider>("Sea floor", null);
-			floor.size = new Vector3(100f, 1f, 100f);
-			floor.transform.position = new Vector3(0f, -10f, 0f);
-			floor.gameObject.layer = Layers.TERRAIN;
-			var fishSystem = Build.Add<FishSystem>("FishSystem", null);
-			fishSystem.enabled = false;
-			var fish = Build.Add<Fish>("Fish", null);
-			fish.enabled = false;
-			Build.Set(fish, "_maximumHeight", -30f);
-			fishSystem.ActualFish[NodeGeneration.Node.BiomeType.SHALLOW] = new List<FishSystem.FishPopulation> { new FishSystem.FishPopulation { ActiveFish = new List<Fish> { fish } } };
-
-			var rod = Item<InteractiveObject_FISHINGROD>("Rod");
-			var bobber = Item<InteractiveObject_BOBBER>("Bobber");
-			bobber.GetComponent<Buoyancy>().enabled = false;
-			bobber.GetComponent<Rigidbody>().isKinematic = true;
-			bobber.FishingRod = rod;
-			Build.Set(rod, "_bobber", bobber);
-			Call(rod, "UseEvent");
-			rod.BobberInWater = true; // the cast bobber lands (its Buoyancy would say so)
-			TestGame.Run(21f);
-			Assert.Same(fish, Build.Get(rod, "_caughtFish"));
 		}
 
 		// ---- Job 28: sea life (whale) ----

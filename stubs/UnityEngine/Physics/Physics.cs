@@ -294,11 +294,12 @@ namespace UnityEngine
 				{
 					rb.transform.position += Vector3.up * lift;
 					if (rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
-					// Resting on something, it slides to a stop (Unity's default friction, 0.6).
+					// Resting on something and not pushed along, it slides to a stop (Unity's default friction, 0.6).
 					Vector3 slide = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
 					float speed = slide.magnitude, slowed = Mathf.Max(0f, speed - 0.6f * gravity.magnitude * dt);
-					if (speed > 0f) rb.velocity = new Vector3(slide.x * slowed / speed, rb.velocity.y, slide.z * slowed / speed);
+					if (speed > 0f && !rb.pushed) rb.velocity = new Vector3(slide.x * slowed / speed, rb.velocity.y, slide.z * slowed / speed);
 				}
+				rb.pushed = false;
 			}
 			return now;
 		}

@@ -45,14 +45,17 @@ namespace UnityEngine
 			}
 		}
 
+		// Pushed by a force since the last physics step: a driven body is not slowed by friction that step.
+		internal bool pushed;
+
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			if (!isKinematic) velocity += Change(force, mass, mode);
+			if (!isKinematic) { velocity += Change(force, mass, mode); pushed = true; }
 		}
 
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
-			if (!isKinematic) angularVelocity += Change(torque, mass, mode);
+			if (!isKinematic) { angularVelocity += Change(torque, mass, mode); pushed = true; }
 		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
