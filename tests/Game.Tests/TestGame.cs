@@ -17,6 +17,11 @@ namespace Game.Tests
 		{
 			DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
+			// The settings a fresh process starts with, whatever an earlier test left in them.
+			global::Options.GeneralSettings = new GeneralSettings();
+			global::Options.GraphicsSettings = GraphicsPreset.HIGH;
+			global::Options.AudioSettings = new AudioSettings();
+			global::Options.InputSettings = new InputSettings();
 			Host.Scenes.Start(DataFolder);
 		}
 
