@@ -210,7 +210,7 @@ namespace UnityEngine
 		static HashSet<Pair> Move(List<Collider> all, float dt)
 		{
 			HashSet<Pair> now = new HashSet<Pair>();
-			Dictionary<Rigidbody, List<Collider>> own = new Dictionary<Rigidbody, List<Collider>>();
+			Dictionary<Rigidbody, List<int>> own = new Dictionary<Rigidbody, List<int>>();
 			List<Collider> solid = new List<Collider>();
 			List<Rigidbody> solidBody = new List<Rigidbody>();
 			foreach (Collider c in all)
@@ -219,9 +219,9 @@ namespace UnityEngine
 				Rigidbody rb = c.attachedRigidbody;
 				solid.Add(c); solidBody.Add(rb);
 				if (rb == null) continue;
-				List<Collider> list;
-				if (!own.TryGetValue(rb, out list)) own[rb] = list = new List<Collider>();
-				list.Add(c);
+				List<int> list;
+				if (!own.TryGetValue(rb, out list)) own[rb] = list = new List<int>();
+				list.Add(solid.Count - 1);
 			}
 			Bounds[] solidBounds = new Bounds[solid.Count];
 			for (int i = 0; i < solid.Count; i++) if (!(solid[i] is TerrainCollider)) solidBounds[i] = solid[i].bounds;
@@ -259,11 +259,12 @@ namespace UnityEngine
 					rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
 				}
 
-				List<Collider> mine;
+				List<int> mine;
 				if (!own.TryGetValue(rb, out mine)) continue;
-				float lift = 0f;
-				foreach (Collider self in mine)
+				float lift = 0f, carried = 0f;
+				foreach (int k in mine)
 				{
+					Collider self = solid[k];
 					Bounds b = self.bounds;
 					for (int i = 0; i < solid.Count; i++)
 					{
@@ -280,12 +281,16 @@ namespace UnityEngine
 						}
 						else
 						{
-							// A collider is landed on only from above: a body that was already inside it (one started there) passes on.
+							// A collider is landed on only from above: a body that was already inside it (one started there) passes on;
+							// one that rested on it last step stays on it as it rises.
 							Bounds ob = solidBounds[i];
-							if (!BoxesOverlap(b, ob) || b.center.y < ob.center.y || b.min.y - (rb.transform.position.y - startY) < ob.max.y - 0.01f) continue;
+							bool resting = contacts.Contains(new Pair(self, other));
+							if (!BoxesOverlap(b, Grow(ob, 0.01f)) || b.center.y < ob.center.y || (!resting && b.min.y - (rb.transform.position.y - startY) < ob.max.y - 0.01f)) continue;
 							top = ob.max.y;
 						}
 						if (b.min.y > top + 0.01f) continue;
+						// Resting on a moving body, it goes up and down with it.
+						if (top - b.min.y >= lift) carried = solidBody[i] != null ? solidBody[i].velocity.y : 0f;
 						lift = Mathf.Max(lift, top - b.min.y);
 						now.Add(new Pair(self, other));
 					}
@@ -293,13 +298,15 @@ namespace UnityEngine
 				if (lift > 0f)
 				{
 					rb.transform.position += Vector3.up * lift;
-					if (rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+					if (rb.velocity.y < carried) rb.velocity = new Vector3(rb.velocity.x, carried, rb.velocity.z);
 					// Resting on something and not pushed along, it slides to a stop (Unity's default friction, 0.6).
 					Vector3 slide = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
 					float speed = slide.magnitude, slowed = Mathf.Max(0f, speed - 0.6f * gravity.magnitude * dt);
 					if (speed > 0f && !rb.pushed) rb.velocity = new Vector3(slide.x * slowed / speed, rb.velocity.y, slide.z * slowed / speed);
 				}
 				rb.pushed = false;
+				// Bodies moved later in the step meet this one where it is now.
+				foreach (int k in mine) solidBounds[k] = solid[k].bounds;
 			}
 			return now;
 		}
