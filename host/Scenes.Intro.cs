@@ -201,9 +201,9 @@ namespace Host
 			Build.Set(ocean, "_material", new Material(Shader.Find("BravaNia/Ocean/Ocean")));
 			Build.Set(ocean, "_material_LOD", new Material(Shader.Find("BravaNia/Ocean/Ocean LOD")));
 			Build.Set(ocean, "_underwaterMaterial", new Material(Shader.Find("BravaNia/Ocean/Ocean Underwater Surface")));
-			Build.Set(ocean, "_aboveVisibilityCurve", IntroCurve(0f, 150f, 0.5f, 600f, 1f, 150f));
-			Build.Set(ocean, "_belowVisibilityCurve", IntroCurve(0f, 10f, 0.5f, 40f, 1f, 10f));
-			Build.Set(ocean, "_tideCurve", IntroCurve(0f, 0f, 0.5f, 1f, 1f, 0f));
+			Build.Set(ocean, "_aboveVisibilityCurve", IslandParts.Curve(0f, 150f, 0.5f, 600f, 1f, 150f));
+			Build.Set(ocean, "_belowVisibilityCurve", IslandParts.Curve(0f, 10f, 0.5f, 40f, 1f, 10f));
+			Build.Set(ocean, "_tideCurve", IslandParts.Curve(0f, 0f, 0.5f, 1f, 1f, 0f));
 			Build.Set(ocean, "_reflectionCamera", (Camera)Build.Get(cameras, "_reflectionCamera"));
 			Build.Set(ocean, "_refractionCamera", (Camera)Build.Get(cameras, "_refractionCamera"));
 			Build.Set(ocean, "_planktonSystem", plankton);
@@ -233,9 +233,9 @@ namespace Host
 			var atmosphere = go.AddComponent<Atmosphere>();
 			var storm = go.AddComponent<AtmosphereStorm>();
 			Build.Set(storm, "_weatherEvents", new List<WeatherEvent>());
-			Build.Set(atmosphere, "_sunIlluminary", IntroIlluminary(sun, sunLight, sunRenderer, 1f));
-			Build.Set(atmosphere, "_moonIlluminary", IntroIlluminary(moon, moonLight, moonRenderer, 0.3f));
-			Build.Set(atmosphere, "_oceanTemperatureThermocline", IntroCurve(0f, 1f, 1f, 33.8f / 75f));
+			Build.Set(atmosphere, "_sunIlluminary", IslandParts.Illuminary(sun, sunLight, sunRenderer, 1f, new Gradient()));
+			Build.Set(atmosphere, "_moonIlluminary", IslandParts.Illuminary(moon, moonLight, moonRenderer, 0.3f, new Gradient()));
+			Build.Set(atmosphere, "_oceanTemperatureThermocline", IslandParts.Curve(0f, 1f, 1f, 33.8f / 75f));
 			Build.Set(atmosphere, "_transmittance", PlayerKit.Texture("Transmittance"));
 			// The inscatter table is a strip whose height is the square root of its width.
 			var inscatter = new Texture2D(256, 16);
@@ -243,23 +243,6 @@ namespace Host
 			Build.Set(atmosphere, "_inscatter", inscatter);
 			Build.Set(atmosphere, "_irradiance", PlayerKit.Texture("Irradiance"));
 			return atmosphere;
-		}
-
-		static Atmosphere.Illuminary IntroIlluminary(GameObject go, Light light, Renderer renderer, float intensity)
-		{
-			var illuminary = new Atmosphere.Illuminary { Light = light, Renderer = renderer };
-			Build.Set(illuminary, "_gameObject", go);
-			Build.Set(illuminary, "_intensity", intensity);
-			Build.Set(illuminary, "_effects", new List<MonoBehaviour>());
-			Build.Set(illuminary, "_gradient", new Gradient());
-			return illuminary;
-		}
-
-		static AnimationCurve IntroCurve(params float[] timeValue)
-		{
-			var curve = new AnimationCurve();
-			for (int i = 0; i + 1 < timeValue.Length; i += 2) curve.AddKey(timeValue[i], timeValue[i + 1]);
-			return curve;
 		}
 
 		// A particle effect prefab (splashes, bubbles, the explosions).

@@ -316,7 +316,7 @@ namespace Host
 			return atmosphere;
 		}
 
-		static Atmosphere.Illuminary Illuminary(GameObject go, Light light, Renderer renderer, float intensity, Gradient gradient)
+		public static Atmosphere.Illuminary Illuminary(GameObject go, Light light, Renderer renderer, float intensity, Gradient gradient)
 		{
 			var i = new Atmosphere.Illuminary();
 			Build.Set(i, "_gameObject", go);

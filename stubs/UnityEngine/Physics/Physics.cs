@@ -284,8 +284,8 @@ namespace UnityEngine
 							// A collider is landed on only from above: a body that was already inside it (one started there) passes on;
 							// one that rested on it last step stays on it as it rises.
 							Bounds ob = solidBounds[i];
-							bool resting = contacts.Contains(new Pair(self, other));
-							if (!BoxesOverlap(b, Grow(ob, 0.01f)) || b.center.y < ob.center.y || (!resting && b.min.y - (rb.transform.position.y - startY) < ob.max.y - 0.01f)) continue;
+							if (!BoxesOverlap(b, Grow(ob, 0.01f)) || b.center.y < ob.center.y
+								|| (b.min.y - (rb.transform.position.y - startY) < ob.max.y - 0.01f && !contacts.Contains(new Pair(self, other)))) continue;
 							top = ob.max.y;
 						}
 						if (b.min.y > top + 0.01f) continue;
