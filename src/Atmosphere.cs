@@ -526,14 +526,14 @@ public class Atmosphere : Singleton<Atmosphere>, ISaveable {
         float normalizedMonth = 1.0f / 12.0f;
 
         // Clears the curves and rebuilds them from the month table, so keys set in the inspector
-        // are replaced. Keys sit at i/12, from 0 to 11/12.
+        // are replaced. Keys sit at i/12, from 0 to 11/12, and January again at 12/12.
         _temperatureMinYear.keys = null;
         _temperatureMaxYear.keys = null;
         _temperatureApparentMinYear.keys = null;
         _temperatureApparentMaxYear.keys = null;
 
-        for (int i = 0; i < _months.Length; i++) {
-            Month month = _months [i];
+        for (int i = 0; i <= _months.Length; i++) {
+            Month month = _months [i % _months.Length];
 
             // Apparent temperature is the heat index of each month's min and max at that month's
             // humidity, in Fahrenheit.
@@ -577,11 +577,11 @@ public class Atmosphere : Singleton<Atmosphere>, ISaveable {
         }
 
         // The fraction of the month elapsed blends this month's climate keys with the next
-        // month's, and December wraps to January. Example: day 15 of a 30-day month gives blend
-        // 0.5.
+        // month's, and December blends towards January's key at 12/12. Example: day 15 of a
+        // 30-day month gives blend 0.5.
         float blend = (float) _day / (float) _months [_month].Days;
 
-        float normalizedMonth = Mathf.Lerp (((float) minIndex * normalizedYear), ((float) maxIndex * normalizedYear), blend);
+        float normalizedMonth = Mathf.Lerp (((float) minIndex * normalizedYear), ((float) (minIndex + 1) * normalizedYear), blend);
 
         float minTemp = _temperatureMinYear.Evaluate (normalizedMonth);
         float maxTemp = _temperatureMaxYear.Evaluate (normalizedMonth);

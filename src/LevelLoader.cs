@@ -78,9 +78,9 @@ public class LevelLoader : MonoBehaviour
         Singleton<Fader>.Instance.FadeIn(fadeDuration);
 
         float timer = 0.0f;
-        // Volume rises by deltaTime / fadeDuration each frame, reaching about 1 after fadeDuration
-        // seconds; it is then set to exactly 1.
-        float rate = 1.0f / fadeDuration;
+        // Volume rises by deltaTime / fadeDuration of the master volume each frame, reaching about
+        // it after fadeDuration seconds; it is then set to exactly the master volume.
+        float rate = Options.AudioSettings.MasterVolume / fadeDuration;
 
         while (timer < fadeDuration)
         {
@@ -89,7 +89,7 @@ public class LevelLoader : MonoBehaviour
             yield return null;
         }
 
-        AudioListener.volume = 1f;
+        AudioListener.volume = Options.AudioSettings.MasterVolume;
         Singleton<PlayerMovement>.Instance.IsBusy.Reset();
         Singleton<CameraMovement>.Instance.IsBusy.Reset();
 

@@ -348,9 +348,9 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
 		{
 			if((_inspectPos - _transform.position).magnitude < _inspectRadius)
 			{
-				// Disturbances more than 120 units from the home anchor are ignored, which keeps
-				// inspection inside the biome.
-				if((_inspectPos - _transform.parent.position).magnitude < 120)
+				// Disturbances more than 120 units from the biome centre (the home anchor at sea
+				// level) are ignored, which keeps inspection inside the biome.
+				if((_inspectPos - _biomeCenter).magnitude < 120)
 				{
 					_inspectPos = ClampToBounds(_inspectPos);
 					_inspectionPosition = _inspectPos;

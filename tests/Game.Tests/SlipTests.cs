@@ -1,4 +1,4 @@
-// The slips of issue 12, each shown through the job it breaks (job numbers of shared/JOBS.md).
+// The slips of issues 12 and 17, each shown through the job it breaks (job numbers of shared/JOBS.md).
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -196,6 +196,19 @@ namespace Game.Tests
 			Assert.Equal(Quality_OFF_ULTRA.HIGH, Options.GraphicsSettings.Reflections);
 		}
 
+		// ---- Job 11: options, audio (the master volume after a level load) ----
+
+		[Fact]
+		public void LevelLoadFadesInToTheSavedMasterVolume()
+		{
+			TestGame.Start();
+			Options.AudioSettings.MasterVolume = 0.5f;
+			SetState(GameState.NEW_GAME);
+			MainMenu.Instance.LoadLevel(2);
+			TestGame.Run(8);
+			Assert.Equal(0.5f, AudioListener.volume, 3);
+		}
+
 		// ---- Jobs 9 and 12: options menu tabs, input rebind buttons ----
 
 		[Fact]
@@ -261,6 +274,36 @@ namespace Game.Tests
 			lighter.StartCoroutine((IEnumerator)Call(lighter, "Burn", new object[] { null }));
 			Assert.Same(flick, unfiltered.lastOneShot);
 			Assert.Null(filtered.lastOneShot);
+		}
+
+		// ---- Job 26: clock and calendar (December's temperature) ----
+
+		[Fact]
+		public void DecembersTemperatureStaysBetweenDecemberAndJanuary()
+		{
+			LoadIsland();
+			var atmosphere = Atmosphere.Instance;
+			Build.Set(atmosphere, "_month", 11);
+			Build.Set(atmosphere, "_day", 7);
+			atmosphere.TimeOfDay = 12f;
+			TestGame.Frame();
+			Assert.InRange(atmosphere.Temperature, 80.1f, 81.2f);
+		}
+
+		// ---- Job 28: sea life (a shark drawn to a fish killed near the surface) ----
+
+		[Fact]
+		public void ASharkInspectsAFishKilledNearTheSurface()
+		{
+			LoadIsland();
+			var shark = Object.FindObjectOfType<Piscus_Creature>();
+			var fish = Object.FindObjectOfType<InteractiveObject_FISH>();
+			var spot = new Vector3(shark.transform.position.x, -1f, shark.transform.position.z);
+			fish.transform.position = spot;
+			shark.transform.position = spot + Vector3.down * 2f;
+			shark.currentState = Piscus_Creature.BehaviourState.Explore;
+			fish.Kill();
+			Assert.Equal(Piscus_Creature.BehaviourState.InspectTarget, shark.currentState);
 		}
 
 		// ---- Job 28: sea life (whale) ----
