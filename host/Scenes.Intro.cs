@@ -14,7 +14,8 @@
 //                          (the camera's seat), Player Start, Trolley with the Cocktail Items (0 11.7 3.2), Crafting
 //                          Spot (0 10.9 2: stand here), Barrier, Monitor, Dim Light, Back Lights, Jet Engine, Turbulence
 //   Crashed Jet            PrivateJet._jetCrashed under water: Crashed Monitor, explosion points, Final Explosion
-//   Underwater Props, Water Impact, Crash Position (0 -3 15), Life Raft (0 0.5 22: stand on it to end the intro)
+//   Underwater Props, Water Impact, Crash Position (0 -3 15), Life Raft (0 0.5 22: stand on it to end the intro;
+//                          its Boarding Ladder, a Ladders trigger on the side facing the crash, leads up from the water)
 using System.Collections.Generic;
 using UnityEngine;
 using Prinelix.PostEffects;
@@ -123,6 +124,8 @@ namespace Host
 			raftCollider.center = new Vector3(0f, -0.4f, 0f);
 			raftCollider.size = new Vector3(2f, 0.4f, 2f);
 			PlayerKit.Renderer(raft, "LifeRaft");
+			// Its boarding ladder on the side the player swims up to: from the water W climbs over the edge onto the raft.
+			IslandParts.Ladder(PlayerKit.Node("Boarding Ladder", raft.transform, new Vector3(0f, -0.5f, -1.1f)), new Vector3(1f, 0.9f, 0.8f));
 			var explosion = IntroParticle("Explosion", t);
 
 			// ---------- PrivateJet and its tutorial ----------

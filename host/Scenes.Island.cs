@@ -165,6 +165,17 @@ namespace Host
 			return io;
 		}
 
+		// A ladder: a trigger the casts pass through, whose Ladders makes the player climb while he is in it (and keeps
+		// the object it belongs to, io, from being dragged meanwhile).
+		public static void Ladder(GameObject go, Vector3 size, InteractiveObject io = null)
+		{
+			go.layer = Layers.IGNORE_RAYCAST;
+			var rungs = go.AddComponent<BoxCollider>();
+			rungs.isTrigger = true;
+			rungs.size = size;
+			Build.Set(go.AddComponent<Ladders>(), "_io", io);
+		}
+
 		// ---------- cameras ----------
 		public static Cameras Cameras()
 		{

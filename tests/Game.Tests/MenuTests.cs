@@ -200,7 +200,7 @@ namespace Game.Tests
 		static string Note() { return Menu.Text("UI Root/Notification/Background/Label"); }
 
 		// Holds a key until a condition holds (at most the given seconds).
-		static void HoldUntil(KeyCode key, Func<bool> done, float seconds = 20f)
+		internal static void HoldUntil(KeyCode key, Func<bool> done, float seconds = 20f)
 		{
 			EngineHost.Hold(key);
 			for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) TestGame.Frame();
@@ -215,7 +215,8 @@ namespace Game.Tests
 
 		// Job 3: the intro played through as its notifications ask: walk to the trolley, craft the cocktail,
 		// take the lighter from the inventory, light and drink the cocktail, go back to the seat, live through
-		// the crash and swim up to the life raft. The end stores Completed_Tutorial and loads the island.
+		// the crash, swim up to the life raft and climb aboard by its ladder. The end stores Completed_Tutorial
+		// and loads the island.
 		[Fact]
 		public void Job03_IntroTutorialAndCrashEndOnTheRaftAndLoadTheIsland()
 		{
@@ -258,12 +259,10 @@ namespace Game.Tests
 			LookUntil(1f, () => Camera.main.transform.forward.y > 0.6f);
 			HoldUntil(KeyCode.W, () => player.isFloating);
 			LookUntil(-1f, () => Camera.main.transform.forward.y < 0f);
-			HoldUntil(KeyCode.W, () => player.transform.position.z >= 20.3f);
-
-			// The physics stand-in lets a swimmer pass through the raft's collider instead of climbing onto it, so
-			// the player is put where climbing on would leave him, standing on the raft.
-			var raft = TestGame.Find("Intro/Life Raft").transform;
-			player.transform.position = raft.position + new Vector3(0f, 0.6f, 0f);
+			// W swims on to the raft's boarding ladder, climbs it and goes over the edge onto the raft.
+			HoldUntil(KeyCode.W, () => player.onLadder);
+			Assert.True(player.onLadder);
+			HoldUntil(KeyCode.W, () => player.transform.position.z > 21.5f && player.grounded, 5f);
 			for (int i = 0; i < 20 && EngineHost.Find("Intro") != null; i++) TestGame.Run(1f);
 			TestGame.Run(2f);
 			Assert.Equal(1, PlayerPrefs.GetInt("Completed_Tutorial"));
