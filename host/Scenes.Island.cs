@@ -823,6 +823,8 @@ namespace Host
 			Build.Set(module, "_objectSpawn", new List<Module.Spawn>());
 			for (int i = 0; i < 3; i++) Build.Node("ObjectSpawn" + (i + 1), go.transform, new Vector3(-1f + i, 1.2f, 0.5f));
 			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			// The ladder at the deck's edge, from halfway down its side to half a metre above it.
+			Ladder(module.FortLadder, new Vector3(0.4f, 1f, 0.6f));
 			return Keep(go);
 		}
 

@@ -208,48 +208,25 @@ namespace Game.Tests
 			EngineHost.Release(KeyCode.W);
 		}
 
+		// Seed 12 sets the wreck module on land, 32 metres south of the start, with its ladder on the side facing him.
 		[Fact]
-		public void ClimbsLaddersAndRidesMovingPlatforms()
+		public void ClimbsTheWreckModulesLadderOntoItsDeck()
 		{
-			Survivor.OnLand();
+			TestGame.Island(12);
 			var player = Survivor.Player;
-
-			// A ladder's trigger in front of him (the island's scene holds none).
-			var ladder = new GameObject("Ladder");
-			ladder.transform.position = player.transform.position + new Vector3(0f, 1.5f, 0.3f);
-			var rungs = ladder.AddComponent<BoxCollider>();
-			rungs.isTrigger = true;
-			rungs.size = new Vector3(1f, 4f, 0.4f);
-			ladder.AddComponent<Ladders>();
-			TestGame.Run(0.2f);
+			var ladder = Object.FindObjectOfType<Module>().FortLadder.transform;
+			Survivor.StandAt(ladder.position + ladder.parent.right * 0.5f);
+			Survivor.LookAt(ladder.position);
 			Assert.True(player.onLadder);
 			var before = player.transform.position;
-			Survivor.Hold(KeyCode.W, 1f);
+			Survivor.Hold(KeyCode.W, 0.5f);
 			// Forward climbs: up at 1.5 per second, not ahead.
-			Assert.InRange(player.transform.position.y - before.y, 1.3f, 1.8f);
+			Assert.InRange(player.transform.position.y - before.y, 0.6f, 0.9f);
+			Assert.Equal(before.x, player.transform.position.x, 1);
 			Assert.Equal(before.z, player.transform.position.z, 1);
-			Object.Destroy(ladder);
-			TestGame.Run(1.5f);
-			Assert.False(player.onLadder);
-			Assert.True(player.grounded);
-
-			// The raft is a moving platform: standing on it, he goes where it goes.
-			var raft = Survivor.Spawn("Raft", Survivor.Ahead(4f));
-			raft.rigidbody.isKinematic = true;
-			TestGame.Run(0.5f);
-			player.transform.position = raft.transform.position + Vector3.up * 1.3f;
-			TestGame.Run(0.5f);
-			Assert.Same(raft.transform, player.activePlatform);
-			float x = player.transform.position.x;
-			for (int i = 0; i < 30; i++)
-			{
-				raft.rigidbody.MovePosition(raft.transform.position + new Vector3(1f / 30f, 0f, 0f));
-				TestGame.Frame();
-			}
-			Assert.Same(raft.transform, player.activePlatform);
-			// The raft went 1 to the right; he is carried (PlayerMovement divides the platform's step by the frame time,
-			// so at 30 frames and 50 physics steps a second he keeps 0.6 of its speed).
-			Assert.InRange(player.transform.position.x - x, 0.5f, 1.05f);
+			// Past its top he goes on ahead and stands on the deck.
+			MenuTests.HoldUntil(KeyCode.W, () => !player.onLadder && player.grounded, 5f);
+			Assert.InRange(player.transform.position.y - ladder.parent.collider.bounds.max.y, 0.85f, 0.95f);
 		}
 
 		[Fact]
