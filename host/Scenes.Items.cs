@@ -704,6 +704,8 @@ namespace Host
 					triggers[i] = side.AddComponent<FoundationTrigger_RAFT>();
 				}
 				Build.Set(raft, "_raftFoundationTriggers", triggers);
+				// Its boarding ladder on the right side (+x): from the water W climbs over the edge onto it.
+				IslandParts.Ladder(Node("Boarding Ladder", raft.transform, new Vector3(1.55f, -0.15f, 0f)), new Vector3(0.7f, 0.9f, 1f), raft);
 				return raft.gameObject;
 			}
 
