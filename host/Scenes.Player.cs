@@ -86,7 +86,10 @@ namespace Host
 			var stored = PlayerKit.Node("Inventory", body.transform);
 			var dragging = PlayerKit.Node("Dragging Joint", body.transform);
 			dragging.AddComponent<Rigidbody>().isKinematic = true;
+			// Stiff enough to carry a log (mass 2) about 0.4 under the point it is dragged to (which PlayerCrafting lifts 0.2).
 			var joint = dragging.AddComponent<SpringJoint>();
+			joint.spring = 50f;
+			joint.damper = 5f;
 
 			var audioGo = PlayerKit.Node("Audio", body.transform);
 			audio.sourceDrowning = PlayerKit.Node("Drowning", audioGo.transform).AddComponent<AudioSource>();

@@ -507,52 +507,48 @@ namespace Game.Tests
 		[Fact]
 		public void DragsAnItemAndThrowsIt()
 		{
-			Survivor.OnLand();
+			TestGame.Island(Survivor.LandSeed);
 			var crafting = PlayerCrafting.Instance;
 			var joint = Field<SpringJoint>(crafting, "_draggingJoint");
-			var coconut = Survivor.Spawn("Coconut", Survivor.Ahead(2f));
-			TestGame.Run(0.5f);
-			Survivor.LookAt(coconut.transform.position);
+			var log = ItemTests.Placed<InteractiveObject>("Log");
+			ItemTests.Aim(log);
 
 			EngineHost.Hold(KeyCode.Mouse1);
 			TestGame.Run(0.2f);
 			Assert.True(crafting.IsDragging);
-			Assert.Same(coconut, crafting.DraggingObject);
-			Assert.True(coconut.IsDragging);
-			Assert.Same(coconut.rigidbody, joint.connectedBody);
-			Assert.Equal(8f, coconut.rigidbody.drag);
-			// Looking up moves the joint along the crosshair, at the distance it was grabbed (the spring pulling the item
-			// after it is the physics engine's).
-			float distance = Vector3.Distance(Camera.main.transform.position, coconut.transform.position);
+			Assert.Same(log, crafting.DraggingObject);
+			Assert.True(log.IsDragging);
+			Assert.Same(log.rigidbody, joint.connectedBody);
+			Assert.Equal(8f, log.rigidbody.drag);
+			// Turning the view moves the joint along the crosshair, at the distance it was grabbed and 0.2 higher, and its
+			// spring carries the log after it (hung by the point it was grabbed at, its middle lies lower).
+			float distance = Vector3.Distance(Camera.main.transform.position, joint.transform.position);
 			Survivor.Turn(0f, 0f);
 			var camera = Camera.main.transform;
 			var target = camera.position + camera.forward * distance + new Vector3(0f, 0.2f, 0f);
 			Assert.True(Vector3.Distance(target, joint.transform.position) < 0.3f);
+			Assert.True(new Vector2(target.x - log.transform.position.x, target.z - log.transform.position.z).magnitude < 0.6f);
 
+			// Letting go drops it.
+			EngineHost.Release(KeyCode.Mouse1);
+			TestGame.Run(0.5f);
+			Assert.False(crafting.IsDragging);
+			Assert.Null(joint.connectedBody);
+			Assert.False(log.IsDragging);
+			Assert.Equal(log.OriginalDrag, log.rigidbody.drag);
+
+			// UseItem while dragging throws it, at 6 a second along his facing.
+			ItemTests.Aim(log);
+			EngineHost.Hold(KeyCode.Mouse1);
+			TestGame.Run(0.2f);
 			Survivor.Press(KeyCode.Mouse0);
 			TestGame.Frame();
 			Assert.False(crafting.IsDragging);
-			Assert.Null(joint.connectedBody);
-			Assert.False(coconut.IsDragging);
-			// Thrown at 6 a second along his facing.
-			Assert.InRange(Vector3.Dot(coconut.rigidbody.velocity, Survivor.Player.transform.forward), 5f, 6.1f);
+			Assert.InRange(Vector3.Dot(log.rigidbody.velocity, Survivor.Player.transform.forward), 5f, 6.1f);
 			EngineHost.Release(KeyCode.Mouse1);
-			var from = coconut.transform.position;
+			var from = log.transform.position;
 			TestGame.Run(0.5f);
-			Assert.True(coconut.transform.position.z > from.z + 2f);
-
-			// Letting go without Use drops it where it is.
-			var stick = Survivor.Spawn("Stick", Survivor.Ahead(1.8f, 0.6f));
-			TestGame.Run(0.5f);
-			Survivor.LookAt(stick.transform.position);
-			EngineHost.Hold(KeyCode.Mouse1);
-			TestGame.Run(0.2f);
-			Assert.Same(stick, crafting.DraggingObject);
-			EngineHost.Release(KeyCode.Mouse1);
-			TestGame.Run(0.2f);
-			Assert.False(crafting.IsDragging);
-			Assert.Equal(0f, stick.rigidbody.velocity.magnitude, 1);
-			Assert.Equal(stick.OriginalDrag, stick.rigidbody.drag);
+			Assert.True(log.transform.position.z > from.z + 2f);
 		}
 	}
 }

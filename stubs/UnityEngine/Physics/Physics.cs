@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights); each fixed step moves bodies by their velocity and gravity, lifts them onto what they land on (collision enter/exit; friction stops them sliding there) and sends trigger enter/exit.
+// Stand-in for Unity's Physics (engine, not rebuilt): rays, sphere casts and overlaps against the world bounds of enabled colliders (terrain against its heights); each fixed step pulls spring joints' bodies, moves bodies by their velocity and gravity, lifts them onto what they land on (collision enter/exit; friction stops them sliding there) and sends trigger enter/exit.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -225,6 +225,21 @@ namespace UnityEngine
 			}
 			Bounds[] solidBounds = new Bounds[solid.Count];
 			for (int i = 0; i < solid.Count; i++) if (!(solid[i] is TerrainCollider)) solidBounds[i] = solid[i].bounds;
+
+			// A spring joint pulls the point of its connected body that lay at its anchor when they were joined back to the
+			// anchor, by its spring and damper (and its own body the other way).
+			foreach (Object o in Object.FindObjectsOfType(typeof(SpringJoint)))
+			{
+				SpringJoint spring = (SpringJoint)o;
+				Rigidbody pulled = spring.connectedBody, body = spring.GetComponent<Rigidbody>();
+				Vector3 anchor = spring.transform.TransformPoint(spring.anchor);
+				if (pulled != null && spring.pulled != pulled) spring.pulledPoint = pulled.transform.InverseTransformPoint(anchor);
+				spring.pulled = pulled;
+				if (pulled == null) continue;
+				Vector3 force = (anchor - pulled.transform.TransformPoint(spring.pulledPoint)) * spring.spring - (pulled.velocity - (body != null ? body.velocity : Vector3.zero)) * spring.damper;
+				pulled.AddForce(force);
+				if (body != null) body.AddForce(-force);
+			}
 
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): forces change the velocity by ForceMode (Physics moves the body each fixed step, a fixed joint's body with its connected body), MovePosition/MoveRotation set the transform.
+// Stand-in for Unity's Rigidbody, joints and collision types (engine, not rebuilt): forces change the velocity by ForceMode (Physics moves the body each fixed step, a fixed joint's body with its connected body, and a spring joint pulls its connected body), MovePosition/MoveRotation set the transform.
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -90,7 +90,14 @@ namespace UnityEngine
 		internal Vector3 heldPosition;
 		internal Quaternion heldRotation;
 	}
-	public class SpringJoint : Joint { }
+	public class SpringJoint : Joint
+	{
+		public float spring = 10f;
+		public float damper = 0.2f;
+		// The body it pulls and the point of that body (its own space) that the physics step pulls to the anchor.
+		internal Rigidbody pulled;
+		internal Vector3 pulledPoint;
+	}
 
 	public class Collision
 	{
