@@ -165,6 +165,17 @@ namespace Host
 			return io;
 		}
 
+		// A ladder: a trigger the casts pass through, whose Ladders makes the player climb while he is in it (and keeps
+		// the object it belongs to, io, from being dragged meanwhile).
+		public static void Ladder(GameObject go, Vector3 size, InteractiveObject io = null)
+		{
+			go.layer = Layers.IGNORE_RAYCAST;
+			var rungs = go.AddComponent<BoxCollider>();
+			rungs.isTrigger = true;
+			rungs.size = size;
+			Build.Set(go.AddComponent<Ladders>(), "_io", io);
+		}
+
 		// ---------- cameras ----------
 		public static Cameras Cameras()
 		{
@@ -812,6 +823,8 @@ namespace Host
 			Build.Set(module, "_objectSpawn", new List<Module.Spawn>());
 			for (int i = 0; i < 3; i++) Build.Node("ObjectSpawn" + (i + 1), go.transform, new Vector3(-1f + i, 1.2f, 0.5f));
 			Build.SetLayer(go.transform, Layers.TERRAIN_OBJECTS);
+			// The ladder at the deck's edge, from halfway down its side to half a metre above it.
+			Ladder(module.FortLadder, new Vector3(0.4f, 1f, 0.6f));
 			return Keep(go);
 		}
 
