@@ -379,7 +379,9 @@ namespace Host
 			ConstructionObject Material(string name, InteractiveObjectType type, Vector3 size, string description)
 			{
 				var co = Item<ConstructionObject>(name, type, InteractiveObjectClassification.Craftable, size, description, "_canPickup", "_canDrag", "_isCraftable", "_isBuildable");
-				Trigger(co, 0.2f);
+				// Triggers 0.6 across: a stick standing on end touches the rope lying beside it (0.3 across, 0.45 lower), and
+				// the three materials a cancelled recipe gives back (0.52 apart) touch each other.
+				Trigger(co, 0.3f);
 				return co;
 			}
 

@@ -99,10 +99,10 @@ namespace Game.Tests
 		[Fact]
 		public void RecipesWantAllTheirMaterialsAndCancellingAPlacementGivesThemBack()
 		{
-			Survivor.OnLand();
-			// Stick, rope, stick: only the crude spear; it is made at once from exactly those three.
-			var spearMaterials = Materials(-1.5f, "Stick", "Rope", "Stick");
-			var trapMaterials = Materials(0.6f, "Rope", "Stick", "Rope");
+			TestGame.Island(Survivor.LandSeed);
+			// The island's stick, rope, stick (on end and flat): only the crude spear; it is made at once from exactly those three.
+			var spearMaterials = new[] { "Stick 2.1", "Rope 2.2", "Stick 2.3" }.Select(ItemTests.Placed<InteractiveObject>).ToList();
+			var trapMaterials = new[] { "Rope 3.1", "Stick 3.2", "Rope 3.3" }.Select(ItemTests.Placed<InteractiveObject>).ToList();
 			var spears = Object.FindObjectsOfType<InteractiveObject_SPEAR>();
 			var middle = spearMaterials[1].transform.position;
 			Assert.Equal(new[] { "Crude Spear" }, HoldUseOn(spearMaterials[1]));
@@ -114,7 +114,8 @@ namespace Game.Tests
 			Assert.True(Vector3.Distance(middle, spear.transform.position) < 0.5f);
 			Assert.DoesNotContain(trapMaterials, Gone);
 
-			// Rope, stick, rope: only the fish trap, placed by hand; the Drag key cancels and the materials come back.
+			// Rope, stick, rope: only the fish trap, placed by hand; the Drag key cancels and the materials come back, touching
+			// each other, so the fish trap can be made of them again.
 			Assert.Equal(new[] { "Fish Trap" }, HoldUseOn(trapMaterials[1]));
 			Choose("Fish Trap");
 			var trap = Placing<InteractiveObject_FISHTRAP>();
@@ -126,6 +127,8 @@ namespace Game.Tests
 			Assert.All(trapMaterials, m => Assert.False(m.rigidbody.isKinematic));
 			Assert.Equal("BuildCancellation", LastBuildSound);
 			Assert.False(Survivor.Player.IsBusy);
+			TestGame.Run(1f);
+			Assert.Equal(new[] { "Fish Trap" }, HoldUseOn(trapMaterials[0]));
 		}
 
 		[Fact]
