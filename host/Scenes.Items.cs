@@ -4,8 +4,9 @@
 // Items() puts these roots at the top of the scene:
 //   Item Managers      PrefabManager (every item prefab with its id), AudioManager (Filtered/Unfiltered sources),
 //                      AnimationManager (an idle and a use clip per item type), InteractiveTypeIcons, CraftingMaterialPool
-//   Construction UI    Popup (ConstructionPopupMenu: Menu/Scroll View/Options gets one Option(Clone) per recipe),
-//                      Materials (ConstructionMaterialMenu), Tooltip (InventoryTooltips), Labelmaker (Labelmaker)
+//   Construction UI    UICameraFallthrough (a press on empty space closes the menus), Popup (ConstructionPopupMenu:
+//                      Menu/Scroll View/Options gets one Option(Clone) per recipe), Materials (ConstructionMaterialMenu),
+//                      Tooltip (InventoryTooltips), Labelmaker (Labelmaker)
 //   the item prefabs   (kept out of the scene; ItemPrefab(name) gives them to the tests)
 //   the placed items   (not when a game is loaded: the save brings them back). They drop from above the player's start
 //                      onto the ground around where he lands, by angle (0 = straight ahead, turning right):
@@ -118,6 +119,8 @@ namespace Host
 		static void ConstructionMenus(Transform parent)
 		{
 			var ui = PlayerKit.Node("Construction UI", parent);
+			// Presses on empty space land here and close the menus.
+			ui.AddComponent<UICameraFallthrough>();
 
 			// The recipe list. Options are added under Menu/Scroll View/Options from the Option prefab.
 			var popupGo = PlayerKit.Node("Popup", ui.transform);

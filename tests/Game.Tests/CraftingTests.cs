@@ -181,7 +181,10 @@ namespace Game.Tests
 			var hammer = Survivor.Spawn("Hammer", Survivor.Ahead(2f, 2f));
 			var materials = Materials(-0.3f, "Stick", "Rope", "Stick");
 			Assert.Equal(new[] { "Crude Spear" }, HoldUseOn(materials[1]));
-			ConstructionPopupMenu.Close();
+			// A press on empty space (over no widget) closes the menu.
+			UICamera.Hover(null);
+			Survivor.Press(KeyCode.Mouse0);
+			Assert.False(TestGame.Find("Construction UI/Popup/Menu").activeSelf);
 			TestGame.Frame();
 
 			PlayerInventory.Instance.PickupObject(hammer);

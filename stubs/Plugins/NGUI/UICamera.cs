@@ -1,4 +1,4 @@
-// Replacement for the NGUI plug-in (not available): UICamera's event side without raycasts. The host fires clicks, hovers and selection on a GameObject; the messages (OnPress, OnClick, OnHover, OnTooltip, OnSelect) reach its components as NGUI sends them.
+// Replacement for the NGUI plug-in (not available): UICamera's event side without raycasts. The host fires clicks, hovers and selection on a GameObject (a mouse press over no widget goes to fallThrough); the messages (OnPress, OnClick, OnHover, OnTooltip, OnSelect) reach its components as NGUI sends them.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -37,6 +37,9 @@ public class UICamera : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
+		// A mouse button going down over no widget is a press on empty space, which NGUI sends to fallThrough.
+		if ((Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) && mHover == null && fallThrough != null)
+			fallThrough.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		if (mSelected == null) return;
 		foreach (KeyCode key in mNavigationKeys)
 			if (Input.GetKeyDown(key) && mSelected != null) mSelected.SendMessage("OnKey", key, SendMessageOptions.DontRequireReceiver);
