@@ -25,7 +25,7 @@
 // (LootContainerSpawner) with its loot containers, wreck module (Module), sea urchins, shark (Piscus_Creature),
 // whale, turtle, stingray — the fish of FishSystem, the follow-spawn details, the island billboard and particles.
 // Saveable world prefabs carry the id "World/<name>" and are listed in Items' PrefabManager (JoinItems), which also
-// fills the loot tables and the module's spawns with Items' prefabs. IslandParts.Prefab(name) gives them to tests.
+// fills the loot tables, the module's spawns and the shark carcass's meat with Items' prefabs. IslandParts.Prefab(name) gives them to tests.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -885,6 +885,9 @@ namespace Host
 			Build.Set(io, "_canDamage", true);
 			Build.Set(io, "_isDamageable", true);
 			Build.Set(io, "_healthPoints", 50f);
+			// Where its meat falls out when it is cut up (JoinItems puts Items' shark meat there).
+			Build.Set(io, "_chunkPositions", new[] { Build.Node("Chunk1", go.transform, new Vector3(0f, 0.5f, 0.8f)).transform,
+				Build.Node("Chunk2", go.transform, new Vector3(0f, 0.5f, -0.8f)).transform });
 			Build.SetLayer(go.transform, Layers.INTERACTIVE_OBJECTS);
 			return Keep(go);
 		}
@@ -1164,11 +1167,14 @@ namespace Host
 				slot.items = slotItems.ToArray();
 			}
 
-			// The palms fall into Items' logs under their leaves; the potato plant gives Items' potato.
+			// The palms fall into Items' logs under their leaves; the shark carcass is cut into Items' shark meat; the potato
+			// plant gives Items' potato.
 			var log = Scenes.ItemPrefab("Log");
 			var treeManager = managers.GetComponent<TreeManager>();
 			if (log != null) treeManager.treeSegments = new[] { log.transform, log.transform, log.transform };
 			treeManager.leaves = PalmLeaves().transform;
+			var meat = Scenes.ItemPrefab("Shark Meat");
+			Build.Set(Prefab("Shark_Carcass").GetComponent<InteractiveObject_PISCUS_CARCASS>(), "meatChunks", new[] { meat, meat });
 			var potato = Scenes.ItemPrefab("Potato");
 			Build.Set(Prefab("Potato_Plant").GetComponent<InteractiveObject_HARVESTPLANT>(), "_harvestPrefabs", potato != null ? new[] { potato } : new GameObject[0]);
 
