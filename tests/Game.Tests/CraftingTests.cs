@@ -26,7 +26,7 @@ namespace Game.Tests
 		}
 
 		// Looks at a material and holds Use on it until the recipes open; the names of the recipes offered.
-		static List<string> HoldUseOn(InteractiveObject material)
+		internal static List<string> HoldUseOn(InteractiveObject material)
 		{
 			Survivor.LookAt(material.transform.position);
 			Survivor.Hold(KeyCode.Mouse0, 0.4f);
@@ -35,7 +35,7 @@ namespace Game.Tests
 
 		static ConstructionPopupOption[] Options() { return Object.FindObjectsOfType<ConstructionPopupOption>(); }
 
-		static void Choose(string recipe)
+		internal static void Choose(string recipe)
 		{
 			var option = Options().First(o => o.ConstructionCombination.Name == recipe);
 			UICamera.Hover(option.gameObject);
@@ -150,10 +150,10 @@ namespace Game.Tests
 
 			// The shipped files load every recipe, each with its result.
 			Assert.True(Crafting.enabled);
-			Assert.Equal(new[] { "Campfire", "Crude Spear", "Fish Trap", "Cocktail" },
+			Assert.Equal(new[] { "Campfire", "Crude Spear", "Fish Trap", "Fire Pit", "Spit", "Cocktail" },
 				Field<List<ConstructionCombination>>(Crafting, "_craftingCombinations").Select(c => c.Name).ToArray());
 			Assert.Equal(new[] { "Foundation", "Door" }, Field<List<ConstructionCombination>>(Crafting, "_buildingCombinations").Select(c => c.Name).ToArray());
-			Assert.All(Field<List<ConstructionCombination>>(Crafting, "_craftingCombinations"), c => Assert.NotNull(c.Prefab));
+			Assert.All(Field<List<ConstructionCombination>>(Crafting, "_craftingCombinations"), c => Assert.Equal(c.IsModifier, c.Prefab == null));
 
 			// A recipe whose result isn't among the resources is dropped; the others stay.
 			var recipes = read("{ " + entry("A", "false", "Prefabs/StrandedObjects/Crafting/Campfire.prefab") + ", " + entry("B", "false", "Prefabs/Nowhere.prefab") + " }");
