@@ -25,7 +25,8 @@
 // (LootContainerSpawner) with its loot containers, wreck module (Module), sea urchins, shark (Piscus_Creature),
 // whale, turtle, stingray — the fish of FishSystem, the follow-spawn details, the island billboard and particles.
 // Saveable world prefabs carry the id "World/<name>" and are listed in Items' PrefabManager (JoinItems), which also
-// fills the loot tables, the module's spawns and the shark carcass's meat with Items' prefabs. IslandParts.Prefab(name) gives them to tests.
+// fills the loot tables, the module's spawns and the shark carcass's meat with Items' prefabs. IslandParts.Prefab(name)
+// gives them to tests.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

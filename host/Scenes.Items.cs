@@ -38,6 +38,12 @@ namespace Host
 			{ "Fish Trap", "Prefabs/StrandedObjects/Crafting/Fish Trap" },
 			{ "Foundation", "Prefabs/StrandedObjects/Building/Foundation" },
 			{ "Door", "Prefabs/StrandedObjects/Building/Door" },
+			{ "Support", "Prefabs/StrandedObjects/Building/Support" },
+			{ "Wall", "Prefabs/StrandedObjects/Building/Wall" },
+			{ "Roof", "Prefabs/StrandedObjects/Building/Roof" },
+			{ "Steps", "Prefabs/StrandedObjects/Building/Steps" },
+			{ "Floater", "Prefabs/StrandedObjects/Building/Floater" },
+			{ "Raft Support", "Prefabs/StrandedObjects/Building/Raft Support" },
 			{ "Cocktail", "Prefabs/StrandedObjects/Tutorial/Cocktail" } };
 
 		static readonly Dictionary<string, GameObject> _itemPrefabs = new Dictionary<string, GameObject>();
@@ -564,6 +570,12 @@ namespace Host
 				var raft = Raft();
 				Foundation(raft);
 				Door();
+				Support();
+				Wall();
+				Roof();
+				Steps();
+				Floater();
+				RaftSupport();
 				Bed();
 				BoatEngine();
 				Container("Locker", false);
@@ -724,8 +736,115 @@ namespace Host
 				Build.Set(foundation, "_foundationMeshFilter", foundation.GetComponent<MeshFilter>());
 				Build.Set(foundation, "_raftMesh", new Mesh { name = "Raft" });
 				Build.Set(foundation, "_floorMesh", new Mesh { name = "Floor" });
-				Build.Set(foundation, "_foundationTriggers", new FoundationTrigger[0]);
-				Build.Set(foundation, "_supportTriggers", new SupportTrigger[0]);
+				// Snapping points: a neighbour or steps on each side (0.1 apart, so their boxes don't touch), the roof (or a floor)
+				// over the supports, and a support on each corner of the top.
+				var points = new[] { new Vector3(0f, 0f, 2.5f), new Vector3(2.5f, 0f, 0f), new Vector3(0f, 0f, -2.5f), new Vector3(-2.5f, 0f, 0f), new Vector3(0f, 2.55f, 0f) };
+				var foundationTriggers = new FoundationTrigger[points.Length];
+				for (int i = 0; i < points.Length; i++)
+				{
+					var point = TriggerBox("FoundationTrigger" + (i + 1), foundation.transform, points[i], i < 4 ? Vector3.one * 0.5f : new Vector3(2f, 0.3f, 2f));
+					point.layer = Layers.CONSTRUCTION_TRIGGER;
+					foundationTriggers[i] = point.AddComponent<FoundationTrigger>();
+				}
+				foundationTriggers[4].IsRoofLevel = true;
+				var supportTriggers = new SupportTrigger[4];
+				for (int i = 0; i < 4; i++)
+				{
+					var corner = TriggerBox("SupportTrigger" + (i + 1), foundation.transform, new Vector3(i < 2 ? -1f : 1f, 0.15f, i % 2 == 0 ? -1f : 1f), Vector3.one * 0.4f);
+					corner.tag = "SupportSnapping";
+					corner.layer = Layers.CONSTRUCTION_TRIGGER_SUPPORT;
+					supportTriggers[i] = corner.AddComponent<SupportTrigger>();
+				}
+				Build.Set(foundation, "_foundationTriggers", foundationTriggers);
+				Build.Set(foundation, "_supportTriggers", supportTriggers);
+			}
+
+			// A trigger box child (the snapping points building pieces look for).
+			GameObject TriggerBox(string name, Transform parent, Vector3 position, Vector3 size)
+			{
+				var go = Node(name, parent, position);
+				var box = go.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = size;
+				return go;
+			}
+
+			// A wall's (or door's) trigger that finds the two supports it goes between by their WallSnapping boxes.
+			void WallTrigger(Transform wall)
+			{
+				TriggerBox("BuildingTrigger", wall, Vector3.zero, new Vector3(2.4f, 2.4f, 1f)).AddComponent<BuildingTrigger_WALL>();
+			}
+
+			// A post on a foundation's corner, its pivot at its foot.
+			void Support()
+			{
+				var support = Item<ConstructionObject_SUPPORT>("Support", InteractiveObjectType.BUILDING_FOUNDATION_SUPPORT, InteractiveObjectClassification.Craftable,
+					new Vector3(0.2f, 2.4f, 0.2f), "Stands on a foundation's corner; walls, a door and a roof go between supports.", "_isBuildable");
+				support.GetComponent<BoxCollider>().center = new Vector3(0f, 1.2f, 0f);
+				// Its trigger and a wall's are small, so a foundation snapped beside them doesn't collide with them.
+				Trigger(support, 0.2f);
+				var snapping = TriggerBox("WallSnapping", support.transform, new Vector3(0f, 1.2f, 0f), Vector3.one * 0.3f);
+				snapping.tag = "WallSnapping";
+				snapping.layer = Layers.IGNORE_RAYCAST;
+			}
+
+			void Wall()
+			{
+				var wall = Item<ConstructionObject_WALL>("Wall", InteractiveObjectType.BUILDING_FOUNDATION_WALL, InteractiveObjectClassification.Craftable, new Vector3(2f, 2.4f, 0.1f),
+					"Fits between two supports.", "_isBuildable");
+				Trigger(wall, 0.2f);
+				WallTrigger(wall.transform);
+			}
+
+			void Roof()
+			{
+				var roof = Item<ConstructionObject_ROOF>("Roof", InteractiveObjectType.BUILDING_FOUNDATION_ROOF, InteractiveObjectClassification.Craftable, new Vector3(1.96f, 0.25f, 1.96f),
+					"Goes over a foundation with four supports.", "_isBuildable");
+				roof.GetComponent<BoxCollider>().center = new Vector3(0f, 0.125f, 0f);
+				Trigger(roof, 1f);
+			}
+
+			// Steps lead up onto a foundation from one of its sides.
+			void Steps()
+			{
+				var steps = Item<ConstructionObject_STEPS>("Steps", InteractiveObjectType.BUILDING_FOUNDATION_LADDER, InteractiveObjectClassification.Craftable, new Vector3(1.2f, 0.3f, 1.2f),
+					"Lead up onto a foundation.", "_isBuildable");
+				Trigger(steps, 0.6f);
+				Build.Set(steps, "_foundationMeshFilter", steps.GetComponent<MeshFilter>());
+				Build.Set(steps, "_multistoryFoundationPrefab", steps.gameObject);
+				Build.Set(steps, "_compoundCollider", steps.GetComponent<BoxCollider>());
+			}
+
+			// A floater of the new raft (its hull collider on a child), with a raft support point on each corner.
+			void Floater()
+			{
+				var floater = Item<CO_NewRaft>("Floater", InteractiveObjectType.BUILDING_FOUNDATION_RAFT, InteractiveObjectClassification.Craftable, Vector3.zero,
+					"Floats; raft supports go on its corners.", "_isBuildable");
+				floater.rigidbody.drag = 2f;
+				floater.rigidbody.angularDrag = 2f;
+				var hull = Node("Hull", floater.transform, Vector3.zero);
+				hull.layer = Layers.CONSTRUCTION_OBJECTS;
+				var hullBox = hull.AddComponent<BoxCollider>();
+				hullBox.size = new Vector3(2.4f, 0.3f, 2.4f);
+				var buoyancy = floater.gameObject.AddComponent<RaftBuoyancy>();
+				Build.Set(buoyancy, "_colliders", new List<Collider> { hullBox });
+				Build.Set(buoyancy, "_upwardAcceleration", 100f);
+				Build.Set(floater, "_raftCollider", hullBox);
+				Trigger(floater, 1.2f);
+				for (int i = 0; i < 4; i++)
+					TriggerBox("RaftSupportPoint" + (i + 1), floater.transform, new Vector3(i < 2 ? -1f : 1f, 0.15f, i % 2 == 0 ? -1f : 1f), Vector3.one * 0.4f)
+						.AddComponent<Trigger_RaftSupport>().Raft = floater;
+			}
+
+			// A raft support: a post (on a child, so the support points see it while it is placed) on a floater's corner.
+			void RaftSupport()
+			{
+				var support = Item<CO_RaftSupport>("Raft Support", InteractiveObjectType.BUILDING_FOUNDATION_SUPPORT, InteractiveObjectClassification.Craftable, Vector3.zero,
+					"Stands on a floater's corner.", "_isBuildable");
+				var post = Node("Post", support.transform, new Vector3(0f, 0.6f, 0f));
+				post.layer = Layers.CONSTRUCTION_OBJECTS;
+				post.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.2f, 0.2f);
+				Trigger(support, 0.4f);
 			}
 
 			void Door()
@@ -742,11 +861,7 @@ namespace Host
 				frame.layer = Layers.CONSTRUCTION_OBJECTS;
 				frame.AddComponent<BoxCollider>().size = new Vector3(1.2f, 0.1f, 0.1f);
 				Trigger(door, 0.6f);
-				var buildingTrigger = Node("BuildingTrigger", door.transform, Vector3.zero);
-				var triggerBox = buildingTrigger.AddComponent<BoxCollider>();
-				triggerBox.isTrigger = true;
-				triggerBox.size = new Vector3(1.4f, 0.2f, 0.3f);
-				buildingTrigger.AddComponent<BuildingTrigger_WALL>();
+				WallTrigger(door.transform);
 				Build.Set(door, "_doorTransform", leaf.transform);
 				Build.Set(door, "_doorCollider", leafCollider);
 				Build.Set(door, "_doorFrameTransform", frame.transform);

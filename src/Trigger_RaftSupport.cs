@@ -9,8 +9,9 @@ public class Trigger_RaftSupport : MonoBehaviour
     private void OnTriggerEnter(Collider collided)
     {
 	    // Check if object entering this trigger is, in fact, construction!
+	    // (A support being placed has its own colliders off, so it is found from a collider of its children.)
 
-	    CO_RaftSupport crs = collided.GetComponent<CO_RaftSupport>();
+	    CO_RaftSupport crs = collided.GetComponentInParent<CO_RaftSupport>();
 	    if (!crs)
 		    return;
 
@@ -25,7 +26,7 @@ public class Trigger_RaftSupport : MonoBehaviour
     {
 	    // Check if object leaving trigger is construction, and therefore no longer possible
 
-	    CO_RaftSupport crs = collided.GetComponent<CO_RaftSupport>();
+	    CO_RaftSupport crs = collided.GetComponentInParent<CO_RaftSupport>();
 	    if (!crs)
 		    return;
 

@@ -152,7 +152,8 @@ namespace Game.Tests
 			Assert.True(Crafting.enabled);
 			Assert.Equal(new[] { "Campfire", "Crude Spear", "Fish Trap", "Fire Pit", "Spit", "Cocktail" },
 				Field<List<ConstructionCombination>>(Crafting, "_craftingCombinations").Select(c => c.Name).ToArray());
-			Assert.Equal(new[] { "Foundation", "Door" }, Field<List<ConstructionCombination>>(Crafting, "_buildingCombinations").Select(c => c.Name).ToArray());
+			Assert.Equal(new[] { "Foundation", "Door", "Support", "Wall", "Roof", "Steps", "Floater", "Raft Support" },
+				Field<List<ConstructionCombination>>(Crafting, "_buildingCombinations").Select(c => c.Name).ToArray());
 			Assert.All(Field<List<ConstructionCombination>>(Crafting, "_craftingCombinations"), c => Assert.Equal(c.IsModifier, c.Prefab == null));
 
 			// A recipe whose result isn't among the resources is dropped; the others stay.
@@ -194,7 +195,7 @@ namespace Game.Tests
 			Assert.All(materials, m => Assert.Equal("Buildable", m.tag));
 
 			// The same materials now offer what can be built with them, under BUILD.
-			Assert.Equal(new[] { "Foundation" }, HoldUseOn(materials[1]));
+			Assert.Equal(new[] { "Foundation", "Floater" }, HoldUseOn(materials[1]));
 			Assert.True(Field<UILabel>(ConstructionPopupMenu.Instance, "_buildUILabel").enabled);
 			Choose("Foundation");
 			var foundation = Placing<ConstructionObject_FOUNDATION>();
@@ -227,43 +228,112 @@ namespace Game.Tests
 			Assert.Equal(PlayerCrafting.CraftingState.Crafting, Crafting.State);
 		}
 
-		[Fact]
-		public void AFoundationSnapsToItsNeighboursTrigger()
+		// The hammer, taken in hand: building.
+		static void HoldHammer()
 		{
-			Survivor.OnLand();
 			var hammer = Survivor.Spawn("Hammer", Survivor.Ahead(2f, 2f));
 			TestGame.Frame();
 			PlayerInventory.Instance.PickupObject(hammer);
+		}
 
-			// A placed foundation 4.5 ahead, with a snapping trigger on its near side (the host's foundation prefab has none).
-			var neighbour = Survivor.Spawn("Foundation", Survivor.Ahead(4.5f));
-			neighbour.rigidbody.isKinematic = true;
-			var side = new GameObject("FoundationTrigger");
-			side.layer = Layers.CONSTRUCTION_TRIGGER;
-			side.transform.parent = neighbour.transform;
-			side.transform.localPosition = new Vector3(0f, 0f, -2.6f);
-			side.transform.localRotation = Quaternion.identity;
-			var box = side.AddComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.size = new Vector3(0.5f, 0.5f, 0.5f);
-			var trigger = side.AddComponent<FoundationTrigger>();
+		// A foundation of the scene's prefab as it stands once placed, at a spot, turned to a heading.
+		static ConstructionObject_FOUNDATION PlacedFoundation(Vector3 at, float heading)
+		{
+			var foundation = (ConstructionObject_FOUNDATION)Survivor.Spawn("Foundation", at);
+			foundation.rigidbody.isKinematic = true;
+			foundation.transform.rotation = Quaternion.Euler(0f, heading, 0f);
+			TestGame.Frame();
+			return foundation;
+		}
 
-			var materials = Materials(-1.6f, "Stick", "Rope", "Stick");
-			HoldUseOn(materials[1]);
-			Choose("Foundation");
-			var foundation = Placing<ConstructionObject_FOUNDATION>();
-
-			// Looking at the trigger puts the foundation on it, turned as the trigger is (not facing the player).
-			Survivor.LookAt(side.transform.position);
-			Assert.True(foundation.CanPlace);
-			Assert.True(Vector3.Distance(side.transform.position, foundation.transform.position) < 0.01f);
-			Assert.Equal(0f, Survivor.Signed(foundation.transform.eulerAngles.y), 1);
+		// Builds a piece: Use held on a material, the recipe chosen, (a step back to a spot,) the view on where it goes, Use
+		// to set it down there.
+		static T Put<T>(string recipe, InteractiveObject material, Vector3 at, Vector3? stand = null) where T : ConstructionObject
+		{
+			Assert.Contains(recipe, HoldUseOn(material));
+			Choose(recipe);
+			var piece = Placing<T>();
+			if (stand.HasValue) Survivor.StandAt(stand.Value);
+			Survivor.LookAt(at);
+			Assert.True(piece.CanPlace);
 			Survivor.Press(KeyCode.Mouse0);
 			TestGame.Run(0.2f);
-			Assert.False(foundation.IsPlacing);
-			Assert.True(Vector3.Distance(side.transform.position, foundation.transform.position) < 0.01f);
+			Assert.False(piece.IsPlacing);
+			return piece;
+		}
+
+		[Fact]
+		public void AFoundationSnapsToItsNeighboursTriggerAndStepsToAnother()
+		{
+			Survivor.OnLand();
+			HoldHammer();
+			// A foundation ahead to the right, turned round: its side triggers (the scene's) are straight ahead and to the right.
+			var neighbour = PlacedFoundation(Survivor.Ahead(2.5f, 2.5f), 180f);
+			var triggers = Field<FoundationTrigger[]>(neighbour, "_foundationTriggers");
+			var ahead = triggers[1].transform;
+
+			// Looking at the trigger puts the foundation on it, turned as the trigger is (not facing the player).
+			var foundation = Put<ConstructionObject_FOUNDATION>("Foundation", Materials(-1.6f, "Stick", "Rope", "Stick")[1], ahead.position);
+			Assert.True(Vector3.Distance(ahead.position, foundation.transform.position) < 0.01f);
+			Assert.Equal(180f, foundation.transform.eulerAngles.y, 1);
 			// Once built on, the trigger is taken.
-			Assert.True(trigger.Occupied);
+			Assert.True(triggers[1].Occupied);
+
+			// Steps go on the side the foundation faces, leading up onto it.
+			var stick = Survivor.Spawn("Stick", neighbour.transform.position + new Vector3(-1.3f, 0f, -1.3f));
+			var steps = Put<ConstructionObject_STEPS>("Steps", stick, triggers[0].transform.position);
+			Assert.True(Vector3.Distance(triggers[0].transform.position, steps.transform.position) < 0.01f);
+			Assert.Equal(neighbour.transform.forward, steps.transform.forward);
+			Assert.True(triggers[0].Occupied);
+		}
+
+		[Fact]
+		public void SupportsOnAFoundationsCornersCarryAWallADoorAndARoof()
+		{
+			Survivor.OnLand();
+			HoldHammer();
+			var foundation = PlacedFoundation(Survivor.Ahead(2.7f), 180f);
+			Vector3 at = foundation.transform.position;
+			// A stick laid by each corner gives a support there.
+			foreach (var corner in foundation.SupportTriggers)
+			{
+				var outward = corner.transform.position - at;
+				outward.y = 0f;
+				Survivor.StandAt(at + outward.normalized * 3.2f);
+				Put<ConstructionObject_SUPPORT>("Support", Survivor.Spawn("Stick", at + outward.normalized * 1.6f), corner.transform.position);
+			}
+			Assert.Equal(4, foundation.Supports);
+
+			// A rope gives the roof over the four supports, another a wall between the two supports in view; a stick and two
+			// ropes give a door between two others.
+			var top = Field<FoundationTrigger[]>(foundation, "_foundationTriggers")[4];
+			var roof = Put<ConstructionObject_ROOF>("Roof", Survivor.Spawn("Rope", at + new Vector3(-1.1f, 0f, -1.1f)), top.transform.position);
+			Assert.Same(foundation, roof.Foundation);
+			Assert.True(top.Occupied);
+			// (Walls and doors go where the view is 3 ahead, so the player steps back to 3 from where they go.)
+			Survivor.StandAt(at + new Vector3(0f, 0f, -3f));
+			var wall = Put<ConstructionObject_WALL>("Wall", Survivor.Spawn("Rope", at + new Vector3(0f, 0f, -1.45f)), at + new Vector3(0f, 1.4f, -1f),
+				at + new Vector3(0f, 0f, -4f));
+			Assert.True(Vector3.Distance(at + new Vector3(0f, 1.37f, -1f), wall.transform.position) < 0.01f);
+			Survivor.StandAt(at + new Vector3(3f, 0f, 0f));
+			var stick = Survivor.Spawn("Stick", at + new Vector3(1.5f, 0f, 0f));
+			Survivor.Spawn("Rope", at + new Vector3(1.5f, 0f, 0.3f));
+			Survivor.Spawn("Rope", at + new Vector3(1.5f, 0f, -0.3f));
+			var door = Put<ConstructionObject_DOOR>("Door", stick, at + new Vector3(1f, 1.4f, 0f), at + new Vector3(4f, 0f, 0f));
+			Assert.True(Vector3.Distance(at + new Vector3(1f, 1.37f, 0f), door.transform.position) < 0.01f);
+		}
+
+		// A floater (the new raft) takes a raft support on its corner, which then rides on it.
+		[Fact]
+		public void AFloaterTakesARaftSupportOnItsCorner()
+		{
+			Survivor.OnLand();
+			HoldHammer();
+			var floater = Put<Prinelix.Building.CO_NewRaft>("Floater", Materials(-0.3f, "Stick", "Rope", "Stick")[1], Survivor.Ahead(3f, -1.5f));
+			TestGame.Run(1f);
+			var point = floater.GetComponentsInChildren<Trigger_RaftSupport>().OrderBy(p => Vector3.Distance(p.transform.position, Survivor.Player.transform.position)).First();
+			var support = Put<CO_RaftSupport>("Raft Support", Survivor.Spawn("Stick", floater.transform.position + new Vector3(0f, 0f, -1.4f)), point.transform.position);
+			Assert.Same(floater.transform, support.transform.parent);
 		}
 	}
 }
