@@ -13,11 +13,13 @@
 //                      inner ring, 1.5 away, every 22.5 degrees (InnerRing): Water Bottle, Drinkable Coconut, Potato,
 //                      Bucket, Bandage, Antibiotics, Antivenom, Morphine, Air Tank, Binoculars, Flashlight, Lighter,
 //                      Lantern, Flare, Compass, Labelmaker;
-//                      outer ring, 2.1 away, every 15 degrees from 11.25 (OuterRing): Coconut, -, three sticks (Campfire),
-//                      -, Hammer, Axe, Knife, Log, -, stick rope stick (Crude Spear; Foundation with the hammer), -,
-//                      Crude Spear, Fishing Rod, Fuel Can, Paddle, Unripe Banana, rope stick rope (Fish Trap; Door with
-//                      the hammer), -, Speargun, Flare Gun, Torch, Goggles, Flippers, Rope;
-//                      structures, about 3 away: 22.5 Campfire (a raw potato in its fire), 67.5 Locker, 97.5 Fish Trap
+//                      outer ring, 2.1 away, every 15 degrees from 11.25 (OuterRing): Coconut, -, three sticks (Campfire;
+//                      Fire Pit, then Spit with the campfire they touch), -, Hammer, Axe, Knife, Log, -, stick rope stick
+//                      (Crude Spear; Foundation or Floater with the hammer), -, Crude Spear, Fishing Rod, Fuel Can, Paddle,
+//                      Unripe Banana, rope stick rope (Fish Trap; Door with the hammer), -, Speargun, Flare Gun, Torch,
+//                      Goggles, Flippers, Rope;
+//                      structures, about 3 away: 22.5 Campfire (2.5 away, touching the three sticks; a raw potato in its
+//                      fire), 67.5 Locker, 97.5 Fish Trap
 //                      (with seed 4242 under two metres of water), 157.5 Bed, 202.5 Door, 262.5 Locked Hardcase, 300 Raft
 //                      (floats) with its Boat Engine.
 //                      They start at the top of the scene and go into TerrainGeneration's DumpedContainer as they start.
@@ -308,7 +310,7 @@ namespace Host
 				go.GetComponent<Rigidbody>().isKinematic = false;
 				return go;
 			};
-			var campfire = structure("Campfire", 22.5f, 2.9f);
+			var campfire = structure("Campfire", 22.5f, 2.5f);
 			place("Potato", campfire.transform.position + new Vector3(0f, 0.4f, 0f)).name = "Raw Potato";
 			structure("Locker", 67.5f, 3f);
 			structure("Locked Hardcase", 262.5f, 2.9f);
@@ -333,8 +335,8 @@ namespace Host
 		public static readonly string[] OuterRing = {
 			"Coconut", "", "Group 1", "", "Hammer", "Axe", "Knife", "Log", "", "Group 2", "", "Crude Spear",
 			"Fishing Rod", "Fuel Can", "Paddle", "Unripe Banana", "Group 3", "", "Speargun", "Flare Gun", "Torch", "Goggles", "Flippers", "Rope" };
-		// The crafting groups: three sticks (Campfire), stick, rope, stick (Crude Spear; Foundation with the hammer), rope, stick,
-		// rope (Fish Trap; Door with the hammer).
+		// The crafting groups: three sticks (Campfire; Fire Pit, then Spit with the campfire beside them), stick, rope, stick
+		// (Crude Spear; Foundation or Floater with the hammer), rope, stick, rope (Fish Trap; Door with the hammer).
 		public static readonly Dictionary<string, string[]> CraftingGroups = new Dictionary<string, string[]> {
 			{ "Group 1", new[] { "Stick", "Stick", "Stick" } },
 			{ "Group 2", new[] { "Stick", "Rope", "Stick" } },
