@@ -692,10 +692,11 @@ namespace Host
 				Build.Set(fire, "_cookingAudioSource", cookingAudio);
 			}
 
+			// It has no placing rule of its own: it can go wherever it is put.
 			void FishTrap()
 			{
 				var trap = Item<InteractiveObject_FISHTRAP>("Fish Trap", InteractiveObjectType.BUILDING_TRAP_FISH, InteractiveObjectClassification.Craftable, new Vector3(0.8f, 0.5f, 0.8f),
-					"Bait it with food and leave it in the water.", "_isInteractive", "_canDrag", "_isCraftable");
+					"Bait it with food and leave it in the water.", "_isInteractive", "_canDrag", "_isCraftable", "_canPlace");
 				Trigger(trap, 0.5f);
 				Build.Set(trap, "_foodPlacementPos", Node("Bait", trap.transform, new Vector3(0f, 0.1f, 0f)).transform);
 			}

@@ -115,7 +115,7 @@ namespace Game.Tests
 			Assert.DoesNotContain(trapMaterials, Gone);
 
 			// Rope, stick, rope: only the fish trap, placed by hand; the Drag key cancels and the materials come back, touching
-			// each other, so the fish trap can be made of them again.
+			// each other, so the fish trap can be made of them again, and put down.
 			Assert.Equal(new[] { "Fish Trap" }, HoldUseOn(trapMaterials[1]));
 			Choose("Fish Trap");
 			var trap = Placing<InteractiveObject_FISHTRAP>();
@@ -129,6 +129,13 @@ namespace Game.Tests
 			Assert.False(Survivor.Player.IsBusy);
 			TestGame.Run(1f);
 			Assert.Equal(new[] { "Fish Trap" }, HoldUseOn(trapMaterials[0]));
+			Choose("Fish Trap");
+			trap = Placing<InteractiveObject_FISHTRAP>();
+			Survivor.Turn(-60f, 35f);
+			Survivor.Press(KeyCode.Mouse0);
+			TestGame.Frame();
+			Assert.False(trap.IsPlacing);
+			Assert.All(trapMaterials, m => Assert.True(Gone(m)));
 		}
 
 		[Fact]
