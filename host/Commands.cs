@@ -1,4 +1,5 @@
 // The host's commands, one a line: press/hold/release KEY, type TEXT, click PATH, hover PATH, mouse DX DY, wait SECONDS, show PATH, quit.
+// In a PATH, NAME#N is the Nth child of that name (a menu's second option is .../Option(Clone)#2).
 using System;
 using System.Globalization;
 using System.Text;
@@ -27,10 +28,10 @@ namespace Host
 					EngineHost.MoveMouse(float.Parse(delta[0], CultureInfo.InvariantCulture), float.Parse(delta[1], CultureInfo.InvariantCulture));
 					break;
 				case "hover":
-					UICamera.Hover(arg.Length == 0 ? null : EngineHost.Find(arg));
+					UICamera.Hover(arg.Length == 0 ? null : Find(arg));
 					break;
 				case "click":
-					var target = EngineHost.Find(arg);
+					var target = Find(arg);
 					if (target == null) { Console.WriteLine(arg + ": not found"); return true; }
 					UICamera.Click(target);
 					break;
@@ -38,6 +39,21 @@ namespace Host
 			}
 			EngineHost.Step(Program.FrameTime);
 			return true;
+		}
+
+		// The object at a path; NAME#N in it is the Nth child of that name.
+		static GameObject Find(string path)
+		{
+			int hash = path.IndexOf('#');
+			if (hash < 0) return EngineHost.Find(path);
+			int slash = path.LastIndexOf('/', hash), end = path.IndexOf('/', hash);
+			string name = path.Substring(slash + 1, hash - slash - 1), rest = end < 0 ? null : path.Substring(end + 1);
+			int n = int.Parse(path.Substring(hash + 1, (end < 0 ? path.Length : end) - hash - 1), CultureInfo.InvariantCulture);
+			var parent = slash < 0 ? null : EngineHost.Find(path.Substring(0, slash));
+			if (parent == null) return null;
+			foreach (Transform child in parent.transform)
+				if (child.name == name && --n == 0) return rest == null ? child.gameObject : child.Find(rest) != null ? child.Find(rest).gameObject : null;
+			return null;
 		}
 
 		public static KeyCode Key(string name)
@@ -53,7 +69,7 @@ namespace Host
 
 		public static string Show(string path)
 		{
-			var go = EngineHost.Find(path);
+			var go = Find(path);
 			if (go == null) return path + ": not found";
 			var text = new StringBuilder(path + ": " + (go.activeInHierarchy ? "active" : "inactive"));
 			foreach (var c in go.GetComponents<Component>())
