@@ -19,9 +19,8 @@
 //                      Unripe Banana, rope stick rope (Fish Trap; Door with the hammer), -, Speargun, Flare Gun, Torch,
 //                      Goggles, Flippers, Rope;
 //                      structures, about 3 away: 22.5 Campfire (2.5 away, touching the three sticks; a raw potato in its
-//                      fire), 67.5 Locker, 97.5 Fish Trap
-//                      (with seed 4242 under two metres of water), 157.5 Bed, 202.5 Door, 262.5 Locked Hardcase, 300 Raft
-//                      (floats) with its Boat Engine.
+//                      fire), 67.5 Locker, 97.5 Fish Trap (with seed 4242 under two metres of water), 157.5 Bed, 202.5 Door,
+//                      262.5 Locked Hardcase, 300 Raft (floats) with its Boat Engine.
 //                      They start at the top of the scene and go into TerrainGeneration's DumpedContainer as they start.
 // Recipe results that PlayerCrafting loads with Resources.Load are registered under their asset paths (ResultPaths).
 using System;
