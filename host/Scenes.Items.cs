@@ -715,11 +715,8 @@ namespace Host
 				var triggers = new FoundationTrigger_RAFT[sides.Length];
 				for (int i = 0; i < sides.Length; i++)
 				{
-					var side = Node("FoundationTrigger" + (i + 1), raft.transform, sides[i]);
+					var side = TriggerBox("FoundationTrigger" + (i + 1), raft.transform, sides[i], new Vector3(0.4f, 0.3f, 0.4f));
 					side.tag = "FoundationSnapping";
-					var box = side.AddComponent<BoxCollider>();
-					box.isTrigger = true;
-					box.size = new Vector3(0.4f, 0.3f, 0.4f);
 					triggers[i] = side.AddComponent<FoundationTrigger_RAFT>();
 				}
 				Build.Set(raft, "_raftFoundationTriggers", triggers);
@@ -754,7 +751,7 @@ namespace Host
 				var supportTriggers = new SupportTrigger[4];
 				for (int i = 0; i < 4; i++)
 				{
-					var corner = TriggerBox("SupportTrigger" + (i + 1), foundation.transform, new Vector3(i < 2 ? -1f : 1f, 0.15f, i % 2 == 0 ? -1f : 1f), Vector3.one * 0.4f);
+					var corner = Corner("SupportTrigger", foundation.transform, i);
 					corner.tag = "SupportSnapping";
 					corner.layer = Layers.CONSTRUCTION_TRIGGER_SUPPORT;
 					supportTriggers[i] = corner.AddComponent<SupportTrigger>();
@@ -771,6 +768,12 @@ namespace Host
 				box.isTrigger = true;
 				box.size = size;
 				return go;
+			}
+
+			// The ith of the four snapping points on the corners of a piece's top (for a support or a raft support).
+			GameObject Corner(string name, Transform piece, int i)
+			{
+				return TriggerBox(name + (i + 1), piece, new Vector3(i < 2 ? -1f : 1f, 0.15f, i % 2 == 0 ? -1f : 1f), Vector3.one * 0.4f);
 			}
 
 			// A wall's (or door's) trigger that finds the two supports it goes between by their WallSnapping boxes.
@@ -836,8 +839,7 @@ namespace Host
 				Build.Set(floater, "_raftCollider", hullBox);
 				Trigger(floater, 1.2f);
 				for (int i = 0; i < 4; i++)
-					TriggerBox("RaftSupportPoint" + (i + 1), floater.transform, new Vector3(i < 2 ? -1f : 1f, 0.15f, i % 2 == 0 ? -1f : 1f), Vector3.one * 0.4f)
-						.AddComponent<Trigger_RaftSupport>().Raft = floater;
+					Corner("RaftSupportPoint", floater.transform, i).AddComponent<Trigger_RaftSupport>().Raft = floater;
 			}
 
 			// A raft support: a post (on a child, so the support points see it while it is placed) on a floater's corner.
@@ -906,10 +908,7 @@ namespace Host
 				container.rigidbody.isKinematic = true;
 				var door = Node("ContainerDoor", container.transform, new Vector3(0f, 0.3f, 0.25f));
 				PlayerKit.Renderer(door, name + " Door");
-				var trigger = Node("ContainerTrigger", container.transform, Vector3.zero);
-				var box = trigger.AddComponent<BoxCollider>();
-				box.isTrigger = true;
-				box.size = new Vector3(0.7f, 0.5f, 0.4f);
+				var trigger = TriggerBox("ContainerTrigger", container.transform, Vector3.zero, new Vector3(0.7f, 0.5f, 0.4f));
 				var containerTrigger = trigger.AddComponent<ContainerTrigger>();
 				var loot = container.gameObject.AddComponent<LootContainer>();
 				var kind = locked ? LootContainerManager.Containers.Hardcase : LootContainerManager.Containers.Locker_Small;
