@@ -25,8 +25,8 @@
 // (LootContainerSpawner) with its loot containers, wreck module (Module), sea urchins, shark (Piscus_Creature),
 // whale, turtle, stingray — the fish of FishSystem, the follow-spawn details, the island billboard and particles.
 // Saveable world prefabs carry the id "World/<name>" and are listed in Items' PrefabManager (JoinItems), which also
-// fills the loot tables, the module's spawns and the shark carcass's meat with Items' prefabs. IslandParts.Prefab(name)
-// gives them to tests.
+// fills the loot tables, the module's spawns and the shark carcass's meat with Items' prefabs, and gives what a player
+// can hold of the world its arm clips in Items' AnimationManager. IslandParts.Prefab(name) gives them to tests.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -869,8 +869,10 @@ namespace Host
 			Build.Set(piscus, "_collisionLayermask", Mask(Layers.TERRAIN, Layers.TERRAIN_OBJECTS));
 			Build.Set(piscus, "_attackingCollisionLayermask", Mask(Layers.TERRAIN));
 			Build.Set(piscus, "_maxExploreDepth", -3f);
-			// The bait trigger reaches past the circling radius, so a circled target stays in it.
+			// The bait trigger reaches past the circling radius, so a circled target stays in it. A disturbance is heard from
+			// past the trigger, so the shark swims in before it arrives; a flight ends there too, out of the trigger's reach.
 			Build.Set(piscus, "_triggerSize", 25f);
+			Build.Set(piscus, "_inspectRadius", 30f);
 			Build.Set(piscus, "_anim", anim);
 			Build.Set(piscus, "_mouthPosition", mouth.transform);
 			Build.Set(piscus, "_mouthPlayerPosition", mouthPlayer.transform);
@@ -1101,7 +1103,8 @@ namespace Host
 			go.AddComponent<StatsManager>();
 			go.AddComponent<TreeManager>();
 
-			// Fish: one pool per species, a population per biome (every biome the terrain can roll).
+			// Fish: one pool per species, a population per biome (every biome the terrain can roll); a pool grows when a
+			// caught fish leaves its population short and every pooled fish of the species is out.
 			var fishGo = Build.Node("FishSystem", go.transform);
 			var pool = Build.Node("Pool", fishGo.transform);
 			var fishSystem = fishGo.AddComponent<FishSystem>();
@@ -1112,7 +1115,7 @@ namespace Host
 			Build.Set(fishSystem, "_width", 40);
 			Build.Set(fishSystem, "_fishCollisionDetectionLayerMask", Mask(Layers.TERRAIN, Layers.TERRAIN_OBJECTS));
 			Build.Set(fishSystem, "_pooledParent", pool.transform);
-			Build.Set(fishSystem, "_allowPoolGrowth", false);
+			Build.Set(fishSystem, "_allowPoolGrowth", true);
 			Build.Set(fishSystem, "_biomePopulations", new List<FishSystem.BiomePopulation> {
 				Population(Biome.ISLAND, tang, 4, sardine, 6),
 				Population(Biome.SHALLOW_SAND_PLAINS, sardine, 6, tang, 3),
@@ -1201,6 +1204,16 @@ namespace Host
 				if (!item.GetComponent<InteractiveObject>().CanPickup) continue;
 				spawns.Add(new Module.Spawn { Name = item.name, Obj = item, SpawnChance = 60f, Position = module.transform.Find("ObjectSpawn" + (i + 1)) });
 			}
+
+			// What a player can hold of the world (the fish and crabs once killed) gets its arm clips like Items' types.
+			var animations = UnityEngine.Object.FindObjectOfType<AnimationManager>();
+			foreach (var prefab in _prefabs.Values)
+			{
+				var io = prefab.GetComponent<InteractiveObject>();
+				if (io != null && (io.CanPickup || io is InteractiveObject_FISH || io is InteractiveObject_CRAB) && !animations.Combos.Exists(c => c.Type == io.Type))
+					animations.Combos.Add(PlayerKit.ArmClips(io.Type));
+			}
+			PlayerKit.JoinArmClips();
 
 			if (prefabManager == null) return;
 			foreach (var prefab in _prefabs.Values)

@@ -100,9 +100,7 @@ namespace Host
 				if (io != null && types.Add(io.Type))
 				{
 					iconList.Add(new InteractiveTypeIcons.InteractiveTypeIcon { Type = io.Type, TypeId = io.Type.ToString(), Icon = PlayerKit.Texture(io.Type.ToString()) });
-					var combo = new AnimationManager.AnimationCombo { Type = io.Type, TypeId = io.Type.ToString(), IdleAnimation = PlayerKit.AnimationClip(io.Type + "_Idle") };
-					combo.Combos[0].Value = PlayerKit.AnimationClip(io.Type + "_Use");
-					combos.Add(combo);
+					combos.Add(PlayerKit.ArmClips(io.Type));
 				}
 				var saveable = go.GetComponent<SaveablePrefab>();
 				if (saveable != null && !items.SceneOnly.Contains(pair.Key))

@@ -346,6 +346,14 @@ namespace Host
 			return anim;
 		}
 
+		// A type's idle clip and its use clip (its BASE combo), as AnimationManager hands them out.
+		public static AnimationManager.AnimationCombo ArmClips(InteractiveObjectType type)
+		{
+			var combo = new AnimationManager.AnimationCombo { Type = type, TypeId = type.ToString(), IdleAnimation = AnimationClip(type + "_Idle") };
+			combo.Combos[0].Value = AnimationClip(type + "_Use");
+			return combo;
+		}
+
 		// The arms play every clip AnimationManager hands out (items' idle and use clips), so the arms' Animation holds them
 		// too. Called by Player() and Items(), whichever comes second joins them.
 		public static void JoinArmClips()

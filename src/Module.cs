@@ -59,6 +59,9 @@ public class Module : SaveablePrefab
     {
         if (SaveManager.IsLoading) return;
 
+        // A new module records the supports it shows, so that a save keeps them.
+        SetUpSupport(FortPlatform && FortPlatform.activeSelf, FortLadder && FortLadder.activeSelf);
+
         if (_objectSpawn.Count > 0)
         {
             SpawnObjects();

@@ -63,6 +63,21 @@ namespace Game.Tests
 
 		public static void Key(KeyCode key) { EngineHost.Press(key); TestGame.Frame(); }
 
+		// Pause, Save, quit to the title (Yes) and Load the save there, the seed forgotten meanwhile.
+		public static void SaveQuitAndLoad()
+		{
+			Key(KeyCode.Escape);
+			TestGame.Click(Pause + "Save");
+			Key(KeyCode.Escape);
+			TestGame.Click(Pause + "Quit");
+			TestGame.Click(Dialog + "/Yes");
+			TestGame.Run(4f);
+			TerrainGeneration.WORLD_SEED = 0;
+			Assert.True(Enabled(Controls + "Load"));
+			TestGame.Click(Controls + "Load");
+			TestGame.Run(8f);
+		}
+
 		// Opens a popup list, moves to the item with the arrow keys and chooses it with Return.
 		public static void Pick(string path, string item)
 		{
@@ -447,17 +462,7 @@ namespace Game.Tests
 			Vector3 treePosition = tree.position;
 			UnityEngine.Object.Destroy(tree.gameObject);
 			TestGame.Frame();
-			Menu.Key(KeyCode.Escape);
-			TestGame.Click(Menu.Pause + "Save");
-			Menu.Key(KeyCode.Escape);
-			TestGame.Click(Menu.Pause + "Quit");
-			TestGame.Click(Menu.Dialog + "/Yes");
-			TestGame.Run(4f);
-			TerrainGeneration.WORLD_SEED = 0;
-
-			Assert.True(Menu.Enabled(Menu.Controls + "Load"));
-			TestGame.Click(Menu.Controls + "Load");
-			TestGame.Run(8f);
+			Menu.SaveQuitAndLoad();
 			Assert.Equal(GameState.LOAD_GAME, Menu.State);
 			Assert.Equal(4242, TerrainGeneration.WORLD_SEED);
 			Assert.True(Vector3.Distance(standing, PlayerMovement.Instance.transform.position) < 0.05f, standing + " " + PlayerMovement.Instance.transform.position);
@@ -467,6 +472,17 @@ namespace Game.Tests
 			var trees = TerrainGeneration.Instance.GetCurrentSavingNodeTransform().Cast<Transform>().Where(t => t.name == "Palm_Tree(Clone)");
 			Assert.DoesNotContain(trees, t => Vector3.Distance(t.position, treePosition) < 0.01f);
 			Assert.NotEmpty(trees);
+		}
+
+		// A new game's wreck module shows its platform and ladder (seed 12 sets it on land), and so does the loaded game.
+		[Fact]
+		public void ALoadedGameShowsTheWreckModulesPlatformAndLadder()
+		{
+			Menu.NewGame(12);
+			Menu.SaveQuitAndLoad();
+			var module = UnityEngine.Object.FindObjectOfType<Module>();
+			Assert.True(module.FortPlatform.activeSelf);
+			Assert.True(module.FortLadder.activeSelf);
 		}
 
 		// Job 8: Quit in the pause menu asks, No stays, Yes fades out to the title.

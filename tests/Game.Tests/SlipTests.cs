@@ -290,22 +290,6 @@ namespace Game.Tests
 			Assert.InRange(atmosphere.Temperature, 80.1f, 81.2f);
 		}
 
-		// ---- Job 28: sea life (a shark drawn to a fish killed near the surface) ----
-
-		[Fact]
-		public void ASharkInspectsAFishKilledNearTheSurface()
-		{
-			LoadIsland();
-			var shark = Object.FindObjectOfType<Piscus_Creature>();
-			var fish = Object.FindObjectOfType<InteractiveObject_FISH>();
-			var spot = new Vector3(shark.transform.position.x, -1f, shark.transform.position.z);
-			fish.transform.position = spot;
-			shark.transform.position = spot + Vector3.down * 2f;
-			shark.currentState = Piscus_Creature.BehaviourState.Explore;
-			fish.Kill();
-			Assert.Equal(Piscus_Creature.BehaviourState.InspectTarget, shark.currentState);
-		}
-
 		// ---- Job 28: sea life (whale) ----
 
 		[Fact]

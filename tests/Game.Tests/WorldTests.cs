@@ -329,6 +329,28 @@ namespace Game.Tests
 			Assert.True(shark.GetComponent<Animation>()["Attacking"].enabled);
 		}
 
+		// A fish killed at the surface near the shark's home (85 from it, which counts only on the level of the sea) is
+		// heard from beyond the shark's circling radius: it swims in to inspect the spot and explores again on arrival.
+		[Fact]
+		public void ASharkSwimsToInspectAFishKilledNearItsHome()
+		{
+			Menu.NewGame(LandSeed);
+			var shark = UnityEngine.Object.FindObjectOfType<Piscus_Creature>();
+			var fish = UnityEngine.Object.FindObjectOfType<InteractiveObject_FISH>();
+			fish.transform.position = Sea;
+			shark.transform.position = Sea + new Vector3(-21f, -4f, 0f);
+			shark.currentState = Piscus_Creature.BehaviourState.Explore;
+			fish.Kill();
+			Assert.Equal(Piscus_Creature.BehaviourState.InspectTarget, State(shark));
+
+			var spot = Get<Vector3>(shark, "_inspectionPosition");
+			float circle = Get<float>(shark, "_curCircleRadius");
+			Assert.True((shark.transform.position - spot).magnitude > circle);
+			RunUntil(() => !Piscus_Creature.BehaviourState.InspectTarget.Equals(State(shark)), 20f);
+			Assert.Equal(Piscus_Creature.BehaviourState.Explore, State(shark));
+			Assert.True((shark.transform.position - spot).magnitude < circle + 0.5f);
+		}
+
 		// Hits from more than 5 away do nothing; a close hit costs health, bleeds and flinches; below a fifth of its
 		// health a shark with a target flees until it is past its inspection radius; at no health it leaves its
 		// carcass and the inspection list.
@@ -351,8 +373,15 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("UnderwaterBloodHit(Clone)"));
 			var anim = shark.GetComponent<Animation>();
 			Assert.True(anim["Damage_Left"].enabled || anim["Damage_Right"].enabled);
-			RunUntil(() => !Piscus_Creature.BehaviourState.Flee.Equals(State(shark)), 5f);
-			Assert.True((shark.transform.position - Player.transform.position).magnitude > 10f);
+			// It swims off, fleeing while it is within its inspection radius of him, and explores once past it.
+			float from = (shark.transform.position - Player.transform.position).magnitude;
+			TestGame.Run(1f);
+			Assert.Equal(Piscus_Creature.BehaviourState.Flee, State(shark));
+			Assert.True((shark.transform.position - Player.transform.position).magnitude > from + 2f);
+			float radius = Get<float>(shark, "_inspectRadius");
+			shark.transform.position = Player.transform.position + new Vector3(1f, 0f, -1f).normalized * (radius + 1f) + Vector3.down * 3f;
+			TestGame.Frame();
+			Assert.Equal(Piscus_Creature.BehaviourState.Explore, State(shark));
 
 			shark.transform.position = Player.transform.position + new Vector3(-2f, -3f, -2f);
 			Vector3 at = shark.transform.position;
