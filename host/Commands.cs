@@ -52,7 +52,11 @@ namespace Host
 			var parent = slash < 0 ? null : EngineHost.Find(path.Substring(0, slash));
 			if (parent == null) return null;
 			foreach (Transform child in parent.transform)
-				if (child.name == name && --n == 0) return rest == null ? child.gameObject : child.Find(rest) != null ? child.Find(rest).gameObject : null;
+				if (child.name == name && --n == 0)
+				{
+					var found = rest == null ? child : child.Find(rest);
+					return found != null ? found.gameObject : null;
+				}
 			return null;
 		}
 
