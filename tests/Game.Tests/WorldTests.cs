@@ -187,6 +187,8 @@ namespace Game.Tests
 			var atmosphere = Atmosphere.Instance;
 			ShortWeather();
 			Build.Set(storm, "_percentage", 100);
+			// A month's first day is 0, the storm's "last checked" before any roll, so the clock starts mid-month.
+			Build.Set(atmosphere, "_day", 1);
 
 			atmosphere.TimeOfDay = 23.9999f;
 			TestGame.Run(0.2f);
