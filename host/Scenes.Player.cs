@@ -355,7 +355,7 @@ namespace Host
 		}
 
 		// The arms play every clip AnimationManager hands out (items' idle and use clips), so the arms' Animation holds them
-		// too. Called by Player() and Items(), whichever comes second joins them.
+		// too. Called by Player(), Items(), the intro and IslandParts.JoinItems; the last call joins them all.
 		public static void JoinArmClips()
 		{
 			var arms = UnityEngine.Object.FindObjectOfType<ArmsAnimation>();
