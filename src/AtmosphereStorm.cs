@@ -57,7 +57,7 @@ public class AtmosphereStorm : Singleton<AtmosphereStorm>
 			 		// top of it.
 			 		_lastRainyDay = _atmosphere.Day;
 			 	}
-			 	else if ( UnityEngine.Random.Range( 1, 11 ) >= 10 - _percentage / 10 )
+			 	else if ( UnityEngine.Random.Range( 1, 11 ) > 10 - _percentage / 10 )
 			 	{
 				 	_lastRainyDay = _atmosphere.Day;
 				 	CreateWeatherEvent();	
