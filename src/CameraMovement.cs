@@ -69,6 +69,7 @@ public class CameraMovement : Singleton<CameraMovement>
 	float _lookAtPositionDuration;
 	float _lookAtPositionSpeed;
 	float _lookAtPositonTime;
+	bool _lookAtBusy;
 	
 	/// <summary>
 	/// Freezing unlocks and shows the cursor and stops mouse look and arm motion. Unfreezing does
@@ -285,12 +286,18 @@ public class CameraMovement : Singleton<CameraMovement>
 			
 			Quaternion finalRot = Quaternion.LookRotation(_lookAtPosition - transform.position);
 			transform.rotation = Quaternion.Slerp(transform.rotation, finalRot, _lookAtPositionSpeed * Time.deltaTime);
-			// The condition is raised every frame during a look-at and lowered every frame
-			// otherwise, so its count changes per frame rather than once per look-at.
-			IsBusy++;
+			// The condition is raised once when a look-at begins and lowered once when it ends.
+			if(!_lookAtBusy)
+			{
+				IsBusy++;
+				_lookAtBusy = true;
+			}
 		}
-		else
+		else if(_lookAtBusy)
+		{
 			IsBusy--;
+			_lookAtBusy = false;
+		}
 	
 	}
 	
