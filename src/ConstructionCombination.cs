@@ -95,11 +95,11 @@ public class ConstructionCombination : ISaveable
 	{
 		JObject data = new JObject();
 
-        // Trim assumes every string field is non-null; a null prefab asset name throws here.
+        // Trim assumes every string field is non-null; a null prefab asset name is saved as empty.
         data.AddField("name", JSerializer.Serialize(_name.Trim()));
         data.AddField("description", JSerializer.Serialize(_description.Trim()));
         data.AddField("modifierDescription", JSerializer.Serialize(_modifierDescription.Trim()));
-        data.AddField("prefabAssetName", JSerializer.Serialize(_prefabAssetName.Trim()));
+        data.AddField("prefabAssetName", JSerializer.Serialize((_prefabAssetName ?? string.Empty).Trim()));
         data.AddField("isPlaceable", JSerializer.Serialize(_isPlaceable));
         data.AddField("isExtension", JSerializer.Serialize(_isExtension));
         data.AddField("isModifier", JSerializer.Serialize(_isModifier));
