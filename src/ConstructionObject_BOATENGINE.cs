@@ -112,7 +112,10 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 		// An empty engine can only be stopped, never started.
 		if (base.DurabilityPoints <= 0f)
 		{
-			base.StartCoroutine(this.EndEngine());
+			if (this._inUse)
+			{
+				base.StartCoroutine(this.EndEngine());
+			}
 			return;
 		}
 		IEnumerator value;
