@@ -120,7 +120,7 @@ public class ConstructionObject_FOUNDATION : ConstructionObject
             // and tilt by up to ±0.25 degrees.
             float xSine = Mathf.Cos(Time.time * Mathf.PI * 2) * 0.25f;
             float zSine = Mathf.Sin(Time.time * Mathf.PI * 2) * 0.25f;
-            rigidbody.MovePosition(rigidbody.position + new Vector3(0, zSine * 0.5f, 0));
+            rigidbody.MovePosition(position + new Vector3(0, zSine * 0.5f, 0));
             rigidbody.MoveRotation(rigidbody.rotation * Quaternion.Euler(new Vector3(zSine, 0, xSine)));
 
             if (_foundationMeshFilter.mesh != _raftMesh)
