@@ -79,8 +79,7 @@ namespace Host
 			var icons = managers.AddComponent<InteractiveTypeIcons>();
 			var pool = managers.AddComponent<CraftingMaterialPool>();
 			Build.Set(pool, "_pooledParent", PlayerKit.Node("Pool", managers.transform).transform);
-			// Nothing pops materials from the pool, so it pre-builds none (each material it lists would put 20 copies
-			// in the world).
+			// Nothing pops materials from the pool, so it pre-builds none.
 			Build.Set(pool, "_materials", new InteractiveObject[0]);
 
 			ConstructionMenus(parent);

@@ -42,11 +42,13 @@ public class CraftingMaterialPool : Singleton<CraftingMaterialPool>
             
             for (int i = 0; i < STACK_SIZE; ++i)
             {
-                // Copies are created under the scene root and not deactivated here; they are not
-                // reparented to _pooledParent until pushed back.
+                // Copies are placed under _pooledParent and deactivated until popped.
                 GameObject go = (GameObject) Object.Instantiate(material.gameObject);
                 
                 InteractiveObject matInteractiveObject = go.GetComponent<InteractiveObject>();
+                matInteractiveObject.TransformParent = _pooledParent;
+                matInteractiveObject.transform.parent = _pooledParent;
+                go.SetActive(false);
                 materialStack.Push(matInteractiveObject);
             }
             
