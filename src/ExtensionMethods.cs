@@ -382,8 +382,10 @@ public static class ExtensionMethods
             float t1 = w2.y - w1.y;
             float t2 = w3.y - w1.y;
             // r is the inverse of the UV triangle's determinant. For example, uv (0,0), (1,0),
-            // (0,1) gives s1=1, t2=1, s2=t1=0, so r=1. Collinear UVs make the determinant 0.
-            float r = 1f / (s1 * t2 - s2 * t1);
+            // (0,1) gives s1=1, t2=1, s2=t1=0, so r=1. Collinear UVs make the determinant 0, and
+            // then r is 0 so the triangle adds nothing.
+            float det = s1 * t2 - s2 * t1;
+            float r = det == 0f ? 0f : 1f / det;
             Vector3 sdir = new Vector3((t2 * x1 - t1 * x2) * r, (t2 * y1 - t1 * y2) * r, (t2 * z1 - t1 * z2) * r);
             Vector3 tdir = new Vector3((s1 * x2 - s2 * x1) * r, (s1 * y2 - s2 * y1) * r, (s1 * z2 - s2 * z1) * r);
             // Vertices shared by several triangles sum their contributions, and the sum is
