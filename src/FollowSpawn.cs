@@ -73,7 +73,7 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable
         if (data != null && !data.IsNull())
         {
             // Absent or null data leaves the centre as it is; SetupFollowSpawn then keeps it only
-            // if a load was in progress at Start.
+            // if a load was in progress at Start, or at terrain generation if that came first.
             Vector3 _centerGridPos = JSerializer.Deserialize<Vector3>(data.GetField("centerGridPos"));
             this._centerGridPos = _centerGridPos;
         }
@@ -104,6 +104,12 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable
     {
         // A new game starts with the centre at (-50, -50) on X/Z; a loaded game keeps the saved
         // centre.
+        if (_transform == null)
+        {
+            _transform = GetComponent<Transform>();
+            _transform.position = Vector3.zero;
+            _isLoading = SaveManager.IsLoading;
+        }
         if(!_isLoading)
         {
             _centerGridPos = new Vector3(-50, _transform.position.y, -50);
