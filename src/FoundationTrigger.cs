@@ -87,9 +87,9 @@ public class FoundationTrigger : MonoBehaviour
 	/// <param name="collided">rigidbody that has entered</param>
 	protected virtual void OnTriggerEnter(Collider collided)
 	{
-		// Once occupied, further entries are ignored, so the list holds only the foundations that
-		// arrived while the trigger was free.
-		if (!enabled || _occupied || !_collider.enabled) return;
+		// Entries are recorded even while occupied, so the list holds every foundation currently
+		// inside the trigger.
+		if (!enabled || !_collider.enabled) return;
 
 		var foundation = collided.GetComponent<ConstructionObject>();
 		if (!foundation)return;
