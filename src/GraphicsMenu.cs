@@ -384,7 +384,9 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 			// The controls are set from the reloaded model before the dirty flag is cleared, so
 			// the restored values end up marked as clean.
 			Options.Load();
+			_canChangePreset = false;
 			SetControlsSelections();
+			_canChangePreset = true;
 			_optionsMenu.ResetDirtySettings();
 		}), null);
 	}
@@ -443,9 +445,11 @@ public class GraphicsMenu : Singleton<GraphicsMenu>, IMenuPanel
 			break;
 		}
 
-		// Setting the widgets fires their change handlers. Since _canChangePreset is true at this
-		// point, those handlers run SetPresetToCustom.
+		// Setting the widgets fires their change handlers. _canChangePreset is cleared while they
+		// run, so those handlers skip SetPresetToCustom.
+		_canChangePreset = false;
 		SetControlsSelections();
+		_canChangePreset = true;
 	}
 
 	void Resolution_Changed()
