@@ -460,9 +460,9 @@ public class InteractiveObject_CONTAINER : InteractiveObject
 		
 		bool opened = data.GetField( "opened" ).GetValue<bool>();
 	
-		// An opened door is restored by replaying the open animation from closed, since _isOpened
-		// is not assigned from the save.
-		if ( opened )
+		// The saved door state is restored by replaying the animation only when it differs from
+		// the current state, since _isOpened is not assigned from the save.
+		if ( opened != _isOpened )
 		{
 			LidMovement();
 		}
