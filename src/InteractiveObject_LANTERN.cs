@@ -59,7 +59,7 @@ public class InteractiveObject_LANTERN : InteractiveObject
 		{
 			_light.enabled = !_light.enabled;
 			// During the day a manual toggle changes only the light. The flame particles stay off.
-			_particles.SetActive(Singleton<Atmosphere>.Instance.DayTime ? false : !_particles.activeSelf);
+			_particles.SetActive(Singleton<Atmosphere>.Instance != null && Singleton<Atmosphere>.Instance.DayTime ? false : !_particles.activeSelf);
 		}
 		else
 		{
