@@ -105,7 +105,7 @@ public class InteractiveObject_LOG : InteractiveObject
 	{
 		// A log with a joint is part of a felled tree, so the chips are raised one unit along its
 		// up axis.
-		var pos = _fixedJoint ? transform.position + transform.up*1 : transform.position;
+		var pos = FixedJoint ? transform.position + transform.up*1 : transform.position;
 		ParticleManager.CreateParticle(ParticleManager.Instance.woodChips, pos);
 
 		base.Damage(damage);
@@ -139,16 +139,16 @@ public class InteractiveObject_LOG : InteractiveObject
 				_connectedAboveLog.ConnectedBelowLog = null;
 			}
 
-			if (_fixedJoint)
-				BravaNia.Destroy(_fixedJoint);
+			if (FixedJoint)
+				BravaNia.Destroy(FixedJoint);
 			_connectedAboveLog.CheckSeperated();
 			_connectedAboveLog = null;
 		}
 		else if (_connectedBelowLog)
 		{
 			// The joint linking to the below log sits on that log, not on this one.
-			if (_connectedBelowLog._fixedJoint)
-				BravaNia.Destroy(_connectedBelowLog._fixedJoint);
+			if (_connectedBelowLog.FixedJoint)
+				BravaNia.Destroy(_connectedBelowLog.FixedJoint);
 			_connectedBelowLog.ConnectedAboveLog = null;
 			_connectedBelowLog.CheckSeperated();
 			_connectedBelowLog = null;
