@@ -18,6 +18,8 @@ public class InteractiveObject_ROCK : InteractiveObject
 	[SerializeField]
 	private GameObject _modifiedRock2;
 
+	private bool _loading;
+
 	#region DAMAGE
 	/// <summary>
 	/// Override damage. Chinks off little bits of the rock based on how badly damaged it is
@@ -64,13 +66,16 @@ public class InteractiveObject_ROCK : InteractiveObject
 	/// </summary>
 	private void MineRock()
 	{
+		if (_loading) return;
 		var go = (GameObject)Instantiate(_rockPrefab);
 	}
 
 	public override void Load(JObject data)
 	{
 		base.Load(data);
-		// Restores the damage stage matching the saved health; this can also spawn a rock.
+		// Restores the damage stage matching the saved health without spawning a rock.
+		_loading = true;
 		DamageCheck();
+		_loading = false;
 	}
 }

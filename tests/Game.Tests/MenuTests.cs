@@ -462,6 +462,11 @@ namespace Game.Tests
 			Vector3 treePosition = tree.position;
 			UnityEngine.Object.Destroy(tree.gameObject);
 			TestGame.Frame();
+			// A boulder hit down to its chipped stage has given one rock; the load brings the stage back, not another rock.
+			var boulder = terrain.GetCurrentSavingNodeTransform().GetComponentsInChildren<InteractiveObject_ROCK>().First();
+			boulder.Damage(boulder.HealthPoints - 1.5f);
+			TestGame.Frame();
+			int rocks = Rocks();
 			Menu.SaveQuitAndLoad();
 			Assert.Equal(GameState.LOAD_GAME, Menu.State);
 			Assert.Equal(4242, TerrainGeneration.WORLD_SEED);
@@ -472,7 +477,10 @@ namespace Game.Tests
 			var trees = TerrainGeneration.Instance.GetCurrentSavingNodeTransform().Cast<Transform>().Where(t => t.name == "Palm_Tree(Clone)");
 			Assert.DoesNotContain(trees, t => Vector3.Distance(t.position, treePosition) < 0.01f);
 			Assert.NotEmpty(trees);
+			Assert.Equal(rocks, Rocks());
 		}
+
+		static int Rocks() { return UnityEngine.Object.FindObjectsOfType<InteractiveObject>().Count(o => o.Type == InteractiveObjectType.CRAFTING_ROCK); }
 
 		// A new game's wreck module shows its platform and ladder (seed 12 sets it on land), and so does the loaded game.
 		[Fact]
