@@ -88,11 +88,12 @@ public class InventoryTooltips : Singleton<InventoryTooltips>
         _nameUILabel.text = _io.DisplayName;
         _descriptionUILabel.text = _io.Description;
 
-        // Nature objects get a blank classification, and their properties and icon keep whatever
-        // the previous item set.
+        // Nature objects get a blank classification and properties, and no icon.
         if (_io.Classification == InteractiveObjectClassification.NatureObject)
         {
             _classificationLabel.text = string.Empty;            
+            _propertiesUILabel.text = string.Empty;
+            _propertyIcon.enabled = false;
         }
         else
         {            
