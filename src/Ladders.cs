@@ -61,12 +61,15 @@ public class Ladders : MonoBehaviour
     {
         if (collision.gameObject.CompareTag("Player"))
         {
+            bool alreadyOnLadder = _playerMovement.activeLadder == transform;
             _playerMovement.activeLadder = transform;
             if (_io)
             {
-                // If this runs while a trigger has already set CanDrag to false, false is saved
-                // and later restored.
-                _previousCanDrag = _io.CanDrag;
+                // If the trigger has already set CanDrag to false, the earlier saved value is kept.
+                if (!alreadyOnLadder)
+                {
+                    _previousCanDrag = _io.CanDrag;
+                }
                 _io.CanDrag = false;
             }
         }
