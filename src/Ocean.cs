@@ -197,7 +197,7 @@ public class Ocean : Singleton<Ocean>
 		{
 			// The stride is 2^exp with exp clamped to 0..6. LOD 0 gives stride 1: with a tile
 			// width of 16 that is 16x16 quads, 17x17 = 289 vertices and 1536 indices.
-			int exp = Mathf.Clamp((int) (lod * 5.0f),0,6); 
+			int exp = Mathf.Clamp(lod,0,6); 
 			Mesh mesh = _meshLODs[lod];
 			int step2 = (int) Mathf.Pow(2,(float) exp);
 			
@@ -305,7 +305,7 @@ public class Ocean : Singleton<Ocean>
 		// Captured before anything changes it, so leaving the water can restore the camera's far
 		// clip.
 		_originalFarClip = Cameras.Main.farClipPlane;
-		_underwater = (Cameras.MainTransform.position.y < 0);
+		_underwater = false;
 		
 		// The refraction target is a quarter of the screen size, which keeps the extra underwater
 		// camera pass cheap.

@@ -893,6 +893,8 @@ namespace Game.Tests
 			Assert.True(Shader.IsKeywordEnabled("WATER_ABOVE"));
 			Assert.True(Cameras.Reflection.enabled);
 			Assert.All(tiles, r => Assert.Same(ocean.material, r.sharedMaterial));
+			// Every ring of the sea's tiles has triangles to draw, the outer ones at a coarser step.
+			Assert.All(ocean.transform.Find("Water Tiles").GetComponentsInChildren<MeshFilter>(), f => Assert.NotEmpty(f.mesh.triangles));
 
 			MovePlayer(Sea);
 			Assert.True(Cameras.MainTransform.position.y < ocean.WaterHeight);
