@@ -252,7 +252,7 @@ public class PRINELIXTerrainEngine : MonoBehaviour
                 // interpolated TerrainData queries expect.
                 float normX = (position.x - transform.position.x) / 256;
                 float normY = (position.z - transform.position.z) / 256;
-                Quaternion rotation = Quaternion.EulerAngles(_tData.GetInterpolatedNormal(normX, normY));
+                Quaternion rotation = Quaternion.FromToRotation(Vector3.up, _tData.GetInterpolatedNormal(normX, normY));
 
                 float steepNess = _tData.GetSteepness(normX, normY);
 
@@ -473,10 +473,6 @@ public class PRINELIXTerrainEngine : MonoBehaviour
                                             }
                                             newObject.transform.localScale = new Vector3(newScale, newScale, newScale);
                                         }
-
-                                        // The random shift is added a second time here, after the
-                                        // snap.
-                                        newObject.transform.position += randomPosition;
 
                                         if (_genObjs.terrainSnap)
                                         {
