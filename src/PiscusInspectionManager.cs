@@ -30,9 +30,8 @@ public class PiscusInspectionManager : Singleton<PiscusInspectionManager>
                     // sent again and ends up at the last spot.
                     if (pTypePiscus == PiscusType.ALL || pTypePiscus == piscus.Species)
                     {
-                        // The y offset adds _position.y again, so the target height is twice the
-                        // bait's height.
-                        Vector3 newPosition = _position + new Vector3(Random.Range(-offset, offset), _position.y, Random.Range(-offset, offset));
+                        // The y offset is zero, so the target height matches the bait's height.
+                        Vector3 newPosition = _position + new Vector3(Random.Range(-offset, offset), 0f, Random.Range(-offset, offset));
                         piscus.InspectArea(newPosition);
                     }
                 }
