@@ -924,7 +924,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
 	/// </summary>
 	IEnumerator Flee_EnterState()
 	{
-		if(_currentTarget == null)
+		if(_currentTarget == null && _fleeAwayFrom == null)
 		{
 			currentState = BehaviourState.Explore;
 			yield break;
@@ -967,7 +967,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
 	{
 		_adjustedSpeed = _minSpeed;
 
-		_fleeBiomePosition = Avoid((_transform.position-_biomeCenter).normalized*1000,6);
+		_fleeBiomePosition = Avoid(_biomeCenter + (_transform.position-_biomeCenter).normalized*1000,6);
 		_fleeBiomePosition = ClampToBounds(_fleeBiomePosition); 
 
 		_movementPosition = _fleeBiomePosition;
@@ -982,7 +982,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
 			// offset scaled to 1000, fed through Avoid.
 			if((_transform.position - _biomeCenter).magnitude > _biomeSize)
 			{
-				_fleeBiomePosition =  Avoid((_transform.position-_biomeCenter).normalized*1000,6);
+				_fleeBiomePosition =  Avoid(_biomeCenter + (_transform.position-_biomeCenter).normalized*1000,6);
 				_fleeBiomePosition = ClampToBounds(_fleeBiomePosition);
 			}
 			else
