@@ -12,6 +12,7 @@ public class PlanarReflections : Singleton<PlanarReflections>
 	[SerializeField]
 	private Quality_OFF_ULTRA _reflectionQuality = Quality_OFF_ULTRA.HIGH;
 	private RenderTexture _reflectionTexture;
+	private RenderTexture _blurredTexture;
 	private Material _blurMaterial;
 	private int _oldPixelLightCount;
 	private Camera _camera;
@@ -46,6 +47,7 @@ public class PlanarReflections : Singleton<PlanarReflections>
 	{
 		BravaNia.DestroyImmediate(_blurMaterial, false);
 		BravaNia.DestroyImmediate(_reflectionTexture, false);
+		if(_blurredTexture){ RenderTexture.ReleaseTemporary(_blurredTexture); _blurredTexture = null;}
 		if(Singleton<Cameras>.Instance){ Singleton<Cameras>.Instance.CameraEvent -= ToggleReflections;}
 	}
 	
@@ -133,7 +135,7 @@ public class PlanarReflections : Singleton<PlanarReflections>
 
 		_camera.projectionMatrix = Cameras.Main.projectionMatrix;
 		oldProjMatrix = Cameras.Main.projectionMatrix;
-		plane = CameraHelper.CameraSpacePlane (_camera, Vector3.zero, Vector3.up, 1.0f);
+		plane = CameraHelper.CameraSpacePlane (_camera, new Vector3(0.0f, _ocean.WaterHeight, 0.0f), Vector3.up, 1.0f);
 		// An oblique near plane clips away geometry on the far side of the water plane, so nothing
 		// under the surface shows up in the reflection.
 		CameraHelper.CalculateObliqueMatrix(ref oldProjMatrix, plane);
@@ -171,7 +173,8 @@ public class PlanarReflections : Singleton<PlanarReflections>
 			RenderTexture.ReleaseTemporary(tmpTexture);
 			tmpTexture = tmpTexture2;
 			_ocean.material.SetTexture("_Reflection", tmpTexture);
-			RenderTexture.ReleaseTemporary(tmpTexture);
+			if(_blurredTexture){ RenderTexture.ReleaseTemporary(_blurredTexture);}
+			_blurredTexture = tmpTexture;
 		}
 		else
 		{
