@@ -386,6 +386,8 @@ public class PlayerCrafting : Singleton<PlayerCrafting>
 			yield return null;
 		}
 		
+		_playerInventory.IsBusy = false;
+		
 		if (openContext)
 		{
 			Singleton<ConstructionPopupMenu>.Instance.SetOptionsList(_constructableCombinations);
@@ -1039,6 +1041,11 @@ public class PlayerCrafting : Singleton<PlayerCrafting>
 			}
 			else
 			{
+				if (string.IsNullOrEmpty(construction.PrefabAssetName))
+				{
+					continue;
+				}
+				
 				// Resources.Load takes the asset path without its extension.
 				string prefabAssetName = construction.PrefabAssetName.Replace(".prefab", string.Empty);
 				construction.Prefab = Resources.Load(prefabAssetName) as GameObject;
