@@ -35,7 +35,8 @@ public class PlayerDevmode : Singleton<PlayerDevmode>
         _capsuleCollider = GetComponent<CapsuleCollider>();
 
         _playerMovement = GetComponent<PlayerMovement>();
-        _inFlyMode = startInFlyMode;
+        if (startInFlyMode)
+            SwitchModes();
     }
 
     void FixedUpdate()
