@@ -489,6 +489,9 @@ public class PlayerInventory : Singleton<PlayerInventory>, ISaveable
 		{
 			//Use
 			Use();
+
+			if (_usingObject == false)
+				_isBusy = false;
 		}
 
 		// Runs after either branch, restoring the resting crosshair scale.
