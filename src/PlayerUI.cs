@@ -101,7 +101,7 @@ public class PlayerUI : Singleton<PlayerUI>
 		_itemNameLabel.alpha = 1f;
 		// After a fade or a clear, the default crosshair rests at half alpha.
 		_defaultCrosshair.alpha = 0.5f;
-		_defaultCrosshair.enabled = true;
+		_defaultCrosshair.enabled = _showCursor;
 		_interactCrosshair.enabled = false;
 		_contextCrosshair.enabled = false;
 	}
@@ -124,7 +124,7 @@ public class PlayerUI : Singleton<PlayerUI>
 		if (crosshair == Crosshair.DEFAULT)
 		{
 			_defaultCrosshair.alpha = 1f;
-			_defaultCrosshair.enabled = true;
+			_defaultCrosshair.enabled = _showCursor;
 			_interactCrosshair.alpha = 0f;
 			_interactCrosshair.enabled = false;
 			_contextCrosshair.alpha = 0f;
