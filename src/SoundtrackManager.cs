@@ -55,11 +55,11 @@ public class SoundtrackManager : Singleton<SoundtrackManager>
                 break;
 
             case GameState.NEW_GAME:
-                _currentTrackType = TrackType.INGAME_AMBIENCE;
+                _currentTrackType = TrackType.NONE;
                 break;
 
             case GameState.LOAD_GAME:
-                _currentTrackType = TrackType.INGAME_AMBIENCE;
+                _currentTrackType = TrackType.NONE;
                 break;
         }
 
@@ -98,9 +98,9 @@ public class SoundtrackManager : Singleton<SoundtrackManager>
             //SET TO INGAME STATE
             bool enemyNearby = false;
 
-            // The scan is skipped while already in danger, so enemyNearby stays false and the else
-            // branch runs; the danger track is then faded out once the ambience timer check fails.
-            if (_currentTrackType != TrackType.INGAME_DANGER && Singleton<PiscusInspectionManager>.Instance)
+            // The scan runs on every check, so danger music keeps playing while an enemy still
+            // targets the player.
+            if (Singleton<PiscusInspectionManager>.Instance)
             {
                 foreach (var piscus in Singleton<PiscusInspectionManager>.Instance.piscuses)
                 {
@@ -142,7 +142,11 @@ public class SoundtrackManager : Singleton<SoundtrackManager>
                 else
                 {
                     if (_audio.volume > 0)
-                        StartCoroutine(FadeOutSource());
+                    {
+                        StopCoroutine("TransitionMusic");
+                        StopCoroutine("FadeOutSource");
+                        StartCoroutine("FadeOutSource");
+                    }
                 }
             }
             //AVOID VOLUME ERROR

@@ -819,7 +819,7 @@ namespace Game.Tests
 		}
 
 		// The title plays the menu track fading in; the island starts silent, switches to the danger track when a
-		// shark targets the player and fades it out once none does.
+		// shark targets the player, keeps it while the shark does and fades it out once none does.
 		[Fact]
 		public void TheSoundtrackPlaysMenuThenDangerMusicAndTheSeaFollowsTheCamera()
 		{
@@ -844,6 +844,11 @@ namespace Game.Tests
 			Assert.True(music.isPlaying && music.loop);
 			Assert.True(music.volume > 0f);
 			TestGame.Run(1f);
+			Assert.Equal(0.01f, music.volume, 3);
+			// The next check, with the shark still after him, keeps the danger track playing.
+			Call(soundtrack, "UpdateSoundtrack");
+			TestGame.Run(1.5f);
+			Assert.Equal("INGAME_DANGER", music.clip.name);
 			Assert.Equal(0.01f, music.volume, 3);
 			shark.currentTarget = null;
 			Call(soundtrack, "UpdateSoundtrack");
