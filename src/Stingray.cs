@@ -41,12 +41,15 @@ public class Stingray : SeaCreature
         float distance = OriginalSpeed * 1.5f;
         
         RaycastHit hit;
+        RaycastHit rightInfo;
+        RaycastHit leftInfo1;
         
         bool leftHit = Physics.Raycast(transform.position, leftFwd, out hit, distance, Layermask);
-        // Each cast overwrites hit, so every later read of hit.distance comes from the leftFwd1
-        // cast.
-        bool rightHit = Physics.Raycast(transform.position, rightFwd, out hit, distance, Layermask);
-        bool leftHit1 = Physics.Raycast(transform.position, leftFwd1, out hit, distance, Layermask);
+        // Each ray keeps its own hit; hit then holds the nearest of the rays that hit.
+        bool rightHit = Physics.Raycast(transform.position, rightFwd, out rightInfo, distance, Layermask);
+        bool leftHit1 = Physics.Raycast(transform.position, leftFwd1, out leftInfo1, distance, Layermask);
+        if (rightHit && (!leftHit || rightInfo.distance < hit.distance)) hit = rightInfo;
+        if (leftHit1 && (!(leftHit || rightHit) || leftInfo1.distance < hit.distance)) hit = leftInfo1;
         
         // Reset every frame, so slowing and shortening last only while a ray hits.
         SwimmingSpeed = OriginalSpeed;
@@ -67,12 +70,12 @@ public class Stingray : SeaCreature
         if(rightHit)
         {
             // Runs from 1 at contact to 0 at the end of the range. valueA2 mirrors it with -1.
-            valueA = Mathf.Lerp(1.0f, 0.0f, hit.distance / distance);
+            valueA = Mathf.Lerp(1.0f, 0.0f, rightInfo.distance / distance);
         }
         
         if(leftHit1)
         {
-            valueA2 = Mathf.Lerp(-1.0f, 0.0f, hit.distance / distance);
+            valueA2 = Mathf.Lerp(-1.0f, 0.0f, leftInfo1.distance / distance);
         }
         
         // When both side rays hit, the stingray turns 90° to its right, as in the base class.
