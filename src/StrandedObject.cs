@@ -114,12 +114,13 @@ public class StrandedObject : SaveablePrefab
 		get
 		{	
 			// The type is parsed from the type id only on first read; changing TypeId later has no
-			// effect on Type, and the setter does not reset this flag.
+			// effect on Type, and a value set through the setter is kept.
 			if ( _refreshType )
 			{
 				// Parsing ignores case; an id that is not an enum name throws here on first
 				// access.
-				_type = (InteractiveObjectType)Enum.Parse( typeof( InteractiveObjectType ), _typeId, true );
+				if ( !string.Equals( _typeId, InteractiveObjectType.INVALID.ToString(), StringComparison.OrdinalIgnoreCase ) )
+					_type = (InteractiveObjectType)Enum.Parse( typeof( InteractiveObjectType ), _typeId, true );
 				_refreshType = false;
 			}
 			return _type;
@@ -127,6 +128,7 @@ public class StrandedObject : SaveablePrefab
 		set
 		{
 			_type = value;
+			_refreshType = false;
 		}
 	}
 	
