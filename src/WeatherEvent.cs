@@ -195,6 +195,7 @@ public class WeatherEvent : MonoBehaviour
 					gameObject.SetActive( true );
 				}
 				
+				StopAllCoroutines();
 				StartCoroutine( StartEvent_Sequence() );
 			}
 
@@ -244,8 +245,8 @@ public class WeatherEvent : MonoBehaviour
 				while ( elapsed < _dissipateTime )
 				{
 					elapsed 								= elapsed + Time.deltaTime;
-					// Counts down from 1 at 1/_dissipateTime per second, so it reaches 0 as
-					// elapsed reaches _dissipateTime.
+					// Counts down from the reached fade value at that value/_dissipateTime per
+					// second, so it reaches 0 as elapsed reaches _dissipateTime.
 					_normalizedDissipateTime				= _normalizedDissipateTime - _normalizedDissipateRate * Time.deltaTime;
 					_normalizedDissipateTime				= Mathf.Clamp01( _normalizedDissipateTime );
 
@@ -292,8 +293,8 @@ public class WeatherEvent : MonoBehaviour
 
 			private void CeaseEvent()
 			{
-				_normalizedDissipateTime				= 1.0f;
-				_normalizedDissipateRate				= GetDissipateRatio( 1.0f );
+				_normalizedDissipateTime				= GetNormalizedFadeValue();
+				_normalizedDissipateRate				= GetDissipateRatio( _normalizedDissipateTime );
 				
 				CeaseFog();
 				CeaseAudio();
