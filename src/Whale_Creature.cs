@@ -374,7 +374,7 @@ public class Whale_Creature : StateMachine<Whale_Creature> {
 		_adjustedSpeed = _minSpeed;
 		// Points 1000 units out along the centre-to-whale direction, so Avoid moves 6 units back
 		// toward the centre.
-		_fleeBiomePosition = Avoid((_transform.position-_biomeCenter).normalized * 1000, 6);
+		_fleeBiomePosition = Avoid(_biomeCenter + (_transform.position-_biomeCenter).normalized * 1000, 6);
 		_fleeBiomePosition = ClampToBounds(_fleeBiomePosition);
 		yield break;
 	}
@@ -382,7 +382,7 @@ public class Whale_Creature : StateMachine<Whale_Creature> {
 	private void FleeBiome_Update() {
 		if(_distanceToMovePos < _waypointArrivalDist) {
 			if((_transform.position - _biomeCenter).magnitude > _biomeSize) {
-				_fleeBiomePosition = Avoid((_transform.position-_biomeCenter).normalized * 1000, 6);
+				_fleeBiomePosition = Avoid(_biomeCenter + (_transform.position-_biomeCenter).normalized * 1000, 6);
 				_fleeBiomePosition = ClampToBounds(_fleeBiomePosition);
 			}
 			else {
