@@ -93,7 +93,7 @@ namespace Game.Tests
 			Assert.Equal(Quality_DrawDistance.NEAR, Options.GraphicsSettings.DrawDistance);
 		}
 
-		// The resolution popup joined (issue 9): the picked size reaches Screen.SetResolution on Apply.
+		// The resolution popup: the picked size reaches Screen.SetResolution on Apply.
 		[Fact]
 		public void PickedResolutionIsSetOnApply()
 		{

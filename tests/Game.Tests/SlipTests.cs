@@ -1,4 +1,4 @@
-// The slips of issues 12 and 17, each shown through the job it breaks (job numbers of shared/JOBS.md).
+// Slips in the game's code, each shown through the job it breaks (job numbers of shared/JOBS.md).
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
