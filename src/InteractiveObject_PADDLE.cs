@@ -21,8 +21,8 @@ public class InteractiveObject_PADDLE : InteractiveObject
 
 	protected override Coroutine PreUse()
 	{
-		// The paddle does nothing when the view is not pitched far enough down (rotationY at -1.5
-		// or above) and the player is not steering the boat. In that case only the animation plays
+		// The paddle does nothing when the view is pitched up (rotationY below -1.5, as a negative
+		// pitch looks up) or the player is steering the boat. In that case only the animation plays
 		// and the base use step is skipped.
 		if (_mouseLook.rotationY < -1.5 || playerMovement.boatControl)
 		{

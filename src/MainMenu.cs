@@ -176,7 +176,8 @@ public class MainMenu : Singleton<MainMenu>
 			NGUITools.SetActive(_toolTipPanelGameObject, false);
 			NGUITools.SetActive(_dialoguePanelGameObject, false);
 
-			// Only the pause menu froze input and time, so only it undoes that on close.
+			// Outside the title this undoes the pause menu's freeze. The Hide that ends a level load
+			// runs it too, which locks the cursor for play.
 			if (Game.State != GameState.MAIN_MENU)
 			{
 				// Unfreeze/Allow incoming input

@@ -84,8 +84,8 @@ public class PlayerDevmode : Singleton<PlayerDevmode>
     {
         if (!_inFlyMode)
         {
-            // The collider is turned off to allow flying through geometry. Gravity is not turned
-            // back on when leaving fly mode.
+            // The collider is turned off to allow flying through geometry. PlayerMovement turns
+            // gravity back on once fly mode has ended.
             _capsuleCollider.enabled = false;
             _rigidbody.useGravity = false;
             _playerMovement.flyMode = true;
