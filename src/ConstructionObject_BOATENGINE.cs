@@ -52,23 +52,23 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 		// trigger layer only.
 		Ray ray = Cameras.Main.ScreenPointToRay(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0f));
 		RaycastHit raycastHit;
-		if (Physics.Raycast(ray, out raycastHit, (float)this.playerCrafting.InteractingDistance, 1 << Layers.CONSTRUCTION_TRIGGER))
+		if (Physics.Raycast(ray, out raycastHit, this.playerCrafting.InteractingDistance, 1 << Layers.CONSTRUCTION_TRIGGER))
 		{
-			Transform component = raycastHit.collider.GetComponent<Transform>();
-			if (component.CompareTag("FoundationSnapping"))
+			Transform snappingPoint = raycastHit.collider.GetComponent<Transform>();
+			if (snappingPoint.CompareTag("FoundationSnapping"))
 			{
-				Transform parent = component.parent;
+				Transform parent = snappingPoint.parent;
 				if (parent)
 				{
-					ConstructionObject_RAFT component2 = parent.GetComponent<ConstructionObject_RAFT>();
-					if (component2)
+					ConstructionObject_RAFT raft = parent.GetComponent<ConstructionObject_RAFT>();
+					if (raft)
 					{
-						base.transform.position = component.position;
+						base.transform.position = snappingPoint.position;
 						// Faces the engine toward the raft's centre so its forward axis pushes the
 						// raft along.
-						base.transform.forward = (component2.transform.position - base.transform.position).normalized;
+						base.transform.forward = (raft.transform.position - base.transform.position).normalized;
 						this.CanPlace = true;
-						this._raft = component2;
+						this._raft = raft;
 					}
 				}
 			}
@@ -92,7 +92,7 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 	public override void DisablePhysics()
 	{
 		base.DisablePhysics();
-		base.gameObject.layer = (int)Layers.IGNORE_TERRAIN;
+		base.gameObject.layer = Layers.IGNORE_TERRAIN;
 		base.GetComponent<Collider>().enabled = true;
 		base.GetComponent<Collider>().isTrigger = false;
 	}
@@ -121,8 +121,7 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 		IEnumerator value;
 		if (this._inUse)
 		{
-			IEnumerator endEngine = this.EndEngine();
-			value = endEngine;
+			value = this.EndEngine();
 		}
 		else
 		{
@@ -134,10 +133,10 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 	protected override void InteractWithObject(InteractiveObject io)
 	{
 		this.audioManager.PlayComboAudio(this.Type, io.Type, true);
-		InteractiveObject_FUELCAN interactiveObject_FUELCAN = io as InteractiveObject_FUELCAN;
-		if (interactiveObject_FUELCAN)
+		InteractiveObject_FUELCAN fuelCan = io as InteractiveObject_FUELCAN;
+		if (fuelCan)
 		{
-			base.StartCoroutine("Refuel", interactiveObject_FUELCAN);
+			base.StartCoroutine("Refuel", fuelCan);
 		}
 		else
 		{
@@ -237,28 +236,28 @@ public class ConstructionObject_BOATENGINE : ConstructionObject
 		{
 			return;
 		}
-		float axis = CInput.GetAxis("Vertical");
-		float axis2 = CInput.GetAxis("Horizontal");
+		float throttle = CInput.GetAxis("Vertical");
+		float steering = CInput.GetAxis("Horizontal");
 		if (this._propeller.position.y < 0f)
 		{
 			// Steering input times the turning angle, converted from degrees to radians.
-			float num = axis2 * this._propellerTurningAngle * 0.017453292f;
+			float turnAngle = steering * this._propellerTurningAngle * Mathf.Deg2Rad;
 			// Thrust direction tilts sideways with steering; with no steering it is the engine's
 			// forward axis.
-			Vector3 a = base.transform.forward * Mathf.Cos(num) - this._raft.transform.right * Mathf.Sin(num);
-			float num2 = (-60f * axis2 / 2f + num) % 360f;
-			this._engineModel.transform.localEulerAngles = new Vector3(0f, num2, 0f);
-			this._raft.rigidbody.AddForce(a * this._engineForce * axis);
+			Vector3 thrustDirection = base.transform.forward * Mathf.Cos(turnAngle) - this._raft.transform.right * Mathf.Sin(turnAngle);
+			float engineYaw = (-60f * steering / 2f + turnAngle) % 360f;
+			this._engineModel.transform.localEulerAngles = new Vector3(0f, engineYaw, 0f);
+			this._raft.rigidbody.AddForce(thrustDirection * this._engineForce * throttle);
 			// Turning torque scales with forward speed, so a stationary raft does not spin.
-			float d = Vector3.Dot(this._raft.rigidbody.velocity, base.transform.forward);
-			this._raft.rigidbody.AddTorque(base.transform.up * d * this._rudder * axis2);
+			float forwardSpeed = Vector3.Dot(this._raft.rigidbody.velocity, base.transform.forward);
+			this._raft.rigidbody.AddTorque(base.transform.up * forwardSpeed * this._rudder * steering);
 		}
 		if (this._audio)
 		{
-			this._audio.volume = 0.3f + Mathf.Abs(axis);
+			this._audio.volume = 0.3f + Mathf.Abs(throttle);
 			// Pitch eases toward throttle slowly, reaching it over several seconds rather than
 			// jumping.
-			this._rpmPitch = Mathf.Lerp(this._rpmPitch, Mathf.Abs(axis), Time.deltaTime * 0.4f);
+			this._rpmPitch = Mathf.Lerp(this._rpmPitch, Mathf.Abs(throttle), Time.deltaTime * 0.4f);
 			this._audio.pitch = 0.3f + 0.8f * this._rpmPitch;
 		}
 	}

@@ -12,17 +12,17 @@ public class ConstructionObject_DOOR : ConstructionObject_WALL
 		base.Awake();
 		this._doorFrameColliders = this._doorFrameTransform.GetComponents<Collider>();
 		// Inward doors rotate the negative way around the hinge axis.
-		float d = (this._direction != ConstructionObject_DOOR.Direction.In) ? 1f : -1f;
+		float sign = (this._direction != ConstructionObject_DOOR.Direction.In) ? 1f : -1f;
 		switch (this._doorHingeAxis)
 		{
 		case ConstructionObject_DOOR.DoorHingeAxis.X:
-			this._axis = new Vector3(1f * d, 0f, 0f);
+			this._axis = new Vector3(sign, 0f, 0f);
 			break;
 		case ConstructionObject_DOOR.DoorHingeAxis.Y:
-			this._axis = new Vector3(0f, 1f * d, 0f);
+			this._axis = new Vector3(0f, sign, 0f);
 			break;
 		case ConstructionObject_DOOR.DoorHingeAxis.Z:
-			this._axis = new Vector3(0f, 0f, 1f * d);
+			this._axis = new Vector3(0f, 0f, sign);
 			break;
 		}
 	}
@@ -41,14 +41,14 @@ public class ConstructionObject_DOOR : ConstructionObject_WALL
 			{
 				this.audioManager.PlaySound((!this._isOpened) ? this._openSound : this._closeSound, 1f, true);
 			}
-			float num = (!this._isOpened) ? this._openingDuration : this._closingDuration;
+			float duration = (!this._isOpened) ? this._openingDuration : this._closingDuration;
 			LeanTweenType easeType = (!this._isOpened) ? this._openingEaseType : this._closingEaseType;
 			this._isOpening = true;
 			// The moving door sits on the interactive layer until SetDoorState returns it to the
 			// wall's layer.
-			this._doorTransform.gameObject.layer = (int)Layers.INTERACTIVE_OBJECTS;
+			this._doorTransform.gameObject.layer = Layers.INTERACTIVE_OBJECTS;
 			// Always tweens 0 to the range of motion; RotateLid reverses it when closing.
-			LeanTween.value(base.gameObject, new Action<float>(this.RotateLid), 0f, this._rangeOfMotion, num).setEase(easeType).setOnComplete(new Action(this.SetDoorState));
+			LeanTween.value(base.gameObject, new Action<float>(this.RotateLid), 0f, this._rangeOfMotion, duration).setEase(easeType).setOnComplete(new Action(this.SetDoorState));
 		}
 	}
 

@@ -192,8 +192,7 @@ public static class DeveloperConsoleCommands
         Game.State = GameState.LOAD_GAME;
         // Every GameObject is destroyed, including this console's own objects, before the save is
         // read back in.
-        GameObject[] array = UnityEngine.Object.FindObjectsOfType<GameObject>();
-        foreach (GameObject obj in array)
+        foreach (GameObject obj in UnityEngine.Object.FindObjectsOfType<GameObject>())
         {
             BravaNia.Destroy(obj);
         }
@@ -214,15 +213,15 @@ public static class DeveloperConsoleCommands
         {
             return "Invalid parameter. Use " + NGUITools.FormatColor("true", "33EE33") + " or " + NGUITools.FormatColor("false.", "33EE33");
         }
-        bool flag;
-        if (bool.TryParse(param, out flag))
+        bool enable;
+        if (bool.TryParse(param, out enable))
         {
             // Shadows are toggled by enabling or disabling the first Sunshine component found in
             // the scene.
             Sunshine sunshine = UnityEngine.Object.FindObjectOfType<Sunshine>();
             if (sunshine)
             {
-                sunshine.enabled = flag;
+                sunshine.enabled = enable;
                 return "Success.";
             }
             return "Failed. No Sunshine component found.";
@@ -240,12 +239,12 @@ public static class DeveloperConsoleCommands
         {
             return "Invalid parameter. Use " + NGUITools.FormatColor("true", "33EE33") + " or " + NGUITools.FormatColor("false.", "33EE33");
         }
-        bool flag;
-        if (bool.TryParse(param, out flag))
+        bool enable;
+        if (bool.TryParse(param, out enable))
         {
             if (FPSCounter.Instance)
             {
-                FPSCounter.Enable(flag);
+                FPSCounter.Enable(enable);
                 return "Success.";
             }
             return "Failed. No FPS counter component found.";
@@ -308,12 +307,12 @@ public static class DeveloperConsoleCommands
         {
             return "Invalid parameter. Enter a number between " + NGUITools.FormatColor("0", "33EE33") + " and " + NGUITools.FormatColor("24", "33EE33");
         }
-        float num;
+        float hour;
         // Both ends are inclusive, so 0 and 24 are accepted; parsing follows the current culture's
         // decimal separator.
-        if (float.TryParse(param, out num) && num >= 0f && num <= 24f)
+        if (float.TryParse(param, out hour) && hour >= 0f && hour <= 24f)
         {
-            Singleton<Atmosphere>.Instance.TimeOfDay = num;
+            Singleton<Atmosphere>.Instance.TimeOfDay = hour;
             return "Success.";
         }
         return "Invalid parameter. Enter a number between " + NGUITools.FormatColor("0", "33EE33") + " and " + NGUITools.FormatColor("24", "33EE33");
