@@ -223,7 +223,7 @@ public class ConstructionObject_CAMPFIRE : ConstructionObject
 	public override void DisablePhysics()
 	{
 		base.DisablePhysics();
-		base.gameObject.layer = (int)Layers.IGNORE_TERRAIN;
+		base.gameObject.layer = Layers.IGNORE_TERRAIN;
 		base.GetComponent<Collider>().enabled = true;
 	}
 

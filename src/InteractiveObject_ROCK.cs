@@ -67,7 +67,7 @@ public class InteractiveObject_ROCK : InteractiveObject
 	private void MineRock()
 	{
 		if (_loading) return;
-		var go = (GameObject)Instantiate(_rockPrefab);
+		Instantiate(_rockPrefab);
 	}
 
 	public override void Load(JObject data)

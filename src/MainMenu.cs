@@ -129,7 +129,7 @@ public class MainMenu : Singleton<MainMenu>
 
 				// Always true here, because the INTRO case already returned at the top of the
 				// method.
-				bool saveGameEnabled = Game.State != GameState.INTRO ? true : false;
+				bool saveGameEnabled = Game.State != GameState.INTRO;
 				EnableButton(_saveGameInGameUIButton, saveGameEnabled);
 
 				bool loadGameEnabled = false;

@@ -56,7 +56,7 @@ public class PlanarReflections : Singleton<PlanarReflections>
 	/// </summary>
 	private void ToggleReflections (bool underwater)
 	{
-		_camera.enabled = underwater ? false : true;
+		_camera.enabled = !underwater;
 	}
 	
 	public void SetReflections()

@@ -172,7 +172,7 @@ public class PrivateJetTutorial : Singleton<PrivateJetTutorial>
 				Singleton<NotificationSystem>.Instance.NewNotification(string.Format("Find a serving trolly and make yourself a {0}.", NGUITools.FormatColor("Cocktail", "FF4F00")), 5f);
 			}
 			// Keeps crafting locked until the trolley step has been reached.
-			Singleton<PlayerCrafting>.Instance.IsBusy = (notified1 ? false : true);
+			Singleton<PlayerCrafting>.Instance.IsBusy = !notified1;
 			yield return null;
 		}
 	}
