@@ -102,14 +102,13 @@ public class FollowSpawn : Singleton<FollowSpawn>, ISaveable
 
     void SetupFollowSpawn()
     {
-        // A new game starts with the centre at (-50, -50) on X/Z; a loaded game keeps the saved
-        // centre.
+        // Terrain generated before Start ran: Start's set-up is done here first.
         if (_transform == null)
         {
-            _transform = GetComponent<Transform>();
-            _transform.position = Vector3.zero;
-            _isLoading = SaveManager.IsLoading;
+            Start();
         }
+        // A new game starts with the centre at (-50, -50) on X/Z; a loaded game keeps the saved
+        // centre.
         if(!_isLoading)
         {
             _centerGridPos = new Vector3(-50, _transform.position.y, -50);
