@@ -368,7 +368,10 @@ namespace Game.Tests
 			io.Damage(50f);
 			Assert.Equal(100f, io.HealthPoints);
 
+			// The hit comes as it faces away from him: a shark that has to turn round first swims a wide arc, which
+			// now and then meets the sea floor and is steered back towards him.
 			shark.transform.position = Player.transform.position + new Vector3(-2f, -3f, -2f);
+			shark.transform.rotation = Quaternion.LookRotation(shark.transform.position - Player.transform.position);
 			io.Damage(85f);
 			Assert.Equal(15f, io.HealthPoints);
 			Assert.Equal(Piscus_Creature.BehaviourState.Flee, State(shark));
