@@ -54,6 +54,7 @@ public class GraphicsSettings : ISaveable
         data.AddField("bloom", JSerializer.Serialize(Bloom));
         data.AddField("lensEffects", JSerializer.Serialize(LensEffects));
         data.AddField("reflection", JSerializer.Serialize(Reflections));
+        data.AddField("refractions", JSerializer.Serialize(Refractions));
         data.AddField("caustics", JSerializer.Serialize(Caustics));
 
         return data;
@@ -84,6 +85,7 @@ public class GraphicsSettings : ISaveable
         Bloom = data.GetField("bloom").GetValue<bool>();
         LensEffects = data.GetField("lensEffects").GetValue<bool>();
         Reflections = JSerializer.Deserialize<Quality_OFF_ULTRA>(data.GetField("reflection"));
+        Refractions = data.GetField("refractions").GetValue<bool>();
         Caustics = data.GetField("caustics").GetValue<bool>();
     }
 }

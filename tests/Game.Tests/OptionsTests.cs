@@ -85,11 +85,13 @@ namespace Game.Tests
 			Assert.False(Toggle(Graphics + "Bloom"));
 
 			TestGame.Click(Graphics + "Bloom");
+			TestGame.Click(Graphics + "Refractions");
 			Assert.Equal("CUSTOM", Menu.Text(Graphics + "Preset/Label"));
 			TestGame.Click(Menu.Options + "Apply");
 			ReloadSavedOptions();
 			Assert.Equal(Quality_Preset.CUSTOM, Options.GraphicsSettings.Preset);
 			Assert.True(Options.GraphicsSettings.Bloom);
+			Assert.True(Options.GraphicsSettings.Refractions);
 			Assert.Equal(Quality_DrawDistance.NEAR, Options.GraphicsSettings.DrawDistance);
 		}
 
